@@ -1,0 +1,71 @@
+using UnityEngine;
+using PanoramaVideoDemo.Playback;
+using PanoramaVideoDemo.Model;
+using GalvaRio;
+using GalvaRio.Network;
+using GalvaRio.IO;
+using Newtonsoft.Json;
+
+namespace PanoramaVideoDemo.SceneImage
+{
+    public class Image3DSceneScript : ImageSceneScriptBase
+    {
+        [Header("Image3DSceneScript")]
+        [SerializeField]
+        private AVProStereoMaterialSetter stereoMatSetter;
+
+        public override bool isStereo
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        protected override void LoadSceneMedia()
+        {
+            base.LoadSceneMedia();
+            //--AVPro stereo mat setter
+            if (stereoMatSetter != null)
+            {
+                stereoMatSetter.SetMeshRenderer(meshController.GetMainRenderer());
+                stereoMatSetter.SetupStereo(usedMedia.stereoType);
+            }
+        }
+
+        /// <summary>
+        /// special for testing
+        /// </summary>
+        public override void CreateTestEnvironment()
+        {
+            base.CreateTestEnvironment();
+            string mediaSourceTestSettingPath = "D:\\Work\\PanoramaVideoUnityDemo\\MediaSources\\TestScene\\TestScene_Image3D.json";
+            DataContainer.instance.sceneDataManager.ClearData();
+            MediaSourceData imageData1 = new MediaSourceData(14, MediaSourceType.image, PlatformSpec.fileProtocol + "D:\\Work\\PanoramaVideoUnityDemo\\MediaSources\\Images_Sphere_3D\\TBTest.png");
+            MediaSourceData imageData2 = new MediaSourceData(1, MediaSourceType.image, PlatformSpec.fileProtocol + "D:\\Work\\PanoramaVideoUnityDemo\\MediaSources\\Icons\\info-icon-30.png");
+            MediaSourceData imageData3 = new MediaSourceData(2, MediaSourceType.image, PlatformSpec.fileProtocol + "D:\\Work\\PanoramaVideoUnityDemo\\MediaSources\\Icons\\158402.png");
+            MediaSourceData imageData4 = new MediaSourceData(3, MediaSourceType.image, PlatformSpec.fileProtocol + "D:\\Work\\PanoramaVideoUnityDemo\\MediaSources\\Icons\\Yoshi_Icon.png");
+            MediaSourceData imageData5 = new MediaSourceData(4, MediaSourceType.image, PlatformSpec.fileProtocol + "D:\\Work\\PanoramaVideoUnityDemo\\MediaSources\\Icons\\Yoshi-Flower-icon.png");
+            MediaSourceData audioData1 = new MediaSourceData(5, MediaSourceType.audio, PlatformSpec.fileProtocol + "D:\\Work\\PanoramaVideoUnityDemo\\MediaSources\\Audios_Track\\02. Venice Rooftops.mp3");
+            MediaSourceData imageData6 = new MediaSourceData(6, MediaSourceType.image, PlatformSpec.fileProtocol + "D:\\Work\\PanoramaVideoUnityDemo\\MediaSources\\Icons\\silent1600.png");
+            MediaSourceData audioData2 = new MediaSourceData(7, MediaSourceType.audio, PlatformSpec.fileProtocol + "D:\\Work\\PanoramaVideoUnityDemo\\MediaSources\\Audios_Track\\209. Bicycle.mp3");
+            MediaSourceData imageData7 = new MediaSourceData(8, MediaSourceType.image, PlatformSpec.fileProtocol + "D:\\Work\\PanoramaVideoUnityDemo\\MediaSources\\Icons\\DDG-icon_256x256.png");
+            MediaSourceData mediaData1 = new MediaSourceData(9, MediaSourceType.video, PlatformSpec.fileProtocol + "D:\\Work\\PanoramaVideoUnityDemo\\MediaSources\\Videos_Plain\\Sword.mp4");
+            MediaSourceData imageData8 = new MediaSourceData(10, MediaSourceType.image, PlatformSpec.fileProtocol + "D:\\Work\\PanoramaVideoUnityDemo\\MediaSources\\Icons\\bomb_PNG26.png");
+            //--add them to data manager
+            DataContainer.instance.sceneDataManager.AddMediaSourceData(imageData1, imageData2, imageData3, imageData4, audioData1, imageData5, imageData6, audioData2, imageData7, mediaData1, imageData8);
+            //--load settings
+            usedMedia = JsonConvert.DeserializeObject<SceneDataModel>(FileManager.LoadFileText(mediaSourceTestSettingPath));
+            //--update paths
+            mediaFileLocalPath = DataContainer.instance.sceneDataManager.GetMediaSourceMainUrl(14, true, MediaSourceQualityType.type_raw);
+            mediaFileUrl = mediaFileLocalPath;
+        }
+
+        protected override Texture2D[] ProcessMediaImage(Texture2D loadedTexture)
+        {
+            loadedTexture.wrapMode = TextureWrapMode.Repeat;
+            loadedTexture.Apply();
+            return new Texture2D[] { loadedTexture };
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using  GalvaRio;
+using  System.Collections.Generic;
+using  UnityEngine;
+
+namespace PanoramaVideoDemo.Model.UserData
+{
+    public class MediaSourceDataCollection: SavableData<MediaSourceDataCollection>
+    {
+        #region path
+
+        public override string filePath
+            => GalvaRioUtility.PathCombiner(Application.persistentDataPath, "MediaSourceList.json");
+
+        #endregion
+
+        public Dictionary<int, MediaSourceData> dataDict;
+
+        public MediaSourceDataCollection() : base()
+        {
+            dataDict = new Dictionary<int, MediaSourceData>();
+        }
+
+    }
+}

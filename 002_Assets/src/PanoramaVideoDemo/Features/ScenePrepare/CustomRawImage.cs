@@ -1,0 +1,8 @@
+using UnityEngine.UI;
+
+namespace PanoramaVideoDemo.ScenePrepare
+{
+    public class CustomRawImage : RawImage
+    {
+    }
+}

@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using GalvaRio;
+using PanoramaVideoDemo.Model;
+using PanoramaVideoDemo.Service;
+using UnityEngine;
+
+namespace PanoramaVideoDemo.Menu
+{
+    public static class MenuUtility
+    {
+
+        public static bool IsMenuItemAvailable(SceneDataModel sdm)
+        {
+            if (sdm == null)
+            {
+                return false;
+            }
+            else
+            {
+                if (DataContainer.instance.sceneDataManager.IsScenePlayable(sdm) && sdm.userDownloaded)
+                {
+                    return true;
+                }
+                else
+                {
+                    if (DataContainer.instance.offlineMode)
+                    {
+                        return false;
+                    }
+                    else
+                    {
+                        return true;
+                    }
+                }
+            }
+        }
+
+        public static void ProcessMenuList<T>(ref List<T> menuItemDataList, SceneMenuDataModel menuDataModel)
+        {
+            //check if no entry
+            if (menuDataModel.richMenuArray.Length <= 0 && menuDataModel.menuArray.Length <= 0)
+            {
+                return;
+            }
+
+            //check if use rich menu
+            var useRichMenu = menuDataModel.richMenuArray.Length > 0;
+
+            //get max entry
+            var totalMenuCount = 0;
+            if (useRichMenu)
+            {
+                totalMenuCount = menuDataModel.richMenuArray.Length;
+            }
+            else
+            {
+                totalMenuCount = menuDataModel.menuArray.Length;
+            }
+
+            Debug.Log("MenuUtility.SortMenuItem(): start sorting menu list. menu entry at this point: " + menuItemDataList.EnumerableToString(false));
+
+            //hide watched scene
+            if (menuDataModel.menuHideWatched)
+            {
+                int currentCheckedId = 0;
+                //backwards loop since each remove shifts the entries after it
+
+                for (int i = totalMenuCount - 1; i >= 0; i--)
+                {
+                    //get menu id
+                    currentCheckedId = useRichMenu ? menuDataModel.richMenuArray[i].targetSceneEntry.targetSceneId : menuDataModel.menuArray[i];
+                    var checkModel = DataContainer.instance.sceneDataManager.GetSceneData(currentCheckedId);
+
+                    //check if menu is watched. remove watched.
+                    if (checkModel == null
+                        || checkModel.watchCount <= 0)
+                    {
+                        continue;
+                    }
+                    else
+                    {
+                        menuItemDataList.RemoveAt(i);
+                    }
+                }
+
+                Debug.Log("MenuUtility.SortMenuItem(): hide watched scene enabled. menu entry remains:" + menuItemDataList.EnumerableToString(false));
+            }
+
+            //randomize menu
+            if (menuDataModel.isMenuRandom && menuItemDataList.Count > 1)
+            {
+                Debug.Log("MenuUtility.SortMenuItem(): randomize menu enabled.");
+                GalvaRioUtility.RandomizeList(menuItemDataList);
+            }
+
+            //limit menu count
+            if (menuDataModel.menuMaxEntry > 0 && menuItemDataList.Count > menuDataModel.menuMaxEntry)
+            {
+                menuItemDataList = menuItemDataList.GetRange(0, menuDataModel.menuMaxEntry);
+                Debug.Log("MenuUtility.SortMenuItem(): menu limit count enabled. menu entry remains:" + menuItemDataList.EnumerableToString(false));
+            }
+
+        }
+
+
+    }
+}

@@ -1,0 +1,22 @@
+using PanoramaVideoDemo.Main;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace PanoramaVideoDemo.Imprint {
+	public class VersionView : MonoBehaviour {
+
+		[SerializeField] private TextMesh textMesh;
+		[SerializeField] private Text textUI;
+
+		private void Start() {
+			if(textMesh != null) {
+				textMesh.gameObject.SetActive(false);
+				textMesh.text = DataContainer.instance.appDeviceInfo.appVersion;
+			}
+			if(textUI != null) {
+				textUI.gameObject.SetActive(false);
+				textUI.text = DataContainer.instance.appDeviceInfo.appVersion;
+			}
+		}
+	}
+}
