@@ -1,4 +1,3 @@
-using GalvaRio.Event;
 using PanoramaVideoDemo.Model;
 using UnityEngine;
 using UnityEngine.SceneManagement;

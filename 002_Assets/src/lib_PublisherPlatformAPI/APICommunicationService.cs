@@ -104,7 +104,7 @@ namespace PanoramaVideoDemo.Service
             , string userMsg
             , string techMsg
             , string stackTrace
-            , Action successCallback
+            , Action successCallback = null
             , Action failCallback = null)
         {
             if (!AppFeatureOption.DEBUG_SWITCH_ERROR_REPORT)

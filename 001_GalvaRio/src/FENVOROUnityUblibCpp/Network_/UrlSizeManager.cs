@@ -1,4 +1,3 @@
-using GalvaRioCs;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -182,7 +182,7 @@ namespace GalvaRio.Network
         /// param[0]=FilterMode, param[1]=aniso, param[2]=isMipmap, example: param = new string[] { FilterMode.Bilinear.ToString(), "16", "false" };
         /// </param>
         /// <param name="errorCallback"></param>
-        public static void RetrieveUnityObjAsync<T>(string url, MonoBehaviour context, System.Action<T> finishCallback, System.Action<string> errorCallback, params string[] param)
+        public static void RetrieveUnityObjAsync<T>(string url, MonoBehaviour context, System.Action<T> finishCallback, System.Action<string> errorCallback = null, params string[] param)
              where T : class
         {
             if (!GalvaRioUtility.IsUrlValid(url))
@@ -237,7 +237,8 @@ namespace GalvaRio.Network
             FileDownloader downloader = CacheUrl(url, context);
             while (!downloader.finished)
                 yield return null;
-            RetrieveUnityObjAsync_CacheData<T>(url, finishCallback, errorCallback, param);
+            if (!RetrieveUnityObjAsync_CacheData<T>(url, finishCallback, errorCallback, param))
+                errorCallback?.Invoke("CacheManager.RetrieveUnityObjAsyncInternet() download failed. " + downloader.errorMessage);
         }
 
         /// <summary>

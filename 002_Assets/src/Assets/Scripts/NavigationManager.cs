@@ -294,7 +294,7 @@ namespace PanoramaVideoDemo
                         }
                         else
                         {
-                            if (newScene.stereoType == SceneStereoType.normal)
+                            if (newScene.stereoType == SceneStereoType.none)
                             {
                                 targetSceneId = "20ImageScene";
                             }
@@ -315,7 +315,7 @@ namespace PanoramaVideoDemo
                         }
                         else
                         {
-                            if (newScene.stereoType == SceneStereoType.normal)
+                            if (newScene.stereoType == SceneStereoType.none)
                             {
                                 targetSceneId = "30VideoScene";
                             }

@@ -2,7 +2,6 @@ using GalvaRio;
 using GalvaRio.ExComponent;
 using PanoramaVideoDemo.Service;
 using PanoramaVideoDemo.Model;
-using PanoramaVideoDemo.GlobalCommunication;
 using Newtonsoft.Json;
 
 

@@ -123,7 +123,7 @@ namespace PanoramaVideoDemo
             }
             else
             {
-                if (VRSystemService.xrSystem == VRSystemService.XRSystem.Flat)
+                if (VRSystemService.xrSystem == XRSystemType.NoneVR)
                 {
                     if (PlatformSpec.IsMobilePlatform())
                     {

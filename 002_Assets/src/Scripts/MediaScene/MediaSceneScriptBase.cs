@@ -253,7 +253,7 @@ namespace PanoramaVideoDemo
         #region SceneAction
         protected void OnSceneStart()
         {
-            if (usedMedia.startSceneCommand != null && usedMedia.startSceneCommand.type != PanoramaVideoDemo.Model.SceneCommandType.None)
+            if (usedMedia.startSceneCommand != null && usedMedia.startSceneCommand.type != CommandType.none)
 
             {
                 Debug.Log("MediaSceneScriptBase SceneStartAction triggered.");
@@ -263,7 +263,7 @@ namespace PanoramaVideoDemo
         protected void OnSceneEnd()
         {
             PanoramaVideoDemo.Model.SceneCommandModel command = DataContainer.instance.endSceneCommandOverride != null ? DataContainer.instance.endSceneCommandOverride : usedMedia.endSceneCommand;
-            if (command != null && command.type != PanoramaVideoDemo.Model.SceneCommandType.None)
+            if (command != null && command.type != CommandType.none)
             {
                 Debug.Log("MediaSceneScriptBase SceneEndAction triggered.");
                 CommandExecuter.ExecuteCommand(command.type, command.parameters);

@@ -41,7 +41,7 @@ namespace PanoramaVideoDemo
             return instance.elements[index].GetComponent<T>();
         }
 
-        public static T CreateObjectInstance<T>(string requestKey, Transform parent, Vector3 position, string objectName = "") where T : Object
+        public static T CreateObjectInstance<T>(string requestKey, Transform parent = null, Vector3 position = default(Vector3), string objectName = "") where T : Object
         {
             if (instance == null)
             {

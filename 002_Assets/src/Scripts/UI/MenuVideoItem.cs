@@ -6,7 +6,6 @@ using PanoramaVideoDemo.MediaInteractive;
 using PanoramaVideoDemo.Service;
 using GalvaRio;
 using GalvaRio.ExComponent;
-using GalvaRio.Pathfinding.Impl;
 using GalvaRio.CustomInput;
 using GalvaRio.Network;
 using UnityEngine;

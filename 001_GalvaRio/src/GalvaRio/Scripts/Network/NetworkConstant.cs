@@ -1,4 +1,3 @@
-using GalvaRio.Collections;
 using GalvaRio.IO;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -56,6 +56,7 @@ namespace GalvaRio.Network {
             else if(client.isNetworkError || client.isHttpError) {
                 Debug.LogError("OnlineFileDownloader failed. url=" + url + "\r\nerror=" + client.error);
                 errorMessage = "UnityWebRequest issue: " + client.error;
+                progress = 0;
             }
             else if(progress < 100) {
                 Debug.LogWarning("OnlineFileDownloader successful unknown. Client_DownloadFinished not called?");

@@ -3,7 +3,6 @@ using UnityEngine.Networking;
 using UnityEngine;
 using UnityEngine.UI;
 using GalvaRio.IO;
-using GalvaRio.Collections;
 
 namespace GalvaRio.Network {
     public class StreamerUIRawImage : ContentStreamerBaseComponent {

@@ -320,7 +320,7 @@ public class PrepareSceneScript : MonoBehaviour
         {
             xrDevice = xrDevice + "_" + VRSystemService.xrHeadDevice;
         }
-        else if (VRSystemService.xrSystem == XRSystemType.None)
+        else if (VRSystemService.xrSystem == XRSystemType.NoneVR)
         {
             xrDevice = xrDevice + "_" + PlatformSpec.GetShortOSName();
         }

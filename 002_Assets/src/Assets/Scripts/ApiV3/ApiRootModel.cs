@@ -1,6 +1,5 @@
 using GalvaRio;
 using Newtonsoft.Json;
-using PanoramaVideoDemo.Networking;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using UnityEngine;

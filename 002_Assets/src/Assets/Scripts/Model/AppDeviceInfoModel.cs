@@ -39,7 +39,7 @@ namespace PanoramaVideoDemo.Model
             if (!string.IsNullOrEmpty(userReadablePlatform))
                 return userReadablePlatform;
 
-            if (xrSystem == XRSystemType.None)
+            if (xrSystem == XRSystemType.NoneVR)
             {
                 userReadablePlatform = PlatformSpec.GetShortOSName() + " Desktop";
             }

@@ -28,7 +28,7 @@ namespace PanoramaVideoDemo.Playback
 
         public void SetupStereo(SceneStereoType stereoType)
         {
-            if (VRSystemService.xrSystem == GalvaRio.VRSystemType.desktop)
+            if (VRSystemService.xrSystem == XRSystemType.NoneVR)
             {
                 flipTextureTested = true;
             }
@@ -67,7 +67,7 @@ namespace PanoramaVideoDemo.Playback
 
         private bool FlipTopDown()
         {
-            if (VRSystemService.xrSystem == VRSystemType.desktop)
+            if (VRSystemService.xrSystem == XRSystemType.NoneVR)
             {
                 return false;
             }

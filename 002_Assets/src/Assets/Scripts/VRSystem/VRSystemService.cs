@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GalvaRio;
 using GalvaRio.ExComponent;
-using GalvaRio.ExComponent.CDYCanvas;
-using PanoramaVideoDemo.Service.ErrorHelper;
 using UnityEngine.XR;
 
 using PanoramaVideoDemo.Service.VRSystem;

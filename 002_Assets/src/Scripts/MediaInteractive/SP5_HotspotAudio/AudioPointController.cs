@@ -1,5 +1,4 @@
 using GalvaRio.Network;
-using PanoramaVideoDemo.Main;
 using PanoramaVideoDemo.Model;
 using UnityEngine;
 

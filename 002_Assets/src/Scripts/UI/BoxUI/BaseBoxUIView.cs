@@ -1,4 +1,3 @@
-using GalvaRio.Event;
 using UnityEngine;
 using UnityEngine.UI;
 

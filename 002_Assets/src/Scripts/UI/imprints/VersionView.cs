@@ -1,4 +1,3 @@
-using PanoramaVideoDemo.Main;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -119,4 +119,19 @@ namespace PanoramaVideoDemo.MediaInteractive
         {
         }
     }
+
+    public class MIProcessorStatic : MIManagerProcesserBase
+    {
+        public MIProcessorStatic(MIDefineObject defineObject, Transform parent) : base(defineObject, parent, null)
+        {
+        }
+
+        public override void StartShowMediaInteraction()
+        {
+            foreach (MIElementBase mieb in this.generatedElements)
+            {
+                mieb.SetShow(true);
+            }
+        }
+    }
 }

@@ -1,7 +1,6 @@
 using System.Collections;
 using PanoramaVideoDemo.Model;
 using GalvaRio;
-using PanoramaVideoDemo.Loader;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using GalvaRio.Network;
 using UnityEngine;
@@ -75,7 +74,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         {
             if (audioPoint.IsAudioPlaying())
             {
-                if (model.markerTrigger != MarkerTrigger.OnceOnly)
+                if (model.markerTrigger != HotspotTriggerType.instant)
                 {
                     OnFeatureClose();
                 }

@@ -1,7 +1,6 @@
 using System.Collections;
 using PanoramaVideoDemo.Model;
 using GalvaRio;
-using PanoramaVideoDemo.Loader;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using GalvaRio.Network;
 using UnityEngine;
@@ -47,7 +46,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             }
             imageBoxUI.ResetValue();
             imageBoxUI.transform.localPosition = Vector3.zero;
-            imageBoxUI.SetBoxSize(model.contentSize.CalculateSize());
+            imageBoxUI.SetBoxSize(MIManager.CalculateSize(model.contentSize));
 
             switch (model.colorTheme)
             {
@@ -117,7 +116,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
                 delegate
                 {
                     contentImageLoaded = true;
-                    imageBoxUI.SetBoxSize(model.contentSize.CalculateSize());
+                    imageBoxUI.SetBoxSize(MIManager.CalculateSize(model.contentSize));
                 },
                  delegate (string eMsg)
                  {

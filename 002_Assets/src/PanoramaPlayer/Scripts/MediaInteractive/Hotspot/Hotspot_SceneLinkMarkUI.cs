@@ -3,7 +3,6 @@ using GalvaRio;
 using GalvaRio.Network;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using PanoramaVideoDemo.Model;
-using PanoramaVideoDemo.Loader;
 
 namespace PanoramaVideoDemo.MediaInteractive.Hotspot
 {

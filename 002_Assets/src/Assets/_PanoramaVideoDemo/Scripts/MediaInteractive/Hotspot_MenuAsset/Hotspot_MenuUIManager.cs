@@ -8,9 +8,7 @@ using GalvaRio.Network;
 using GalvaRio;
 using PanoramaVideoDemo.Menu;
 using PanoramaVideoDemo.Model;
-using PanoramaVideoDemo.Config;
 using PanoramaVideoDemo.UI;
-using FirstGearGames.SmoothCameraShaker;
 using PanoramaVideoDemo.MediaInteractive.Hotspot.RichMenu;
 
 namespace PanoramaVideoDemo.MediaInteractive.Hotspot

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 using GalvaRio.Network;
 using GalvaRio;
-using ArabicSupport;
 using PanoramaVideoDemo.UI;
 using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using PanoramaVideoDemo.Menu;

@@ -1,0 +1,6 @@
+namespace GalvaRio.CustomInput {
+    public interface IInputSource<T> where T : InputReaction {
+        void BindReaction(T reaction);
+        void UnbindReaction(T reaction);
+    }
+}

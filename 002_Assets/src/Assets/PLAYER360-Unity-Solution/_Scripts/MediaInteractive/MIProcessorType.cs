@@ -1,0 +1,8 @@
+namespace PanoramaVideoDemo.MediaInteractive
+{
+    public enum MIProcessorType
+    {
+        still,
+        simpleTimer
+    }
+}

@@ -1,0 +1,8 @@
+namespace PanoramaVideoDemo.MediaInteractive.SimpleMarker
+{
+    public enum SimpleMarkerType
+    {
+        markerImage,
+        markerText
+    }
+}

@@ -1,0 +1,9 @@
+namespace PanoramaVideoDemo.UI
+{
+    public enum UILayoutMode
+    {
+        Grid,
+        Horizontal,
+        Vertical
+    }
+}

@@ -1,0 +1,7 @@
+namespace PanoramaVideoDemo
+{
+    public interface IStereoModeChangedListener
+    {
+        void OnStereoModeChanged(bool enable);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace PanoramaVideoDemo.MediaMesh
+{
+    public interface IMediaMeshModifier
+    {
+        void SetMeshParameter(Vector2 textureSize);
+    }
+}

@@ -1,0 +1,32 @@
+namespace PanoramaVideoDemo.MediaInteractive.Hotspot
+{
+    public enum HotspotType
+    {
+        imageBox,
+        videoBox,
+        mediaLink,
+        menu,
+        quiz,
+        settings,
+        externalLink
+    }
+
+    public enum HotspotTriggerType
+    {
+        instant,
+        gazeDelay
+    }
+
+    public enum HotspotLabelShowType
+    {
+        notShow,
+        show,
+        onHover
+    }
+
+    public enum HotspotColorTheme
+    {
+        Light,
+        Dark
+    }
+}

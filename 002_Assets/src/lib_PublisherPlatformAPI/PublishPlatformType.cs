@@ -1,0 +1,7 @@
+namespace PanoramaVideoDemo.Service
+{
+    public enum PublishPlatformType
+    {
+        GooglePlayStore
+    }
+}
