@@ -21,7 +21,6 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         internal static string s_PersistentDataPath = Path.Combine(Path.GetTempPath(), "Player360", "persistent");
-        internal static string s_StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         internal static bool s_Focused = true;
 
         public static event LogCallback logMessageReceived;
@@ -35,7 +34,7 @@ namespace UnityEngine
             }
         }
 
-        public static string streamingAssetsPath => s_StreamingAssetsPath;
+        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static bool isEditor => true;
         public static RuntimePlatform platform => RuntimePlatform.LinuxEditor;
         public static string version => "1.0";
@@ -63,8 +62,6 @@ namespace UnityEngine
             s_Focused = true;
             targetFrameRate = -1;
             runInBackground = false;
-            Screen.s_Width = 1920;
-            Screen.s_Height = 1080;
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
             QualitySettings.s_Level = QualitySettings.names.Length - 1;
         }
@@ -79,11 +76,8 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(LogType.Log, message?.ToString() ?? "Null", "");
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString() ?? "Null", "");
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write(LogType.Error, message?.ToString() ?? "Null", "");
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
@@ -98,21 +92,18 @@ namespace UnityEngine
         internal static float s_LevelLoadTime;
 
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
+        internal static float realtimeSinceStartup { get; private set; }
         public static float smoothDeltaTime { get; private set; }
         public static float timeSinceLevelLoad => time - s_LevelLoadTime;
-        public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        internal static int frameCount { get; private set; }
+        internal const float fixedDeltaTime = 0.02f;
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
-            deltaTime = Math.Min(dt, 0.3333333f) * timeScale;
+            deltaTime = Math.Min(dt, 0.3333333f);
             smoothDeltaTime = frameCount == 1 ? deltaTime : smoothDeltaTime + (deltaTime - smoothDeltaTime) * 0.2f;
             time += deltaTime;
             unscaledTime += dt;
@@ -121,10 +112,9 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = smoothDeltaTime = 0f;
+            deltaTime = time = unscaledTime = realtimeSinceStartup = smoothDeltaTime = 0f;
             s_FixedAccumulator = s_LevelLoadTime = 0f;
             frameCount = 0;
-            timeScale = 1f;
         }
     }
 
@@ -136,9 +126,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        internal static int s_Width = 1920, s_Height = 1080;
-        public static int width => s_Width;
-        public static int height => s_Height;
+        public static int width => 1920;
+        public static int height => 1080;
         public static float dpi => 96f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }

@@ -36,7 +36,6 @@ namespace UnityEngine
         public Transform transform => m_Transform;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy => m_ActiveSelf && (m_Transform.m_Parent != null ? m_Transform.m_Parent.gameObject.activeInHierarchy : m_Scene != 0);
         public GameObject gameObject => this;
 
@@ -49,8 +48,6 @@ namespace UnityEngine
                 return t.gameObject.m_Scene;
             }
         }
-
-        public bool CompareTag(string tag) => this.tag == tag;
 
         public void SetActive(bool value)
         {
@@ -68,6 +65,7 @@ namespace UnityEngine
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             var c = (Component)Engine.NewInstance(type);
+            Cloner.InitFields(c);
             c.m_GameObject = this;
             m_Components.Add(c);
             if (c is Behaviour b) Engine.Sync(b);
@@ -120,10 +118,12 @@ namespace UnityEngine
 
         static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            if (!includeInactive && !go.ActiveChain()) return;
             foreach (Component c in go.m_Components) if (c is T t) list.Add(t);
             foreach (Transform child in go.m_Transform.m_Children) Collect(child.gameObject, includeInactive, list);
         }
+
+        bool ActiveChain() => m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.ActiveChain());
 
         public T GetComponentInParent<T>()
         {
@@ -133,13 +133,6 @@ namespace UnityEngine
                 if (found != null) return found;
             }
             return default;
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in Engine.LiveObjects())
-                if (go.name == name && go.activeInHierarchy) return go;
-            return null;
         }
     }
 }

@@ -23,10 +23,10 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
+        public int fingerId { get; }
+        public Vector2 position { get; }
+        public Vector2 deltaPosition { get; }
+        public TouchPhase phase { get; }
     }
 
     public static class Input
@@ -34,15 +34,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_Host = new HashSet<KeyCode>();
         static HashSet<KeyCode> s_Now = new HashSet<KeyCode>(), s_Prev = new HashSet<KeyCode>();
         static Vector3 s_HostMouse, s_Mouse, s_PrevMouse;
-        internal static Touch[] s_HostTouches = new Touch[0];
-        static Touch[] s_Touches = new Touch[0];
-
-        static readonly Dictionary<string, KeyCode[]> s_Buttons = new Dictionary<string, KeyCode[]>
-        {
-            { "Fire1", new[] { KeyCode.Mouse0, KeyCode.LeftControl } },
-            { "Submit", new[] { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Space } },
-            { "Cancel", new[] { KeyCode.Escape } }
-        };
+        static readonly Touch[] s_Touches = new Touch[0];
 
         public static bool mousePresent => true;
         public static bool touchSupported => false;
@@ -67,7 +59,6 @@ namespace UnityEngine
             s_Now = new HashSet<KeyCode>(s_Host);
             s_PrevMouse = s_Mouse;
             s_Mouse = s_HostMouse;
-            s_Touches = s_HostTouches;
         }
 
         internal static void Reset()
@@ -76,7 +67,6 @@ namespace UnityEngine
             s_Now = new HashSet<KeyCode>();
             s_Prev = new HashSet<KeyCode>();
             s_HostMouse = s_Mouse = s_PrevMouse = Vector3.zero;
-            s_HostTouches = s_Touches = new Touch[0];
         }
 
         public static bool GetKey(KeyCode key) => s_Now.Contains(key);
@@ -88,12 +78,7 @@ namespace UnityEngine
         public static Touch GetTouch(int index) => s_Touches[index];
         public static string[] GetJoystickNames() => new string[0];
 
-        public static bool GetButtonUp(string buttonName)
-        {
-            if (!s_Buttons.TryGetValue(buttonName, out KeyCode[] keys)) return false;
-            foreach (KeyCode k in keys) if (GetKeyUp(k)) return true;
-            return false;
-        }
+        public static bool GetButtonUp(string buttonName) => buttonName == "Fire1" && (GetKeyUp(KeyCode.Mouse0) || GetKeyUp(KeyCode.LeftControl));
 
         public static float GetAxis(string axisName)
         {
@@ -101,12 +86,8 @@ namespace UnityEngine
             {
                 case "Mouse X": return (s_Mouse.x - s_PrevMouse.x) * 0.1f;
                 case "Mouse Y": return (s_Mouse.y - s_PrevMouse.y) * 0.1f;
-                case "Horizontal": return Key(KeyCode.RightArrow, KeyCode.D) - Key(KeyCode.LeftArrow, KeyCode.A);
-                case "Vertical": return Key(KeyCode.UpArrow, KeyCode.W) - Key(KeyCode.DownArrow, KeyCode.S);
                 default: return 0f;
             }
         }
-
-        static float Key(KeyCode a, KeyCode b) => GetKey(a) || GetKey(b) ? 1f : 0f;
     }
 }

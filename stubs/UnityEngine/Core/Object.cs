@@ -44,16 +44,9 @@ namespace UnityEngine
 
         public override string ToString() => IsNull(this) ? "null" : $"{m_Name} ({GetType().FullName})";
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-
-        public static void Destroy(Object obj, float t)
+        public static void Destroy(Object obj)
         {
-            if (!IsNull(obj)) Engine.QueueDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj)) Engine.DestroyNow(obj);
+            if (!IsNull(obj)) Engine.QueueDestroy(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -202,6 +195,31 @@ namespace UnityEngine
             }
         }
 
+        internal static void InitFields(object obj, int depth = 0)
+        {
+            for (Type t = obj.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || f.IsInitOnly || !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.GetValue(obj) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(obj, "");
+                    else if (ft.IsArray) f.SetValue(obj, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(obj, Activator.CreateInstance(ft));
+                    else if (depth < MaxDepth && IsSerializableClass(ft) && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        object value = Activator.CreateInstance(ft);
+                        f.SetValue(obj, value);
+                        InitFields(value, depth + 1);
+                    }
+                }
+        }
+
+        static bool IsSerializableClass(Type t)
+        {
+            return t.IsClass && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+                && (t.IsSerializable && !(t.Namespace ?? "").StartsWith("System") || t.Assembly == typeof(Object).Assembly);
+        }
+
         static bool Convert(object v, Type type, bool engineType, Dictionary<object, object> map, int depth, out object result)
         {
             result = v;
@@ -238,7 +256,7 @@ namespace UnityEngine
                 result = nl;
                 return true;
             }
-            if (vt.IsSerializable && !(vt.Namespace ?? "").StartsWith("System") || vt.Assembly == typeof(Object).Assembly)
+            if (IsSerializableClass(vt))
             {
                 if (map.TryGetValue(v, out object done))
                 {
@@ -275,7 +293,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Engine.NewInstance(type);
-            so.name = "";
+            Cloner.InitFields(so);
             return so;
         }
     }

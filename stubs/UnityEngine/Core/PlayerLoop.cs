@@ -20,13 +20,12 @@ namespace UnityEngine
         internal static bool s_QuitRequested;
         internal static event Action onReset;
         internal static readonly Dictionary<string, Action> s_SceneBuilders = new Dictionary<string, Action>();
-        internal static readonly List<string> s_SceneOrder = new List<string>();
         internal static readonly Dictionary<int, string> s_SceneNames = new Dictionary<int, string>();
         internal static readonly Dictionary<string, Object> s_Resources = new Dictionary<string, Object>();
         static readonly List<GameObject> s_Objects = new List<GameObject>();
         static readonly List<Behaviour> s_Behaviours = new List<Behaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
+        static readonly List<Object> s_DestroyQueue = new List<Object>();
         static readonly List<KeyValuePair<string, AsyncOperation>> s_PendingLoads = new List<KeyValuePair<string, AsyncOperation>>();
         static readonly ConcurrentQueue<Action> s_MainQueue = new ConcurrentQueue<Action>();
         static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
@@ -133,7 +132,7 @@ namespace UnityEngine
             foreach (Transform child in go.transform.m_Children.ToArray()) SyncTree(child.gameObject);
         }
 
-        internal static void QueueDestroy(Object obj, float delay) => s_DestroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+        internal static void QueueDestroy(Object obj) => s_DestroyQueue.Add(obj);
 
         internal static void DestroyNow(Object obj)
         {
@@ -265,12 +264,11 @@ namespace UnityEngine
             }
         }
 
-        enum Phase { Fixed, Update, EndOfFrame }
+        enum Phase { Fixed, Update }
 
         static bool Ready(Coroutine co, Phase phase)
         {
             object w = co.m_Wait;
-            if (w is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
             if (w is WaitForFixedUpdate) return phase == Phase.Fixed;
             if (phase != Phase.Update || Time.frameCount <= co.m_Frame) return false;
             if (w is WaitForSeconds) return Time.time >= co.m_ResumeAt;
@@ -316,20 +314,17 @@ namespace UnityEngine
             while (Time.s_FixedAccumulator >= Time.fixedDeltaTime)
             {
                 Time.s_FixedAccumulator -= Time.fixedDeltaTime;
-                Broadcast("FixedUpdate");
+                RunUpdate("FixedUpdate");
                 ResumeCoroutines(Phase.Fixed);
             }
-            foreach (Behaviour b in s_Behaviours.ToArray())
-                if (b.m_OnEnableCalled && b.m_Started && !b.m_Destroyed) Invoke(b, "Update");
+            RunUpdate("Update");
             ResumeCoroutines(Phase.Update);
-            foreach (Behaviour b in s_Behaviours.ToArray())
-                if (b.m_OnEnableCalled && b.m_Started && !b.m_Destroyed) Invoke(b, "LateUpdate");
-            ResumeCoroutines(Phase.EndOfFrame);
-            foreach (var entry in s_DestroyQueue.ToArray())
+            RunUpdate("LateUpdate");
+            while (s_DestroyQueue.Count > 0)
             {
-                if (entry.Value > Time.time) continue;
-                s_DestroyQueue.Remove(entry);
-                DestroyNow(entry.Key);
+                Object[] batch = s_DestroyQueue.ToArray();
+                s_DestroyQueue.Clear();
+                foreach (Object obj in batch) DestroyNow(obj);
             }
             s_Behaviours.RemoveAll(b => b.m_Destroyed);
             if (s_QuitRequested && !s_QuitSent)
@@ -337,6 +332,12 @@ namespace UnityEngine
                 s_QuitSent = true;
                 Broadcast("OnApplicationQuit");
             }
+        }
+
+        static void RunUpdate(string name)
+        {
+            foreach (Behaviour b in s_Behaviours.ToArray())
+                if (b.m_OnEnableCalled && b.m_Started && !b.m_Destroyed) Invoke(b, name);
         }
 
         static void RunStarts()
@@ -370,7 +371,7 @@ namespace UnityEngine
 
         static void ProcessSceneLoads()
         {
-            while (s_PendingLoads.Count > 0)
+            for (int n = s_PendingLoads.Count; n > 0; n--)
             {
                 var load = s_PendingLoads[0];
                 if (load.Value != null && !load.Value.allowSceneActivation)
@@ -388,7 +389,6 @@ namespace UnityEngine
         {
             foreach (GameObject go in LiveObjects())
                 if (go.transform.m_Parent == null && go.m_Scene > 0) DestroyNow(go);
-            s_DestroyQueue.RemoveAll(e => e.Key.m_Destroyed);
             Scene previous = SceneManager.GetActiveScene();
             ActiveScene = ++s_LastScene;
             s_SceneNames[ActiveScene] = sceneName;
@@ -426,7 +426,6 @@ namespace UnityEngine
             s_PendingLoads.Clear();
             s_MainQueue.Clear();
             s_SceneBuilders.Clear();
-            s_SceneOrder.Clear();
             s_SceneNames.Clear();
             s_Resources.Clear();
             ActiveScene = ++s_LastScene;
@@ -443,23 +442,13 @@ namespace UnityEngine
     public static class Host
     {
         public static string persistentDataPath { get => Application.s_PersistentDataPath; set => Application.s_PersistentDataPath = value; }
-        public static string streamingAssetsPath { get => Application.s_StreamingAssetsPath; set => Application.s_StreamingAssetsPath = value; }
         public static bool isQuitRequested => Engine.s_QuitRequested;
 
-        public static void RegisterScene(string name, Action build)
-        {
-            if (!Engine.s_SceneBuilders.ContainsKey(name)) Engine.s_SceneOrder.Add(name);
-            Engine.s_SceneBuilders[name] = build;
-        }
+        public static void RegisterScene(string name, Action build) => Engine.s_SceneBuilders[name] = build;
 
         public static void RegisterResource(string path, Object asset) => Engine.s_Resources[path] = asset;
 
-        public static GameObject CreatePrefab(string name, Transform parent = null)
-        {
-            var go = new GameObject(name, true);
-            if (parent != null) go.transform.AttachTo(parent);
-            return go;
-        }
+        public static GameObject CreatePrefab(string name) => new GameObject(name, true);
 
         public static void Frame(float deltaTime) => Engine.Frame(deltaTime);
 
@@ -470,14 +459,6 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool down) => Input.SetKey(key, down);
 
         public static void SetMouse(Vector3 position, bool button0) => Input.SetMouse(position, button0);
-
-        public static void SetTouches(params Touch[] touches) => Input.s_HostTouches = touches;
-
-        public static void SetScreenSize(int width, int height)
-        {
-            Screen.s_Width = width;
-            Screen.s_Height = height;
-        }
 
         public static void SetFocus(bool focus)
         {

@@ -1,8 +1,6 @@
 // Stand-in for Unity's Resources, TextAsset and AssetBundle: Resources serves the assets the host registers by path
 // (Host.RegisterResource); no asset bundle is ever built for the desktop, so AssetBundle.LoadFromFile finds none.
-using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -28,7 +26,6 @@ namespace UnityEngine
         readonly string m_Text;
         public TextAsset(string text) { m_Text = text; }
         public string text => m_Text;
-        public byte[] bytes => Encoding.UTF8.GetBytes(m_Text);
     }
 
     public class AssetBundle : Object
@@ -50,6 +47,6 @@ namespace UnityEngine
             return request;
         }
 
-        public void Unload(bool unloadAllLoadedObjects) => Object.DestroyImmediate(this);
+        public void Unload(bool unloadAllLoadedObjects) => Object.Destroy(this);
     }
 }

@@ -10,13 +10,6 @@ namespace UnityEngine.SceneManagement
     {
         internal int m_Handle;
         public string name => Engine.s_SceneNames.TryGetValue(m_Handle, out string n) ? n : null;
-        public int buildIndex => name != null ? Engine.s_SceneOrder.IndexOf(name) : -1;
-        public bool isLoaded => m_Handle == Engine.ActiveScene && name != null;
-        public bool IsValid() => name != null;
-        public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
-        public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
-        public override bool Equals(object o) => o is Scene s && s.m_Handle == m_Handle;
-        public override int GetHashCode() => m_Handle;
     }
 
     public static class SceneManager

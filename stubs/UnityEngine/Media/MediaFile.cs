@@ -24,6 +24,7 @@ namespace UnityEngine
         private int trackWidth, trackHeight;
         private long trackFrames;
         private string handler;
+        private bool hasVideo;
 
         internal static bool IsHttp(string url) => url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase);
 
@@ -80,7 +81,7 @@ namespace UnityEngine
                     }
                     MediaFile m = new MediaFile();
                     m.Walk(b, 0, b.Length);
-                    return m.frameCount > 0 ? m : null;
+                    return m.hasVideo ? m : null;
                 }
                 if (size < head)
                 {
@@ -117,8 +118,9 @@ namespace UnityEngine
                     case "trak":
                         handler = null;
                         Walk(b, c, (int)(p + size));
-                        if (handler == "vide" && frameCount == 0)
+                        if (handler == "vide" && !hasVideo)
                         {
+                            hasVideo = true;
                             width = trackWidth;
                             height = trackHeight;
                             frameCount = trackFrames;

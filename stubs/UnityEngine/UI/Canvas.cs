@@ -1,4 +1,4 @@
-// Stand-in for Unity's Canvas and CanvasGroup: nothing is drawn; the render mode and camera serve the GraphicRaycaster,
+// Stand-in for Unity's Canvas and CanvasGroup: nothing is drawn; the render mode serves the GraphicRaycaster,
 // the group flags gate raycasts (blocksRaycasts) and Selectable.IsInteractable (interactable).
 namespace UnityEngine
 {
@@ -12,7 +12,6 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
         public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
     }

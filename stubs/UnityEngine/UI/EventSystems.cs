@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.EventSystems: the event system, pointer event data, the handler interfaces,
-// ExecuteEvents (handlers found on a GameObject's enabled components) and a GraphicRaycaster that hits a Canvas's Graphics.
+// ExecuteEvents (handlers found on a GameObject's enabled components) and a GraphicRaycaster that hits a Canvas's Graphics
+// (an overlay canvas in screen pixels, other canvases through Camera.main).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -10,13 +11,14 @@ namespace UnityEngine.EventSystems
         protected virtual void OnEnable() { }
         protected virtual void Start() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
         protected virtual void OnRectTransformDimensionsChange() { }
     }
 
     public class EventSystem : UIBehaviour
     {
         private static readonly List<EventSystem> s_EventSystems = new List<EventSystem>();
+
+        static EventSystem() { Engine.onReset += s_EventSystems.Clear; }
 
         public static EventSystem current { get { return s_EventSystems.Count > 0 ? s_EventSystems[0] : null; } }
 
@@ -50,9 +52,7 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
@@ -73,27 +73,21 @@ namespace UnityEngine.EventSystems
     }
 
     public interface IEventSystemHandler { }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
 
     public static class ExecuteEvents
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, e) => h.OnPointerEnter((PointerEventData)e);
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, e) => h.OnPointerExit((PointerEventData)e);
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, e) => h.OnPointerDown((PointerEventData)e);
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, e) => h.OnPointerUp((PointerEventData)e);
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, e) => h.OnPointerClick((PointerEventData)e);
-        public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, e) => h.OnScroll((PointerEventData)e);
 
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
-            if (target == null || !target.activeInHierarchy)
+            if (target == null)
                 return false;
             bool handled = false;
             foreach (T handler in target.GetComponents<T>())
@@ -106,22 +100,14 @@ namespace UnityEngine.EventSystems
             }
             return handled;
         }
-
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
-            {
-                if (Execute(t.gameObject, eventData, callbackFunction))
-                    return t.gameObject;
-            }
-            return null;
-        }
     }
 
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : UIBehaviour
     {
         internal static readonly List<GraphicRaycaster> s_Raycasters = new List<GraphicRaycaster>();
+
+        static GraphicRaycaster() { Engine.onReset += s_Raycasters.Clear; }
 
         protected override void OnEnable() { base.OnEnable(); s_Raycasters.Add(this); }
 
@@ -135,7 +121,7 @@ namespace UnityEngine.EventSystems
             Ray ray = new Ray(new Vector3(eventData.position.x, eventData.position.y, -10000f), Vector3.forward);
             if (canvas.renderMode != RenderMode.ScreenSpaceOverlay)
             {
-                Camera cam = canvas.worldCamera != null ? canvas.worldCamera : Camera.main;
+                Camera cam = Camera.main;
                 if (cam == null)
                     return;
                 ray = cam.ScreenPointToRay(eventData.position);
@@ -152,7 +138,8 @@ namespace UnityEngine.EventSystems
                     continue;
                 float distance = Vector3.Dot(rt.forward, rt.position - ray.origin) / facing;
                 Vector3 local = rt.InverseTransformPoint(ray.origin + ray.direction * distance);
-                if (distance >= 0f && rt.rect.Contains(new Vector2(local.x, local.y)))
+                Rect r = rt.rect;
+                if (distance >= 0f && local.x >= r.x && local.x < r.x + r.width && local.y >= r.y && local.y < r.y + r.height)
                     resultAppendList.Add(new RaycastResult { gameObject = graphic.gameObject, distance = distance, depth = i, sortingOrder = canvas.sortingOrder });
             }
         }

@@ -9,8 +9,6 @@ namespace UnityEngine.UI
     {
         private readonly List<Vector3> m_Positions = new List<Vector3>();
 
-        public int currentVertCount { get { return m_Positions.Count; } }
-
         public void Clear() { m_Positions.Clear(); }
 
         internal void AddVert(Vector3 position) { m_Positions.Add(position); }

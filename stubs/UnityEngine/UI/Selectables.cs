@@ -1,13 +1,12 @@
 // Stand-in for Unity's uGUI controls (Selectable, Button, Toggle, Dropdown, ScrollRect): they take the
 // pointer events that ExecuteEvents or the project's wrappers send and raise their UnityEvents as Unity does.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
@@ -79,61 +78,16 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable, IPointerClickHandler
+    public class Dropdown : Selectable
     {
-        [Serializable]
-        public class OptionData
-        {
-            public OptionData(string text) { this.text = text; }
-            public string text { get; set; }
-        }
-
         [Serializable]
         public class DropdownEvent : UnityEvent<int> { }
 
         [SerializeField] private RectTransform m_Template;
-        [SerializeField] private Text m_CaptionText;
-        [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
-        [SerializeField] private int m_Value;
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
-        private GameObject m_Dropdown;
+        [NonSerialized] private GameObject m_Dropdown;
 
-        public RectTransform template { get { return m_Template; } set { m_Template = value; } }
-        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-        public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-        public int value
-        {
-            get { return m_Value; }
-            set
-            {
-                value = Mathf.Clamp(value, 0, m_Options.Count - 1);
-                if (m_Value == value)
-                    return;
-                m_Value = value;
-                RefreshShownValue();
-                m_OnValueChanged.Invoke(m_Value);
-            }
-        }
-
-        protected override void Start()
-        {
-            base.Start();
-            RefreshShownValue();
-        }
-
-        public void RefreshShownValue()
-        {
-            if (m_CaptionText != null)
-                m_CaptionText.text = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text : string.Empty;
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (isActiveAndEnabled && IsInteractable())
-                Show();
-        }
 
         public void Show()
         {
@@ -165,7 +119,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : UIBehaviour, IScrollHandler
+    public class ScrollRect : UIBehaviour
     {
         [SerializeField] private RectTransform m_Content;
         [SerializeField] private RectTransform m_Viewport;
@@ -173,12 +127,6 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_Vertical = true;
         [SerializeField] private float m_ScrollSensitivity = 1f;
         private Vector2 m_Velocity;
-
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-        public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
 
         private RectTransform viewRect { get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; } }
 

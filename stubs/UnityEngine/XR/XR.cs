@@ -15,8 +15,7 @@ namespace UnityEngine.XR
 
     public enum TrackingSpaceType
     {
-        Stationary = 0,
-        RoomScale = 1
+        Stationary = 0
     }
 
     public struct XRNodeState
@@ -30,6 +29,8 @@ namespace UnityEngine.XR
     {
         public static bool enabled { get; set; }
         public static string loadedDeviceName { get; private set; } = string.Empty;
+
+        static XRSettings() { Engine.onReset += () => { enabled = false; loadedDeviceName = string.Empty; }; }
 
         public static void LoadDeviceByName(string deviceName)
         {
@@ -51,6 +52,8 @@ namespace UnityEngine.XR
     {
         private static Quaternion s_HeadRotation = Quaternion.identity;
         private static Quaternion s_Recenter = Quaternion.identity;
+
+        static InputTracking() { Engine.onReset += () => { s_HeadRotation = Quaternion.identity; s_Recenter = Quaternion.identity; }; }
 
         public static event Action<XRNodeState> nodeAdded;
         public static event Action<XRNodeState> nodeRemoved;

@@ -1,0 +1,319 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using PanoramaVideoDemo;
+using PanoramaVideoDemo.MediaInteractive.Hotspot;
+using PanoramaVideoDemo.Playback;
+using PanoramaVideoDemo.UI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.XR;
+
+namespace Player360.Host
+{
+    // The app as Unity's player runs it: the content server stand-in, the registered scenes and assets, the frame loop
+    // (fixed deltaTime) and the user's input. Tests start it in-process, step it, send commands and read the screen.
+    public class App : IDisposable
+    {
+        public const int FPS = 30;
+        private static bool started;
+        private readonly ContentServer.Server server;
+        private readonly bool realTime;
+        private Vector2 head;
+
+        public bool hasQuit { get { return UnityEngine.Host.isQuitRequested; } }
+
+        public App(int port = 8360, string persistentDataPath = null, string dataFolder = null, bool realTime = false)
+        {
+            this.realTime = realTime;
+            UnityEngine.Host.persistentDataPath = persistentDataPath ?? Path.Combine(Path.GetTempPath(), "Player360", "persistent");
+            Directory.CreateDirectory(UnityEngine.Host.persistentDataPath);
+            if (started)
+            {
+                Reset();
+            }
+            started = true;
+            string baseDir = AppContext.BaseDirectory;
+            server = new ContentServer.Server(port, dataFolder ?? Path.Combine(baseDir, "data"), UnityEngine.Host.persistentDataPath);
+            server.Start();
+            new Scenes(new Assets(Path.Combine(baseDir, "Resources"), port));
+            SceneManager.LoadScene("03SplashSphere");
+        }
+
+        // Like entering play mode again: a fresh engine and the project's static fields back to their initial values (domain reload).
+        public static void Reset()
+        {
+            UnityEngine.Host.Reset();
+            foreach (Type type in typeof(AppManager).Assembly.GetTypes())
+            {
+                if (type.IsGenericTypeDefinition)
+                {
+                    continue;
+                }
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsLiteral && !f.IsInitOnly)
+                    {
+                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                    }
+                }
+                type.TypeInitializer?.Invoke(null, null);
+            }
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+        }
+
+        public void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames && !hasQuit; i++)
+            {
+                UnityEngine.Host.Frame(1f / FPS);
+                if (realTime)
+                {
+                    Thread.Sleep(1000 / FPS);
+                }
+            }
+        }
+
+        public void Wait(float seconds)
+        {
+            Step(Mathf.CeilToInt(seconds * FPS));
+        }
+
+        #region commands
+        public const string HELP = "commands: click <button label or name> | key <KeyCode> (Escape = back) | drag <dx> <dy> | head <yaw> [pitch] | wait <seconds> | screen | quit";
+
+        public string Command(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            string arg = words.Length > 1 ? words[1].Trim() : string.Empty;
+            switch (words.Length > 0 ? words[0].ToLowerInvariant() : string.Empty)
+            {
+                case "":
+                    return string.Empty;
+                case "click":
+                    return Click(arg);
+                case "key":
+                    KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
+                    UnityEngine.Host.SetKey(key, true);
+                    Step();
+                    UnityEngine.Host.SetKey(key, false);
+                    Step();
+                    return "key " + key;
+                case "drag":
+                    float[] d = Numbers(arg);
+                    Drag(d[0], d[1]);
+                    return "dragged";
+                case "head":
+                    float[] h = Numbers(arg);
+                    Head(h[0], h.Length > 1 ? h[1] : 0f);
+                    return "head " + head.x + " " + head.y;
+                case "wait":
+                    Wait(Numbers(arg)[0]);
+                    return "time " + Time.time.ToString("0.0", CultureInfo.InvariantCulture);
+                case "screen":
+                    return Screen();
+                case "quit":
+                    Application.Quit();
+                    Step();
+                    return "quit";
+                default:
+                    return HELP;
+            }
+        }
+
+        private static float[] Numbers(string arg)
+        {
+            return arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+        }
+
+        // a pointer click on the button the user sees with that label (its text, its image's sprite or its name)
+        private string Click(string label)
+        {
+            Selectable target = null;
+            foreach (Selectable s in Visible<Selectable>())
+            {
+                if (string.Equals(Label(s), label, StringComparison.OrdinalIgnoreCase))
+                {
+                    target = s;
+                    break;
+                }
+            }
+            if (target == null)
+            {
+                return "no button \"" + label + "\"";
+            }
+            Canvas canvas = target.GetComponentInParent<Canvas>();
+            if (canvas != null && canvas.renderMode == RenderMode.WorldSpace)
+            {
+                return PointAndClick(target, Label(target));
+            }
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f) };
+            ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerClickHandler);
+            Step();
+            return "clicked " + Label(target);
+        }
+
+        // a button in the 3D view: the mouse moves to where the camera shows it, then presses and releases (the pointer ray)
+        private string PointAndClick(Selectable target, string label)
+        {
+            Transform cam = Camera.main.transform;
+            Vector3 local = Quaternion.Inverse(cam.rotation) * (target.transform.position - cam.position);
+            float tan = Mathf.Tan(Camera.main.fieldOfView * Mathf.Deg2Rad / 2f);
+            Vector3 point = new Vector3((local.x / local.z / (tan * Camera.main.aspect) + 1f) / 2f * UnityEngine.Screen.width,
+                (local.y / local.z / tan + 1f) / 2f * UnityEngine.Screen.height, 0f);
+            if (local.z <= 0f || point.x < 0f || point.y < 0f || point.x > UnityEngine.Screen.width || point.y > UnityEngine.Screen.height)
+            {
+                return "\"" + label + "\" is not in view (turn the head)";
+            }
+            UnityEngine.Host.SetMouse(point, false);
+            Step();
+            UnityEngine.Host.SetMouse(point, true);
+            Step();
+            UnityEngine.Host.SetMouse(point, false);
+            Step();
+            return "clicked " + label;
+        }
+
+        // a finger (mouse) drag from the middle of the screen, over 10 frames
+        private void Drag(float dx, float dy)
+        {
+            Vector3 start = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
+            UnityEngine.Host.SetMouse(start, true);
+            Step();
+            for (int i = 1; i <= 10; i++)
+            {
+                UnityEngine.Host.SetMouse(start + new Vector3(dx, dy, 0f) * (i / 10f), true);
+                Step();
+            }
+            UnityEngine.Host.SetMouse(start + new Vector3(dx, dy, 0f), false);
+            Step();
+        }
+
+        // the phone's sensors (the head pose); in the Editor's flat view the same turn is Alt + mouse move
+        private void Head(float yaw, float pitch)
+        {
+            Vector2 delta = new Vector2(yaw, pitch) - head;
+            head = new Vector2(yaw, pitch);
+            InputTracking.SetHeadPose(Quaternion.Euler(-pitch, yaw, 0f));
+            Vector3 mouse = Input.mousePosition;
+            UnityEngine.Host.SetKey(KeyCode.LeftAlt, true);
+            UnityEngine.Host.SetMouse(mouse + new Vector3(delta.x, delta.y, 0f) * 10f, false);
+            Step();
+            UnityEngine.Host.SetKey(KeyCode.LeftAlt, false);
+            Step();
+        }
+        #endregion
+
+        #region screen
+        private static List<T> Visible<T>() where T : Component
+        {
+            List<T> result = new List<T>();
+            foreach (GameObject root in Roots())
+            {
+                Collect(root.transform, result);
+            }
+            return result;
+        }
+
+        private static IEnumerable<GameObject> Roots()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject)
+                .OrderBy(go => go.GetInstanceID());
+        }
+
+        private static void Collect<T>(Transform t, List<T> result) where T : Component
+        {
+            CanvasGroup group = t.GetComponent<CanvasGroup>();
+            if (!t.gameObject.activeInHierarchy || (group != null && group.alpha <= 0.01f) || t.localScale.x == 0f || t.localScale.y == 0f)
+            {
+                return;
+            }
+            result.AddRange(t.GetComponents<T>());
+            foreach (Transform child in t)
+            {
+                Collect(child, result);
+            }
+        }
+
+        private static string Label(Selectable s)
+        {
+            Text text = s.GetComponentInChildren<Text>();
+            if (text != null && !string.IsNullOrEmpty(text.text))
+            {
+                return text.text;
+            }
+            Image image = s.targetGraphic as Image;
+            return image != null && image.sprite != null ? image.sprite.name : s.gameObject.name;
+        }
+
+        private static string Size(Texture texture)
+        {
+            return texture == null ? "none" : texture.width + "x" + texture.height;
+        }
+
+        // what the active scene shows: dialogs, texts, buttons, images, the media sphere, the player and hotspots
+        public string Screen()
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine("scene " + SceneManager.GetActiveScene().name + "  time " + Time.time.ToString("0.0", CultureInfo.InvariantCulture));
+            string last = null;
+            int count = 0;
+            foreach (string line in Visible<Component>().Select(Describe).Where(l => l != null).Append(null))
+            {
+                if (line == last)
+                {
+                    count++;
+                    continue;
+                }
+                if (last != null)
+                {
+                    sb.AppendLine(count > 1 ? last + " x" + count : last);
+                }
+                last = line;
+                count = 1;
+            }
+            return sb.ToString();
+        }
+
+        private static string Describe(Component c)
+        {
+            switch (c)
+            {
+                case DialogBase dialog:
+                    return "dialog " + dialog.gameObject.name;
+                case Selectable s:
+                    return "button [" + Label(s) + "]" + (s.IsInteractable() ? string.Empty : " (disabled)");
+                case Text text:
+                    return text.enabled && !string.IsNullOrEmpty(text.text) && text.GetComponentInParent<Selectable>() == null ? "text \"" + text.text + "\"" : null;
+                case Image image:
+                    return image.enabled && image.sprite != null && image.GetComponent<Selectable>() == null ? "image " + image.gameObject.name + " " + image.sprite.name + " " + Size(image.sprite.texture) : null;
+                case RawImage raw:
+                    return raw.enabled && raw.texture != null ? "image " + raw.gameObject.name + " " + Size(raw.texture) : null;
+                case MeshRenderer renderer:
+                    Texture tex = renderer.enabled ? renderer.sharedMaterial?.mainTexture : null;
+                    return tex != null ? "sphere " + renderer.gameObject.name + " " + Size(tex) : null;
+                case PlaybackControllerBase player:
+                    return string.Format(CultureInfo.InvariantCulture, "player {0:0.0}/{1:0.0}s {2}", player.currentTime / 1000f, player.totalDuration / 1000f,
+                        player.hasError ? "error" : player.isEnd ? "end" : player.isPlaying ? "playing" : player.isPlayReady ? "paused" : "loading");
+                case HotspotElementBase hotspot:
+                    return "hotspot " + hotspot.elementType + " \"" + hotspot.model?.label + "\"" + (hotspot.contentActivated ? " (open)" : string.Empty);
+                default:
+                    return null;
+            }
+        }
+        #endregion
+    }
+}
