@@ -180,6 +180,9 @@ namespace Player360.Host
             }
             UnityEngine.Host.SetMouse(point, false);
             Step();
+            Ray ray = Camera.main.ScreenPointToRay(point);
+            Console.WriteLine("DBG local=" + local + " point=" + point + " ray=" + ray.origin + ray.direction + " campos=" + cam.position + " target=" + target.transform.position + " coll=" + ((BoxCollider)target.GetComponent<Collider>()).size + " scale=" + target.transform.lossyScale + " enabled=" + target.GetComponent<Collider>().enabled+ " mouse=" + Input.mousePosition + " sid=" + GalvaRio.CustomInput.ScreenInputDevice.instance + " es=" + UnityEngine.EventSystems.EventSystem.current);
+            foreach (var h in Physics.RaycastAll(ray, 100f, -1)) Console.WriteLine("DBG hit " + h.collider.gameObject.name + " " + h.distance);
             UnityEngine.Host.SetMouse(point, true);
             Step();
             UnityEngine.Host.SetMouse(point, false);

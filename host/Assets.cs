@@ -129,9 +129,12 @@ namespace Player360.Host
         private MenuMediaListManager MenuManager()
         {
             GameObject root = Prefab("SceneMenu");
-            Canvas(root.name + "Canvas", root.transform, RenderMode.WorldSpace);
+            Canvas canvas = Canvas("MenuCanvas", root.transform, RenderMode.WorldSpace);
             Add<CanvasGroup>(root);
-            return Add<MenuMediaListManager>(root, "contentPanel", Rect("Content", root.transform), "videoItemPrefab", MenuCard(),
+            RectTransform content = Rect("Content", canvas.transform);
+            Add<CurvedLayout>(content.gameObject, "enableCurve", true, "curveRadius", 4f, "m_layoutMode", UILayoutMode.Horizontal, "itemXDistance", 420,
+                "itemYDistance", 320, "maxRows", 1, "lookatViewCenter", true, "itemLookAtCenter", true);
+            return Add<MenuMediaListManager>(root, "contentPanel", content, "videoItemPrefab", MenuCard(),
                 "onOffAnim", Add<SimpleCanvasGroupAnimation>(root, "switchInteractable", true));
         }
 
@@ -186,8 +189,11 @@ namespace Player360.Host
         private T ControlButton<T>(string name) where T : DynamicUIElementBase
         {
             GameObject root = Prefab(name);
-            Button button = WorldButton("Button", root.transform, null);
-            return Add<T>(root, "buttonImage", button.targetGraphic, "actionButton", button);
+            Image image = Add<Image>(root);
+            Button button = Add<Button>(root);
+            button.targetGraphic = image;
+            RayButton(button);
+            return Add<T>(root, "buttonImage", image, "actionButton", button);
         }
 
         private DynamicUIElementPlayPauseOverlay PlayPauseOverlay()

@@ -1,6 +1,5 @@
 namespace GalvaRio.CustomInput {
     public interface IInputSource<T> where T : InputReaction {
         void BindReaction(T reaction);
-        void UnbindReaction(T reaction);
     }
 }

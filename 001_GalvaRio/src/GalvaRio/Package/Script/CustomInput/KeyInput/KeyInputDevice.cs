@@ -30,10 +30,6 @@ namespace GalvaRio.CustomInput {
             BindReactionBase(reaction);
         }
 
-        public void UnbindReaction(KeyInputReaction reaction) {
-            UnbindReactionBase(reaction);
-        }
-
         protected override HashSet<T> GetBindedReactionSet<T>() {
             return bindedReactionSet as HashSet<T>;
         }
