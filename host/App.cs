@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using PanoramaVideoDemo;
@@ -19,7 +20,8 @@ using UnityEngine.XR;
 namespace Player360.Host
 {
     // The app as Unity's player runs it: the content server stand-in, the registered scenes and assets, the frame loop
-    // (fixed deltaTime) and the user's input. Tests start it in-process, step it, send commands and read the screen.
+    // (fixed deltaTime, paced to real time or not) and the user's input, given as commands. Tests start it in-process;
+    // each new App starts like entering play mode again (a fresh engine and the project's static state).
     public class App : IDisposable
     {
         public const int FPS = 30;
@@ -30,7 +32,7 @@ namespace Player360.Host
 
         public bool hasQuit { get { return UnityEngine.Host.isQuitRequested; } }
 
-        public App(int port = 8360, string persistentDataPath = null, string dataFolder = null, bool realTime = false)
+        public App(int port = 8360, string persistentDataPath = null, string dataFolder = null, bool realTime = true, string appSettingFile = null)
         {
             this.realTime = realTime;
             UnityEngine.Host.persistentDataPath = persistentDataPath ?? Path.Combine(Path.GetTempPath(), "Player360", "persistent");
@@ -43,12 +45,12 @@ namespace Player360.Host
             string baseDir = AppContext.BaseDirectory;
             server = new ContentServer.Server(port, dataFolder ?? Path.Combine(baseDir, "data"), UnityEngine.Host.persistentDataPath);
             server.Start();
-            new Scenes(new Assets(Path.Combine(baseDir, "Resources"), port));
+            new Scenes(new Assets(Path.Combine(baseDir, "Resources"), port, appSettingFile));
             SceneManager.LoadScene("03SplashSphere");
         }
 
-        // Like entering play mode again: a fresh engine and the project's static fields back to their initial values (domain reload).
-        public static void Reset()
+        // Like entering play mode again: a fresh engine and the project's static fields back to their first values.
+        public static unsafe void Reset()
         {
             UnityEngine.Host.Reset();
             foreach (Type type in typeof(AppManager).Assembly.GetTypes())
@@ -64,7 +66,11 @@ namespace Player360.Host
                         f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
                     }
                 }
-                type.TypeInitializer?.Invoke(null, null);
+                // the static constructor's code once more (reflection's Invoke no longer reruns an initialized type)
+                if (type.TypeInitializer != null && !type.IsDefined(typeof(CompilerGeneratedAttribute)))
+                {
+                    ((delegate*<void>)type.TypeInitializer.MethodHandle.GetFunctionPointer())();
+                }
             }
         }
 
@@ -91,7 +97,7 @@ namespace Player360.Host
         }
 
         #region commands
-        public const string HELP = "commands: click <button label or name> | key <KeyCode> (Escape = back) | drag <dx> <dy> | head <yaw> [pitch] | wait <seconds> | screen | quit";
+        public const string HELP = "commands: click <button label or name> | key <KeyCode> (Escape = back) | drag <dx> <dy> (drag 0 0 taps the middle) | head <yaw> [pitch] | wait <seconds> | screen | quit";
 
         public string Command(string line)
         {
@@ -125,7 +131,7 @@ namespace Player360.Host
                     return Screen();
                 case "quit":
                     Application.Quit();
-                    Step();
+                    UnityEngine.Host.Frame(1f / FPS);
                     return "quit";
                 default:
                     return HELP;
@@ -153,17 +159,22 @@ namespace Player360.Host
             {
                 return "no button \"" + label + "\"";
             }
+            label = Label(target);
             Canvas canvas = target.GetComponentInParent<Canvas>();
             if (canvas != null && canvas.renderMode == RenderMode.WorldSpace)
             {
-                return PointAndClick(target, Label(target));
+                return PointAndClick(target, label);
+            }
+            if (!target.IsInteractable())
+            {
+                return "\"" + label + "\" is disabled";
             }
             PointerEventData data = new PointerEventData(EventSystem.current) { position = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f) };
             ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerClickHandler);
             Step();
-            return "clicked " + Label(target);
+            return "clicked " + label;
         }
 
         // a button in the 3D view: the mouse moves to where the camera shows it, then presses and releases (the pointer ray)
@@ -180,12 +191,11 @@ namespace Player360.Host
             }
             UnityEngine.Host.SetMouse(point, false);
             Step();
-            Ray ray = Camera.main.ScreenPointToRay(point);
-            Console.WriteLine("DBG local=" + local + " point=" + point + " ray=" + ray.origin + ray.direction + " campos=" + cam.position + " target=" + target.transform.position + " coll=" + ((BoxCollider)target.GetComponent<Collider>()).size + " scale=" + target.transform.lossyScale + " enabled=" + target.GetComponent<Collider>().enabled+ " mouse=" + Input.mousePosition + " sid=" + GalvaRio.CustomInput.ScreenInputDevice.instance + " es=" + UnityEngine.EventSystems.EventSystem.current);
-            foreach (var h in Physics.RaycastAll(ray, 100f, -1)) Console.WriteLine("DBG hit " + h.collider.gameObject.name + " " + h.distance);
             UnityEngine.Host.SetMouse(point, true);
             Step();
             UnityEngine.Host.SetMouse(point, false);
+            Step();
+            UnityEngine.Host.SetMouse(new Vector3(-1f, -1f, 0f), false);
             Step();
             return "clicked " + label;
         }
@@ -202,6 +212,8 @@ namespace Player360.Host
                 Step();
             }
             UnityEngine.Host.SetMouse(start + new Vector3(dx, dy, 0f), false);
+            Step();
+            UnityEngine.Host.SetMouse(new Vector3(-1f, -1f, 0f), false);
             Step();
         }
 

@@ -42,9 +42,11 @@ namespace Player360.Host
         public VideoClip[] testClips;
         public Texture2D splashTexture = Texture("splash"), multiHubTexture = Texture("multiHub");
 
-        public Assets(string resourceFolder, int port)
+        public Button hubButton;
+
+        public Assets(string resourceFolder, int port, string appSettingFile = null)
         {
-            TextAsset appSetting = ReadText(resourceFolder, "AppSetting.json");
+            TextAsset appSetting = ReadText(resourceFolder, appSettingFile ?? "AppSetting.json");
             if (port != 8360)
             {
                 appSetting = new TextAsset(appSetting.text.Replace("127.0.0.1:8360", "127.0.0.1:" + port)) { name = "AppSetting" };
@@ -71,13 +73,17 @@ namespace Player360.Host
             UnityEngine.Host.RegisterResource("FeatureAssetCollection", features);
 
             simpleDialog = Dialog<SimpleDialog>("SimpleDialog", "questionText", "buttonOK", "buttonCancel", "buttonOKText", "buttonCancelText");
+            hubButton = HubButton();
             downloadDialog = Dialog<DownloadDialogScript>("DownloadDialog", "mainQuestionText", "buttonDownload", "buttonStream", "buttonDownloadText", "buttonStreamText", "fileSizeShowText");
 
             cameraDefine = ScriptableObject.CreateInstance<CameraDefineAsset>();
             Set(cameraDefine, "cardboardCameraPrefab", CameraRig("CardboardCamera", true), "unityCameraPrefab", CameraRig("UnityCamera", true),
                 "noVRCameraPrefab", CameraRig("NoVRCamera", false));
             controllerDefine = ScriptableObject.CreateInstance<NodeControllerDefineAsset>();
-            Set(controllerDefine, "controllerGroupList", new List<NodeControllerDefineAsset.NodeControllerGroup>());
+            GameObject controller = Controller();
+            Set(controllerDefine, "controllerGroupList", new List<NodeControllerDefineAsset.NodeControllerGroup> { new NodeControllerDefineAsset.NodeControllerGroup {
+                xrSystemType = XRSystemType.GoogleVR, controllerType = XRControllerDeviceType.None, nodeObjectList = new List<GameObject> { controller, controller },
+                nodeList = new List<UnityEngine.XR.XRNode> { UnityEngine.XR.XRNode.RightHand, UnityEngine.XR.XRNode.LeftHand } } });
             eventSystem = Prefab("EventSystem");
             Add<EventSystem>(eventSystem);
             Add<EventSystemThresholdSetter>(eventSystem, "thresholdInch", 0.06f);
@@ -126,10 +132,22 @@ namespace Player360.Host
             return sizeText == null ? dialog : Set(dialog, sizeText, size);
         }
 
+        private Button HubButton()
+        {
+            GameObject root = Prefab("HubButton");
+            Button button = Add<Button>(root);
+            button.targetGraphic = Add<Image>(root);
+            Text("HubName", root.transform);
+            RawImage icon = Add<RawImage>(Rect("Icon", root.transform).gameObject);
+            Add<StreamerUIRawImage>(icon.gameObject, "targetImage", icon);
+            return button;
+        }
+
         private MenuMediaListManager MenuManager()
         {
             GameObject root = Prefab("SceneMenu");
             Canvas canvas = Canvas("MenuCanvas", root.transform, RenderMode.WorldSpace);
+            canvas.transform.localPosition = new Vector3(0f, -1.5f, 2.6f);
             Add<CanvasGroup>(root);
             RectTransform content = Rect("Content", canvas.transform);
             Add<CurvedLayout>(content.gameObject, "enableCurve", true, "curveRadius", 4f, "m_layoutMode", UILayoutMode.Horizontal, "itemXDistance", 420,
@@ -147,6 +165,8 @@ namespace Player360.Host
             Transform delete = Group("DeleteGroup"), size = Group("FileSizeGroup"), ready = Group("DownloadReadyGroup"), play = Group("PlayReadyGroup");
             Transform downloading = Group("DownloadingGroup"), download = Rect("DownloadButtonGroup", ready), stream = Rect("StreamingButtonGroup", ready);
             Button downloadButton = WorldButton("Download", download, string.Empty), playButton = WorldButton("Play", play, "Play");
+            download.localPosition = new Vector3(-90f, -90f, 0f); stream.localPosition = new Vector3(90f, -90f, 0f); delete.localPosition = new Vector3(120f, 100f, 0f);
+            play.localPosition = downloading.localPosition = new Vector3(0f, -90f, 0f);
             return Add<MenuMediaItem>(card.gameObject, "titleText", Text("Title", card), "descriptionText", Text("Description", card),
                 "backgroundImage", background, "backgroundImageStreamer", Add<StreamerUIRawImage>(background.gameObject, "targetImage", background),
                 "deleteGroup", delete.gameObject, "deleteButton", WorldButton("Delete", delete, "Delete"),
@@ -169,10 +189,10 @@ namespace Player360.Host
             DynamicUIContainerScreenOverlay overlay = Add<DynamicUIContainerScreenOverlay>(o.gameObject,
                 "simpleCommandButtonPrefab", ControlButton<DynamicUIElementControlButton>("ControlButton"),
                 "onScreenPlayPausePrefab", PlayPauseOverlay(), "playerStallIndicatorPrefab", StallIndicator(), "userMessagePrefab", UserMessage(),
-                "overlayCanvas", overlayCanvas, "areaTopLeftRT", Rect("TopLeft", o), "areaTopRightRT", Rect("TopRight", o),
-                "areaTopCenterRT", Rect("TopCenter", o), "areaBottomLeftRT", Rect("BottomLeft", o), "areaBottomCenterRT", Rect("BottomCenter", o),
-                "areaMiddleRT", Rect("Middle", o), "areaMiddleSmallRT", Rect("MiddleSmall", o), "userMessageArea", Rect("UserMessage", o),
-                "debugText", Text("DebugText", o));
+                "overlayCanvas", overlayCanvas, "areaTopLeftRT", Anchor(Rect("TopLeft", o), 0f, 1f), "areaTopRightRT", Anchor(Rect("TopRight", o), 1f, 1f),
+                "areaTopCenterRT", Anchor(Rect("TopCenter", o), 0.5f, 1f), "areaBottomLeftRT", Anchor(Rect("BottomLeft", o), 0f, 0f),
+                "areaBottomCenterRT", Anchor(Rect("BottomCenter", o), 0.5f, 0f), "areaMiddleRT", Rect("Middle", o), "areaMiddleSmallRT", Rect("MiddleSmall", o),
+                "userMessageArea", Anchor(Rect("UserMessage", o), 0.5f, 0.1f), "debugText", Anchor((RectTransform)Text("DebugText", o).transform, 1f, 0f).GetComponent<Text>());
             Canvas vrCanvas = Canvas("VRUI", root.transform, RenderMode.WorldSpace);
             Transform v = vrCanvas.transform;
             vrCanvas.gameObject.SetActive(false);
@@ -213,8 +233,9 @@ namespace Player360.Host
         {
             GameObject root = Prefab("UserMessage");
             RectTransform box = Rect("Box", root.transform);
-            return Add<DynamicUIElementUserMessage>(root, "msgTextComponent", Text("Message", box), "boxTransform", box,
-                "canvasGroup", Add<CanvasGroup>(box.gameObject));
+            CanvasGroup group = Add<CanvasGroup>(box.gameObject);
+            group.blocksRaycasts = false; // a message does not catch the pointer
+            return Add<DynamicUIElementUserMessage>(root, "msgTextComponent", Text("Message", box), "boxTransform", box, "canvasGroup", group);
         }
         #endregion
 
@@ -246,7 +267,7 @@ namespace Player360.Host
             Hotspot<Hotspot_TextBoxUI>("textBox", "textBoxUIPrefab", TextBox(), "audioPointPrefab", audio);
             Hotspot<Hotspot_AudioMarkUI>("audio", "audioPointPrefab", audio);
             GameObject marker = Prefab("MarkerImage");
-            InteractiveTriggerUIView markerView = UnityEngine.Object.Instantiate(trigger, marker.transform);
+            InteractiveTriggerUIView markerView = UnityEngine.Object.Instantiate(trigger, Canvas("Canvas", marker.transform, RenderMode.WorldSpace).transform);
             keys.Add(nameof(SimpleMarkerType.markerImage));
             elements.Add(Add<MarkerImage>(marker, "markerView", markerView));
             GameObject watermark = Prefab("MarkerText");
@@ -299,7 +320,9 @@ namespace Player360.Host
         {
             GameObject root = Prefab(name);
             box = root.transform;
-            return Add<T>(root, "closeButton", WorldButton("Close", box, "Close"), "boxRectTransform", (RectTransform)box);
+            RectTransform close = (RectTransform)WorldButton("Close", box, "Close").transform;
+            close.anchorMin = close.anchorMax = new Vector2(1f, 1f); // at the box's top-right corner
+            return Add<T>(root, "closeButton", close.GetComponent<Button>(), "boxRectTransform", (RectTransform)box);
         }
 
         private ImageBoxUIView ImageBox()
@@ -325,7 +348,10 @@ namespace Player360.Host
         private WeblinkBoxUIView WeblinkBox()
         {
             WeblinkBoxUIView view = Box<WeblinkBoxUIView>("WeblinkBox", out Transform box);
-            return Set(view, "openLinkButton", WorldButton("OpenLink", box, "Open link"), "subCanvas", Canvas("SubCanvas", box, RenderMode.WorldSpace));
+            RectTransform open = (RectTransform)WorldButton("OpenLink", box, "Open link").transform;
+            open.anchorMin = open.anchorMax = new Vector2(0.5f, 0f); // below the link's title and the icon
+            open.anchoredPosition = new Vector2(0f, -80f);
+            return Set(view, "openLinkButton", open.GetComponent<Button>(), "subCanvas", Canvas("SubCanvas", box, RenderMode.WorldSpace));
         }
 
         private QuizBoxUIView QuizBox()
@@ -349,9 +375,19 @@ namespace Player360.Host
         private UserSettingPanel SettingPanel()
         {
             GameObject root = Prefab("SettingPanel");
-            Toggle Option(string name) { return Add<Toggle>(Image(name, root.transform).gameObject); }
-            return Add<UserSettingPanel>(root, "closeButton", WorldButton("Close", root.transform, "Close"), "controllerToggle", Option("Controller"),
-                "downloadAllToggle", Option("DownloadAll"), "googleAnalyticToggle", Option("Analytics"), "streamingToggle", Option("Streaming"));
+            Transform panel = Canvas("Canvas", root.transform, RenderMode.WorldSpace).transform; // the hotspot places the panel outside its canvas
+            Toggle Option(string name, float y)
+            {
+                Toggle toggle = Add<Toggle>(Image(name, panel).gameObject);
+                ((RectTransform)toggle.transform).anchoredPosition = new Vector2(0f, y);
+                Add<UIColliderSetter>(toggle.gameObject);
+                Add<RayInputReaction>(toggle.gameObject).onConfirmEvent.AddListener(Add<ToggleWrapper>(toggle.gameObject).Click);
+                return toggle;
+            }
+            RectTransform close = (RectTransform)WorldButton("Close", panel, "Close").transform;
+            close.anchoredPosition = new Vector2(150f, 150f);
+            return Add<UserSettingPanel>(root, "closeButton", close.GetComponent<Button>(), "controllerToggle", Option("Controller", 150f),
+                "downloadAllToggle", Option("DownloadAll", 50f), "googleAnalyticToggle", Option("Analytics", -50f), "streamingToggle", Option("Streaming", -150f));
         }
 
         private MenuBoxUIView MenuBox()
@@ -401,12 +437,31 @@ namespace Player360.Host
                 behaviour = name == "CardboardCamera"
                     ? Add<CardboardMainCameraBehaviour>(camGo, "gazeInput", gaze, "deviceTracker", tracker, "screenInput", screen)
                     : (CustomMainCameraBehaviour)Add<UnityCameraBehaviour>(camGo, "gazeInput", gaze);
+                Set(behaviour, "eyeCursorPrefab", EyeCursor());
             }
             else
             {
                 behaviour = Add<NoVRMainCameraBehaviour>(camGo, "screenInput", screen);
             }
             return Add<CameraContainer>(root, "mainCamera", cam, "customBehaviour", behaviour, "headTrackerTransform", camGo.transform);
+        }
+
+        // the gaze cursor: a dot that sits where the gaze ray hits and counts down the gaze click (no animator: the raw timer)
+        private static EyeGazeRayCursor EyeCursor()
+        {
+            GameObject root = Prefab("EyeGazeCursor", false);
+            return Add<EyeGazeRayCursor>(root, "cursorIcon", Add<SpriteRenderer>(Go("Icon", root.transform)));
+        }
+
+        // a hand controller: its button layout maps the trigger (joystick button 0) to Confirm on its pointer ray
+        private static GameObject Controller()
+        {
+            GameObject root = Prefab("HandController", false);
+            KeyInputDevice keys = Add<KeyInputDevice>(root);
+            Add<VRControllerInputCombinerBase>(root, "controllerKeyInput", keys, "controllerKeyReaction", Add<KeyInputReaction>(root, "autoBindInputSource", root),
+                "controllerGazeInput", Add<RayInputDevice>("Pointer", root.transform, "rayLength", 100f, "includedLayers", (LayerMask)(-1)),
+                "buttonActionLayoutText", new TextAsset("{\"JoystickButton0\": \"Confirm\"}"), "cursorPrefab", EyeCursor());
+            return root;
         }
 
         private MediaMeshController MediaMesh(string name)

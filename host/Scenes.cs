@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using PanoramaVideoDemo;
 using PanoramaVideoDemo.Playback;
 using PanoramaVideoDemo.SceneImage;
+using PanoramaVideoDemo.SceneProjectLibrary;
 using PanoramaVideoDemo.ScenePrepare;
 using PanoramaVideoDemo.SceneSplash;
 using PanoramaVideoDemo.SceneVideo;
@@ -25,10 +26,10 @@ namespace Player360.Host
         {
             this.assets = assets;
             Register("03SplashSphere", Splash);
-            Register("05ProjectLibrary", () => Root("ProjectLibrary"));
+            Register("05ProjectLibrary", ProjectLibrary);
             Register("10Prepare", Prepare);
             Register("20ImageScene", () => MediaScene<Image2DSceneScript>("defaultBackgroundTexture", Texture("background")));
-            Register("21ImageStereoScene", () => MediaScene<Image3DSceneScript>());
+            Register("21ImageStereoScene", () => MediaScene<Image3DSceneScript>("stereoMatSetter", Add<AVProStereoMaterialSetter>("StereoMaterial", null, "testMediaPlayer", Add<MediaPlayer>("FlipTestPlayer", null))));
             Register("30VideoScene", () => VideoScene<MonoVideoSceneScript>(false));
             Register("31VideoStereoScene", () => VideoScene<StereoVideoSceneScript>(true));
         }
@@ -66,12 +67,19 @@ namespace Player360.Host
             Canvas dialogs = OverlayCanvas("PersistantCanvas");
             Add<PersistantCanvas>(dialogs.transform.parent.gameObject, "staticParent", Rect("Dialogs", dialogs.transform), "dialogPrefab", assets.simpleDialog);
             Canvas overlay = OverlayCanvas("OverlayUI");
-            Add<OverlayUIManager>(overlay.transform.parent.gameObject, "switchVRButton", Button("SwitchVR", overlay.transform, "VR"),
+            Add<OverlayUIManager>(overlay.transform.parent.gameObject, "switchVRButton", Anchor((RectTransform)Button("SwitchVR", overlay.transform, "VR").transform, 1f, 0f).GetComponent<Button>(),
                 "edgeRayBlocker", Add<CanvasGroup>(Rect("EdgeRayBlocker", overlay.transform).gameObject));
             Canvas splash = OverlayCanvas("Splash");
             Image("Logo", splash.transform, Sprite("logo"));
             Add<SplashScript>(splash.transform.parent.gameObject, "appStartTest", Add<AppStartTest>(splash.transform.parent.gameObject), "overlayCanvasGO", splash.gameObject,
                 "textureSetter", Sphere("SplashSphere", assets.splashTexture), "multiHubSphereTexture", assets.multiHubTexture, "splashTexture", assets.splashTexture);
+        }
+
+        private void ProjectLibrary()
+        {
+            Transform canvas = OverlayCanvas("ProjectLibrary").transform;
+            Add<ProjectLibraryScript>(canvas.parent.gameObject, "descriptionText1", Text("Description1", canvas), "descriptionText2", Text("Description2", canvas),
+                "userMessageText", Text("UserMessage", canvas), "hubButtonParent", Rect("HubList", canvas), "hubButtonPrefab", assets.hubButton);
         }
 
         private void Prepare()

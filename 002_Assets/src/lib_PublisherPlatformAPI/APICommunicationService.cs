@@ -332,7 +332,7 @@ namespace PanoramaVideoDemo.Service
         {
             List<MediaInteractionDataModel> miList = new List<MediaInteractionDataModel>();
 
-            foreach (var hotspot in hotspotModelArray)
+            foreach (var hotspot in hotspotModelArray ?? new ApiHotspotModel[0])
             {
                 var newMI = hotspot.CreateMIData();
 
@@ -356,7 +356,7 @@ namespace PanoramaVideoDemo.Service
         {
             List<SceneCommandModel> cmdList = new List<SceneCommandModel>();
 
-            foreach (var action in actionModelArray)
+            foreach (var action in actionModelArray ?? new ApiControlElementModel[0])
             {
                 var newCmd = action.CreateSceneCommandModel();
 

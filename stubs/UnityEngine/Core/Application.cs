@@ -37,7 +37,7 @@ namespace UnityEngine
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static bool isEditor => true;
         public static RuntimePlatform platform => RuntimePlatform.LinuxEditor;
-        public static string version => "1.0";
+        public static string version => "1.7";
         public static string installerName => "";
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool isFocused => s_Focused;

@@ -36,9 +36,11 @@ namespace UnityEngine
             {
                 if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 Transform t = c.transform;
+                Vector3 scale = t.lossyScale;
+                if (scale.x == 0f || scale.y == 0f || scale.z == 0f) continue; // a collapsed collider is not hit
                 Vector3 o = t.InverseTransformPoint(ray.origin);
                 Vector3 d = t.InverseTransformPoint(ray.origin + ray.direction) - o;
-                if (!c.IntersectLocal(o, d, out float s)) continue;
+                if (!c.IntersectLocal(o, d, out float s) || s <= 0f) continue; // nor one the ray starts inside
                 Vector3 point = t.TransformPoint(o + d * s);
                 float distance = Vector3.Distance(ray.origin, point);
                 if (distance <= maxDistance) hits.Add(new RaycastHit { collider = c, point = point, distance = distance });

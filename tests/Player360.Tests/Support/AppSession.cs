@@ -11,10 +11,13 @@ namespace Player360Tests
         public readonly App app;
         public readonly string persistentDataPath;
         public readonly string dataFolder;
+        public readonly int port;
 
-        // persistentDataPath: reuse a folder for a restart; data: a copy of the sample data the test may change first.
-        public AppSession(string persistentDataPath = null, Action<string> changeData = null)
+        // persistentDataPath: reuse a folder for a restart; data: a copy of the sample data the test may change first;
+        // appSettingFile: another app setting than Resources/AppSetting.json (e.g. multi-hub); port: the same server address for a restart.
+        public AppSession(string persistentDataPath = null, Action<string> changeData = null, string appSettingFile = null, int port = 0)
         {
+            this.port = port > 0 ? port : TestEngine.FreePort();
             this.persistentDataPath = persistentDataPath ?? TestEngine.NewFolder("persistent");
             if (changeData != null)
             {
@@ -22,7 +25,7 @@ namespace Player360Tests
                 CopyFolder(Path.Combine(AppContext.BaseDirectory, "data"), dataFolder);
                 changeData(dataFolder);
             }
-            app = new App(TestEngine.FreePort(), this.persistentDataPath, dataFolder);
+            app = new App(this.port, this.persistentDataPath, dataFolder, false, appSettingFile);
         }
 
         public string Screen()

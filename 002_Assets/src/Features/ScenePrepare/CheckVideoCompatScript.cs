@@ -254,6 +254,7 @@ namespace PanoramaVideoDemo.ScenePrepare
 				else
 				{
 					// This quality is playable!!!
+					errorCode = 0;
 
 					VideoTestSuccess(kvp.Key);
 					break;

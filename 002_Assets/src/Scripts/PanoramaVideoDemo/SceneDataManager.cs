@@ -320,7 +320,7 @@ namespace PanoramaVideoDemo
                             finished = false;
                         }
 
-                        if (currentDownloader.HasError())
+                        if (currentDownloader.HasError() && success)
                         {
                             success = false;
 

@@ -118,7 +118,7 @@ namespace PanoramaVideoDemo.Playback
 
         void Update_Sync(bool useOffset)
         {
-            float deltaDiff = Mathf.Abs(GetOriginalPlayerTimeMs() - (int)fbSpatialPlayer.getElapsedTimeInMs());
+            float deltaDiff = originPlayer == null ? 0f : Mathf.Abs(GetOriginalPlayerTimeMs() - (int)fbSpatialPlayer.getElapsedTimeInMs());
             if (deltaDiff < minDeltaDiff)
             {
                 return;

@@ -126,7 +126,7 @@ namespace PanoramaVideoDemo.Playback
 
         public override void SetAudioVolume(float percent)
         {
-            player.SetDirectAudioVolume(0, percent);
+            player.SetDirectAudioVolume(0, percent / 100);
             playerAudio.volume = percent / 100;
         }
 

@@ -49,7 +49,7 @@ namespace PanoramaVideoDemo.Menu
 
             if (loadFinishCallback != null)
             {
-                loadFinishedEvent += loadFinishCallback;
+                loadFinishedEvent = loadFinishCallback;
             }
 
             var processedMenuData = new List<int>(menuModel.menuArray);
@@ -98,6 +98,7 @@ namespace PanoramaVideoDemo.Menu
                 {
                     uiItem = tempGO.GetComponent<MenuMediaItem>();
                 }
+                menuItemList.Add(uiItem);
 
                 var menuItemData = new MenuElementItemDataModel(vm.id, vm.name);
                 menuItemData.subtitle = vm.desc;

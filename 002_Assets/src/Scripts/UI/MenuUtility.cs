@@ -65,10 +65,10 @@ namespace PanoramaVideoDemo.Menu
                 int currentCheckedId = 0;
                 //backwards loop since each remove shifts the entries after it
 
-                for (int i = totalMenuCount - 1; i >= 0; i--)
+                for (int i = menuItemDataList.Count - 1; i >= 0; i--)
                 {
                     //get menu id
-                    currentCheckedId = useRichMenu ? menuDataModel.richMenuArray[i].targetSceneEntry.targetSceneId : menuDataModel.menuArray[i];
+                    currentCheckedId = menuItemDataList[i] is MenuElementItemDataModel item ? item.targetSceneEntry.targetSceneId : (int)(object)menuItemDataList[i];
                     var checkModel = DataContainer.instance.sceneDataManager.GetSceneData(currentCheckedId);
 
                     //check if menu is watched. remove watched.

@@ -284,7 +284,7 @@ namespace PanoramaVideoDemo.Menu
 
                     if (deleteGroup != null)
                     {
-                        deleteGroup.SetActive(true);
+                        deleteGroup.SetActive(DataContainer.instance.hubSetting.showDelete);
                     }
                     break;
                 case MenuMediaItemStatus.NeedUpdate:
@@ -297,7 +297,7 @@ namespace PanoramaVideoDemo.Menu
 
                     if (deleteGroup != null)
                     {
-                        deleteGroup.SetActive(true);
+                        deleteGroup.SetActive(DataContainer.instance.hubSetting.showDelete);
                     }
                     downloadButtonText.text = LocalizeReader.GetString("Menu_Update");
                     break;
@@ -421,7 +421,7 @@ namespace PanoramaVideoDemo.Menu
 
         void CancelDownloadMediaClicked()
         {
-            StopCoroutine(downloadDetectCoroutine);
+            GetContext().StopCoroutine(downloadDetectCoroutine);
             DataContainer.instance.sceneDataManager.CancelDownloadScene(sceneObj.id);
             RefreshDownloadStatus();
         }

@@ -234,6 +234,7 @@ public class PrepareSceneScript : MonoBehaviour
 
         if (DataContainer.instance.isDebugMode)
         {
+            reloadButton.onClick.RemoveListener(NavigationManager.RestartHub);
             reloadButton.onClick.AddListener(NavigationManager.RestartHub);
         }
         else

@@ -69,6 +69,11 @@ namespace PanoramaVideoDemo.VRCamera
                 externalScreenCam = null;
             }
         }
+        protected virtual void OnDestroy()
+        {
+            AppManager.onAppFocusEvent -= ToggleVRFocus;
+            VRSystemService.onVRReorientationTriggerEvent -= Reorientation;
+        }
 
         #endregion
 

@@ -129,7 +129,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         {
             IEnumerator asyncLoadImage = Load_Step_Async_LoadTriggerImage();
             while (asyncLoadImage.MoveNext())
-                yield return null;
+                yield return asyncLoadImage.Current;
         }
         
         protected IEnumerator Load_Step_Async_LoadTriggerImage()
@@ -187,7 +187,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             if(!initCalled)
                 return;
             
-            triggerIcon.SetInteractable(show);
+            if (triggerIcon != null) triggerIcon.SetInteractable(show);
             
             if(model != null && show && model.autoplay)
             {

@@ -8,7 +8,9 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         menu,
         quiz,
         settings,
-        externalLink
+        externalLink,
+        textBox,
+        audio
     }
 
     public enum HotspotTriggerType

@@ -58,10 +58,10 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         protected override IEnumerator Load_Step_Async()
         {
             IEnumerator asyncLoadBase = base.Load_Step_Async();
-            while (asyncLoadBase.MoveNext()) { yield return null; }
+            while (asyncLoadBase.MoveNext()) { yield return asyncLoadBase.Current; }
 
             IEnumerator asyncLoadContent = Load_Step_Async_ContentAudio();
-            while (asyncLoadContent.MoveNext()) { yield return null; }
+            while (asyncLoadContent.MoveNext()) { yield return asyncLoadContent.Current; }
         }
 
         IEnumerator Load_Step_Async_ContentAudio()
@@ -74,10 +74,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         {
             if (audioPoint.IsAudioPlaying())
             {
-                if (model.markerTrigger != HotspotTriggerType.instant)
-                {
-                    OnFeatureClose();
-                }
+                OnFeatureClose();
             }
             else
             {
@@ -89,7 +86,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         {
             base.ActivateContent(show, immediate);
 
-            triggerIcon.transform.localScale = Vector3.one;
+            if (triggerIcon != null) triggerIcon.transform.localScale = Vector3.one;
 
             if (audioPoint != null)
             {

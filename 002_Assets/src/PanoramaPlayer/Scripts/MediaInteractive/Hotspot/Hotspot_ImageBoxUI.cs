@@ -90,15 +90,15 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         protected override IEnumerator Load_Step_Async()
         {
             IEnumerator asyncLoadBase = base.Load_Step_Async();
-            while (asyncLoadBase.MoveNext()) { yield return null; }
+            while (asyncLoadBase.MoveNext()) { yield return asyncLoadBase.Current; }
 
             IEnumerator asyncLoadContent = Load_Step_Async_ContentImage();
-            while (asyncLoadContent.MoveNext()) { yield return null; }
+            while (asyncLoadContent.MoveNext()) { yield return asyncLoadContent.Current; }
 
             if (audioPoint != null)
             {
                 IEnumerator asyncLoadAudio = Load_Step_Async_ContentAudio();
-                while (asyncLoadAudio.MoveNext()) { yield return null; }
+                while (asyncLoadAudio.MoveNext()) { yield return asyncLoadAudio.Current; }
             }
         }
 

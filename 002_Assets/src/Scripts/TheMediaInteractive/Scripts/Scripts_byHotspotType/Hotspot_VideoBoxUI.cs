@@ -70,7 +70,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
 
         protected override void SetShow_Impl(bool show)
         {
-            if(!initCalled)
+            if(!initCalled || videoBoxUI == null)
                 return;
             
             if (show)

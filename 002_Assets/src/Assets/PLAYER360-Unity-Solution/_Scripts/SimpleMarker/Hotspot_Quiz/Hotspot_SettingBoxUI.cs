@@ -52,7 +52,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         public override void ActivateContent(bool show, bool immediate = false)
         {
             base.ActivateContent(show, immediate);
-            this.settingPanelInstance.ReloadContent();
+            if (this.settingPanelInstance != null) this.settingPanelInstance.ReloadContent();
         }
     }
 

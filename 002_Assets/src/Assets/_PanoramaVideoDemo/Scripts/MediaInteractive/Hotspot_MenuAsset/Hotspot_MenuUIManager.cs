@@ -86,13 +86,13 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             //common async load first
             IEnumerator parentCoroutine = base.Load_Step_Async();
             while (parentCoroutine.MoveNext()) {
-                yield return null;
+                yield return parentCoroutine.Current;
             }
 
             //add all the item inside the menu list
             IEnumerator menuLoadCoroutine = menuBoxUI.LoadMenu(menuItemDataList);
             while (menuLoadCoroutine.MoveNext()) {
-                yield return null;
+                yield return menuLoadCoroutine.Current;
             }
 
             if (!contentActivated) {
@@ -147,8 +147,8 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         #endregion
 
         public override void Unload() {
-            menuBoxUI.UnloadMenu();
-            menuBoxUI.UnloadPaging();
+            if (menuBoxUI != null) menuBoxUI.UnloadMenu();
+            if (menuBoxUI != null) menuBoxUI.UnloadPaging();
             Unload_MenuBox();
             base.Unload();
         }

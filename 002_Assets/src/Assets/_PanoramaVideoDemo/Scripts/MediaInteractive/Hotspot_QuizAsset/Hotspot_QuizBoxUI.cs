@@ -84,20 +84,20 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot {
             //read base content
             IEnumerator asyncLoadBase = base.Load_Step_Async();
             while (asyncLoadBase.MoveNext()) {
-                yield return null;
+                yield return asyncLoadBase.Current;
             }
 
             if (quizModel.questionImageSourceId > 0) {
                 IEnumerator asyncLoadContent = Load_Step_Async_QuizImageContent();
                 while (asyncLoadContent.MoveNext()) {
-                    yield return null;
+                    yield return asyncLoadContent.Current;
                 }
             }
 
             if (model.audioContent.audioSourceId > 0) {
                 IEnumerator asyncLoadAudio = Load_Step_Async_ContentAudio();
                 while (asyncLoadAudio.MoveNext()) {
-                    yield return null;
+                    yield return asyncLoadAudio.Current;
                 }
             }
         }
@@ -140,7 +140,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot {
             }
             else {
                 this.StopAllCoroutines();
-                audioPoint.SwitchPlayAudio(false);
+                if (audioPoint != null) audioPoint.SwitchPlayAudio(false);
             }
         }
 

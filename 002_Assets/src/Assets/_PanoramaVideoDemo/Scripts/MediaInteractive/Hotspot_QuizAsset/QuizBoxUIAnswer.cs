@@ -25,7 +25,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.Quiz
             answerText.text = answerStr;
             index = _id;
 
-            clickedEvent += clickedCallback;
+            clickedEvent = clickedCallback;
         }
 
         public void SetTextColor(Color newTextColor) {

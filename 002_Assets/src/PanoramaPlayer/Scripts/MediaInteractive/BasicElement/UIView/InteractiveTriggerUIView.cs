@@ -112,6 +112,10 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement
                     DisableLabel();
                     if (featureButtonInputReaction != null)
                     {
+                        featureButtonInputReaction.onRayDownEvent.RemoveListener(EnableLabel);
+                        featureButtonInputReaction.onRayInEvent.RemoveListener(EnableLabel);
+                        featureButtonInputReaction.onRayUpEvent.RemoveListener(DisableLabel);
+                        featureButtonInputReaction.onRayOutEvent.RemoveListener(DisableLabel);
                         featureButtonInputReaction.onRayDownEvent.AddListener(EnableLabel);
                         featureButtonInputReaction.onRayInEvent.AddListener(EnableLabel);
                         featureButtonInputReaction.onRayUpEvent.AddListener(DisableLabel);
@@ -128,6 +132,7 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement
                 case InteractiveTriggerType.instant:
                     featureButton.interactable = false;
                     featureButtonInputReaction.gazeDelayClickConfirm = false;
+                    featureButtonInputReaction.onRayInEvent.RemoveListener(OnInteractConfirmed);
                     featureButtonInputReaction.onRayInEvent.AddListener(OnInteractConfirmed);
                     break;
                 case InteractiveTriggerType.gazeDelay:

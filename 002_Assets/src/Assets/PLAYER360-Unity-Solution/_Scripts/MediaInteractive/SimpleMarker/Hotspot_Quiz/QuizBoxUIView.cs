@@ -33,6 +33,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.Quiz
         public override void ResetValue()
         {
             base.ResetValue();
+            OnUserAnsweredEvent = null;
             answerCanvasGroup.interactable = true;
             questionTextBackground.sprite = null;
         }

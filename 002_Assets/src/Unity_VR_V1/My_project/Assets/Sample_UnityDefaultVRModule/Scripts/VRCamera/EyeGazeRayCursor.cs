@@ -121,6 +121,7 @@ namespace PanoramaVideoDemo.VRCamera
 
         public override void StopGazeClickDelay()
         {
+            StopAllCoroutines();
             if (animatorPropertySetterQueue != null)
             {
                 animatorPropertySetterQueue.Enqueue(() =>

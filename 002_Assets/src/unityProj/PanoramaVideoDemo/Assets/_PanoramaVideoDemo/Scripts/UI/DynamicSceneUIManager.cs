@@ -67,7 +67,7 @@ namespace PanoramaVideoDemo.UI
             }
             else
             {
-                lockCenterActionCount--;
+                lockCenterActionCount = Mathf.Max(0, lockCenterActionCount - 1);
             }
         }
  

@@ -41,7 +41,7 @@ namespace PanoramaVideoDemo.UI.DynamicUI
         {
             public int Compare(string x, string y)
             {
-                return GetOrderIndex(x).CompareTo(GetOrderIndex(y));
+                return GetOrderIndex(x) != GetOrderIndex(y) ? GetOrderIndex(x).CompareTo(GetOrderIndex(y)) : string.CompareOrdinal(x, y);
             }
 
         }

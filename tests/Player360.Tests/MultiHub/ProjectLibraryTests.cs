@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using PanoramaVideoDemo;
+using Xunit;
+
+namespace Player360Tests
+{
+    // 05ProjectLibrary (multi-hub app setting): device registration, the hub list, a hub's start, the offline list.
+    public class ProjectLibraryTests
+    {
+        private static string MultiHubSetting()
+        {
+            string file = Path.Combine(TestEngine.NewFolder("setting"), "AppSetting.json");
+            File.WriteAllText(file, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "AppSetting.json"))
+                .Replace("\"enableMultiHub\": false", "\"enableMultiHub\": true"));
+            return file;
+        }
+
+        [Fact]
+        public void LibraryListsTheRegisteredHubsAndStartsTheChosenOne()
+        {
+            using (AppSession session = new AppSession(appSettingFile: MultiHubSetting()))
+            {
+                Assert.True(session.RunUntilScreen("button [Second Hub]" + Environment.NewLine + "image Icon 16x16"), session.Screen());
+                string library = session.Screen();
+                Assert.Contains("scene 05ProjectLibrary", library);
+                Assert.Contains("text \"Choose a project\"", library);
+                Assert.Contains("button [Sample Tour]" + Environment.NewLine + "image Icon 16x16", library);
+                Assert.False(string.IsNullOrEmpty(DataContainer.instance.registryData.registrationCode));
+
+                session.Command("click Second Hub");
+                Assert.True(session.RunUntilScreen("button [Stream]" + Environment.NewLine), session.Screen());
+                session.Command("click Stream");
+                Assert.True(session.RunUntilScreen("hotspot textBox \"Hello\""), session.Screen());
+                Assert.Contains("scene 20ImageScene", session.Screen());
+                Assert.True(File.Exists(Path.Combine(session.persistentDataPath, "SceneData", "SceneList_Second_Hub.json")));
+            }
+        }
+
+        [Fact]
+        public void FailedRegistrationShowsTheSavedHubsWithTheError()
+        {
+            string persistent = TestEngine.NewFolder("persistent");
+            File.WriteAllText(Path.Combine(persistent, "HubList.json"), "{\"descriptionText1\": \"Saved projects\", \"descriptionText2\": \"\", \"hubList\": ["
+                + "{\"hubName\": \"Saved Hub\", \"iconUrl\": \"\", \"apiSetting\": {\"apiUrl\": \"http://127.0.0.1:1\"}, \"hubSetting\": {\"gazeClickDelayMS\": 2000}}]}");
+            using (AppSession session = new AppSession(persistent, data => File.Delete(Path.Combine(data, "device.json")), MultiHubSetting()))
+            {
+                Assert.True(session.RunUntilScreen("button [Saved Hub]"), session.Screen());
+                string library = session.Screen();
+                Assert.Contains("text \"Saved projects\"", library);
+                Assert.Contains("text \"HTTP/1.1 500 Internal Server Error\"", library);
+                Assert.Null(DataContainer.instance.registryData.registrationCode);
+
+                session.Command("click Saved Hub");
+                Assert.True(session.RunUntilScreen("scene 10Prepare"), session.Screen());
+                Assert.Equal("http://127.0.0.1:1", DataContainer.instance.appSetting.apiUrl);
+            }
+        }
+    }
+}

@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using PanoramaVideoDemo;
+using Xunit;
+
+namespace Player360Tests
+{
+    // The prepare screen's error paths: the error dialog, the report to /api/device/report, offline mode or quit.
+    public class StartupErrorTests
+    {
+        private static string Reports(AppSession s)
+        {
+            string file = Path.Combine(s.persistentDataPath, "ContentServerReports.log");
+            return File.Exists(file) ? File.ReadAllText(file) : string.Empty;
+        }
+
+        private static void CloseApp(AppSession s)
+        {
+            Assert.True(s.RunUntilScreen("button [Close app]" + Environment.NewLine));
+            s.Command("click Close app");
+            Assert.True(s.RunUntil(() => s.app.hasQuit, 5));
+        }
+
+        [Fact]
+        public void ServerDownWithNothingDownloadedShowsErrorAndQuits()
+        {
+            using AppSession s = new AppSession();
+            s.app.Dispose();
+            Assert.True(s.RunUntilScreen("button [Close app]"));
+            Assert.Contains("text \"The content could not be loaded from the server.\"", s.Screen());
+            Assert.Contains("scene 10Prepare", s.Screen());
+            CloseApp(s);
+        }
+
+        [Fact]
+        public void ServerDownAfterDownloadStartsOffline()
+        {
+            string persistent;
+            using (AppSession first = new AppSession())
+            {
+                StartupTests.Choose(first);
+                persistent = first.persistentDataPath;
+            }
+            using AppSession second = new AppSession(persistent);
+            second.app.Dispose();
+            Assert.True(second.RunUntilScreen("scene 20ImageScene"));
+            Assert.True(second.RunUntilScreen("text \"No connection to the server: offline mode.\""));
+            Assert.Contains("sphere MediaMesh 64x32", second.Screen());
+            Assert.True(DataContainer.instance.offlineMode);
+        }
+
+        // success:false is error 100; code 911 (licence expired) is error 120. Both are reported and end the app.
+        [Theory]
+        [InlineData(500, 100)]
+        [InlineData(911, 120)]
+        public void ServerAnswerFailureIsReportedAndQuits(int serverCode, int errorCode)
+        {
+            using AppSession s = new AppSession(changeData: data => StartupTests.EditMedia(data, root =>
+            {
+                root["success"] = false;
+                root["code"] = serverCode;
+            }, -1));
+            Assert.True(s.RunUntilScreen("button [Close app]"));
+            Assert.Contains("text \"Something went wrong. Please try again later.\"", s.Screen());
+            Assert.True(s.RunUntil(() => Reports(s).Contains("\"errorCode\":\"" + errorCode + "\"")));
+            CloseApp(s);
+        }
+
+        // A scene download with a missing file (404) while another file is still loading: the failure is reported once.
+        [Fact]
+        public void FailedFileIsReportedOnce()
+        {
+            TcpListener slowHost = SlowHost();
+            using AppSession s = new AppSession(changeData: data => StartupTests.EditMedia(data, forest =>
+            {
+                forest["source"]["raw"] = "{host}/media/gone-905.png";
+                forest["spatialAudioMedia"] = "http://127.0.0.1:" + ((IPEndPoint)slowHost.LocalEndpoint).Port + "/media/slow-906.wav";
+            }, 4));
+            try
+            {
+                Assert.True(s.RunUntilScreen("button [Download]"));
+                SceneDataManagerBase scenes = DataContainer.instance.sceneDataManager;
+                bool sized = false;
+                int fails = 0, failCode = 0;
+                scenes.RetrieveFullFileSize(AppManager.instance, 5, () => sized = true);
+                Assert.True(s.RunUntil(() => sized));
+                scenes.DownloadScene(5, null, (code, userMsg, techMsg, stackTrace) =>
+                {
+                    fails++;
+                    failCode = code;
+                });
+                s.RunUntil(() => fails > 1, 2);
+                Assert.Equal(1, fails);
+                Assert.Equal(203, failCode);
+                Assert.True(scenes.IsSceneDownloading(5));
+            }
+            finally
+            {
+                slowHost.Stop();
+            }
+        }
+
+        // answers HEAD with a size, but sends no body for a GET: that download stays unfinished
+        private static TcpListener SlowHost()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        TcpClient client = listener.AcceptTcpClient();
+                        NetworkStream stream = client.GetStream();
+                        byte[] buffer = new byte[4096];
+                        bool head = Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)).StartsWith("HEAD");
+                        byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 1000\r\n\r\n");
+                        stream.Write(answer, 0, answer.Length);
+                        if (head)
+                        {
+                            client.Close();
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    // stopped
+                }
+            }) { IsBackground = true }.Start();
+            return listener;
+        }
+    }
+}
