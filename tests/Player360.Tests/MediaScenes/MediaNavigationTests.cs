@@ -1,0 +1,95 @@
+using PanoramaVideoDemo;
+using Xunit;
+
+namespace Player360Tests
+{
+    public class MediaNavigationTests
+    {
+        [Fact]
+        public void ForwardCommandMovesOnAndBackComesBack()
+        {
+            using AppSession s = MediaApp.Start();
+            Assert.True(s.RunUntilScreen("button [forward]"));
+            s.Command("click forward");
+            Assert.True(s.RunUntilScreen("scene 21ImageStereoScene"));
+            Assert.True(s.RunUntilScreen("button [back]"));
+            Assert.Equal(2, DataContainer.instance.selectedSceneId);
+            s.Command("click back");
+            Assert.True(s.RunUntilScreen("scene 20ImageScene"));
+            Assert.True(s.RunUntilScreen("button [forward]"));
+            Assert.Equal(1, DataContainer.instance.selectedSceneId);
+            Assert.True(s.RunUntil(() => MediaApp.WatchCount(s, 1) == 2));
+            Assert.True(s.RunUntil(() => MediaApp.WatchCount(s, 2) == 1));
+        }
+
+        [Fact]
+        public void EscapeGoesBackThenAsksBeforeQuitting()
+        {
+            using AppSession s = MediaApp.Start();
+            Assert.True(s.RunUntilScreen("button [forward]"));
+            s.Command("click forward");
+            Assert.True(s.RunUntilScreen("button [home]"));
+            s.Command("key Escape");
+            Assert.True(s.RunUntilScreen("button [forward]"));
+            Assert.Equal(1, DataContainer.instance.selectedSceneId);
+            s.Command("key Escape");
+            Assert.True(s.RunUntilScreen("text \"Do you want to quit the app?\""));
+            s.Command("click Cancel");
+            Assert.True(s.RunUntil(() => !s.Screen().Contains("dialog ")));
+            s.Command("key Escape");
+            Assert.True(s.RunUntilScreen("button [OK]"));
+            s.Command("click OK");
+            Assert.True(s.app.hasQuit);
+        }
+
+        [Fact]
+        public void HomeKeepsTheWayBack()
+        {
+            using AppSession s = MediaApp.Start();
+            Assert.True(s.RunUntilScreen("button [forward]"));
+            s.Command("click forward");
+            Assert.True(s.RunUntilScreen("button [home]"));
+            s.Command("click home");
+            Assert.True(s.RunUntilScreen("button [forward]"));
+            Assert.Equal(1, DataContainer.instance.selectedSceneId);
+            s.Command("key Escape");
+            Assert.True(s.RunUntilScreen("button [home]"));
+            Assert.Equal(2, DataContainer.instance.selectedSceneId);
+        }
+
+        [Fact]
+        public void EnteringAResetSceneClearsTheWatchCounts()
+        {
+            using AppSession s = MediaApp.Start(MediaApp.Media("\"targetMediaId\": 2, \"playBackPosition\"", "\"targetMediaId\": 5, \"playBackPosition\""));
+            Assert.True(s.RunUntilScreen("button [forward]"));
+            Assert.True(s.RunUntil(() => MediaApp.WatchCount(s, 1) == 1));
+            s.Command("click forward");
+            Assert.True(s.RunUntilScreen("button [home]"));
+            Assert.Equal(5, DataContainer.instance.selectedSceneId);
+            Assert.True(s.RunUntil(() => MediaApp.WatchCount(s, 1) == 0));
+            Assert.True(s.RunUntil(() => MediaApp.WatchCount(s, 5) == 0));
+        }
+
+        [Fact]
+        public void CommandToTheSameSceneReplaysItInPlace()
+        {
+            using AppSession s = MediaApp.Start(MediaApp.StartAt(3, "\"autoplay\": true", "\"autoplay\": false",
+                "\"targetMediaId\": 4, \"playBackPosition\"", "\"targetMediaId\": 3, \"playBackPosition\""));
+            Assert.True(s.RunUntilScreen("player 2."));
+            MediaSceneScriptBase scene = MediaSceneScriptBase.currentScene;
+            s.Command("click forward");
+            Assert.True(s.RunUntilScreen("player 0."));
+            Assert.EndsWith("playing", MediaApp.Player(s));
+            Assert.Same(scene, MediaSceneScriptBase.currentScene);
+        }
+
+        [Fact]
+        public void DebugRefreshRestartsTheHub()
+        {
+            using AppSession s = MediaApp.Start(MediaApp.Media("\"debug\": false", "\"debug\": true"));
+            Assert.True(s.RunUntilScreen("button [debugRefresh]"));
+            s.Command("click debugRefresh");
+            Assert.True(s.RunUntilScreen("scene 10Prepare"));
+        }
+    }
+}
