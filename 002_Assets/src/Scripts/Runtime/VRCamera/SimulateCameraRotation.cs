@@ -52,6 +52,7 @@ namespace PanoramaVideoDemo.VRCamera
             if (Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt))
             {
                 float rotX = cameraTransform.eulerAngles.x - Input.GetAxis("Mouse Y");
+                if (rotX > 180) rotX -= 360;
                 if (rotX < 90 && rotX > -90)
                     cameraTransform.eulerAngles = cameraTransform.eulerAngles.SetOneValue(MethodExtend.CoordinateAxis.X, rotX);
 

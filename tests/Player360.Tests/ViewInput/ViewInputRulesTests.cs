@@ -1,0 +1,79 @@
+using PanoramaVideoDemo;
+using UnityEngine;
+using Xunit;
+
+namespace Player360Tests
+{
+    // The rules and edges of the view and input jobs: a gaze that moves on, a head tilt past straight up, focus, taps and drags, dialogs and scene changes.
+    public class ViewInputRulesTests
+    {
+        [Fact]
+        public void GazeMovedOnBeforeDelayClicksNothing()
+        {
+            using AppSession s = ViewInputTests.StartLobby();
+            ViewInputTests.EnterStereo(s);
+            s.Command("head -40 0");
+            s.Command("wait 1");
+            s.Command("head 11 -38");
+            s.Command("wait 2");
+            string screen = s.Screen();
+            Assert.Contains("scene 20ImageScene", screen);
+            Assert.DoesNotContain("\"Picture\" (open)", screen);
+        }
+
+        [Fact]
+        public void HeadTiltPastStraightUpIsRefused()
+        {
+            using AppSession s = ViewInputTests.StartLobby();
+            s.Command("head 0 60");
+            s.Command("head 0 120");
+            Vector3 forward = UserRigManager.GetActiveCamera().transform.forward;
+            Assert.Equal(0.87f, forward.y, 2);
+            Assert.Equal(0.5f, forward.z, 2);
+        }
+
+        [Fact]
+        public void GazeWaitsWhileAppHasNoFocus()
+        {
+            using AppSession s = ViewInputTests.StartLobby();
+            ViewInputTests.EnterStereo(s);
+            Host.SetFocus(false);
+            s.Command("head -40 0");
+            s.Command("wait 2.5");
+            Assert.DoesNotContain("\"Picture\" (open)", s.Screen());
+
+            Host.SetFocus(true);
+            Assert.True(s.RunUntilScreen("hotspot imageBox \"Picture\" (open)", 5f));
+        }
+
+        [Fact]
+        public void TapPausesVideoButDragTurnsView()
+        {
+            using AppSession s = ViewInputTests.StartLobby();
+            s.Command("head 0 -30");
+            s.Command("click Stream");
+            Assert.True(s.RunUntilScreen("playing"));
+            s.Command("head 180 0");
+            float yaw = UserRigManager.GetActiveCameraRotation().y;
+
+            s.Command("drag 0 0");
+            Assert.Contains("paused", s.Screen());
+            s.Command("drag 200 0");
+            Assert.Contains("paused", s.Screen());
+            Assert.NotEqual(yaw, UserRigManager.GetActiveCameraRotation().y, 1);
+        }
+
+        [Fact]
+        public void OpenDialogIsClearedOnSceneChange()
+        {
+            using AppSession s = ViewInputTests.StartLobby();
+            s.Command("key Escape");
+            Assert.True(s.RunUntilScreen("dialog SimpleDialog(Clone)", 3f));
+            s.Command("click forward");
+            Assert.True(s.RunUntilScreen("scene 21ImageStereoScene"));
+            s.Command("wait 1");
+            Assert.DoesNotContain("dialog", s.Screen());
+            Assert.False(s.app.hasQuit);
+        }
+    }
+}

@@ -1,0 +1,133 @@
+using GalvaRio.CustomInput;
+using PanoramaVideoDemo;
+using PanoramaVideoDemo.Service;
+using PanoramaVideoDemo.VRCamera;
+using UnityEngine;
+using Xunit;
+
+namespace Player360Tests
+{
+    // The view and input jobs through the camera rig, gaze and pointer devices the host builds, with the user's head turns, drags, clicks and keys.
+    public class ViewInputTests
+    {
+        // The start scene (Lobby, streamed) with its hotspots placed.
+        internal static AppSession StartLobby()
+        {
+            AppSession s = new AppSession();
+            Assert.True(s.RunUntil(() => s.Command("click Stream").StartsWith("clicked")));
+            Assert.True(s.RunUntilScreen("hotspot imageBox \"Picture\""), s.Screen());
+            s.Command("wait 1");
+            return s;
+        }
+
+        internal static void EnterStereo(AppSession s)
+        {
+            s.Command("click VR");
+            Assert.True(s.RunUntil(() => VRSystemService.xrNodeList.Count > 0));
+        }
+
+        [Fact]
+        public void VRButtonSwitchesToStereoAndBackKeyLeavesIt()
+        {
+            using AppSession s = StartLobby();
+            CustomMainCameraBehaviour camera = UserRigManager.GetActiveCameraBehaviour();
+            Assert.False(camera.GetComponentInChildren<RayInputDevice>(true).gameObject.activeInHierarchy);
+
+            EnterStereo(s);
+            Assert.True(VRSystemService.stereoViewEnabled);
+            Assert.DoesNotContain("button [VR]", s.Screen());
+            Assert.True(camera.GetComponentInChildren<RayInputDevice>().isActiveAndEnabled);
+            Assert.False(camera.GetComponentInChildren<ScreenInputDevice>().enabled);
+
+            s.Command("key Escape");
+            Assert.True(s.RunUntil(() => VRSystemService.xrNodeList.Count == 0));
+            Assert.False(VRSystemService.stereoViewEnabled);
+            Assert.Contains("scene 20ImageScene", s.Screen());
+            Assert.Contains("button [VR]", s.Screen());
+            Assert.True(camera.GetComponentInChildren<ScreenInputDevice>().enabled);
+        }
+
+        [Fact]
+        public void DragAndHeadTurnLookAround()
+        {
+            using AppSession s = StartLobby();
+            Assert.Equal(Vector3.zero, UserRigManager.GetActiveCameraRotation());
+
+            s.Command("drag 300 0");
+            Assert.Equal(297.5f, UserRigManager.GetActiveCameraRotation().y, 1);
+
+            s.Command("head 0 30");
+            s.Command("head 0 60");
+            Vector3 view = UserRigManager.GetActiveCameraRotation();
+            Assert.Equal(300f, view.x, 1);
+            Assert.Equal(297.5f, view.y, 1);
+        }
+
+        [Fact]
+        public void GazeHeldOnMarkerClicksAfterDelay()
+        {
+            using AppSession s = StartLobby();
+            EnterStereo(s);
+            s.Command("head -40 0");
+            EyeGazeRayCursor cursor = UserRigManager.GetActiveCamera().GetComponentInChildren<EyeGazeRayCursor>();
+            Assert.Equal(6f, cursor.transform.localPosition.z, 1);
+
+            s.Command("wait 1.5");
+            Assert.DoesNotContain("hotspot imageBox \"Picture\" (open)", s.Screen());
+            s.Command("wait 0.7");
+            Assert.Contains("hotspot imageBox \"Picture\" (open)", s.Screen());
+        }
+
+        [Fact]
+        public void PointerClickOnMenuCardStreamsItsScene()
+        {
+            using AppSession s = StartLobby();
+            s.Command("head 0 -30");
+            Assert.StartsWith("clicked", s.Command("click Stream"));
+            Assert.True(s.RunUntilScreen("scene 30VideoScene"));
+            Assert.Equal(3, DataContainer.instance.selectedSceneId);
+        }
+
+        [Fact]
+        public void ControllerTriggerConfirmsWhatItPointsAt()
+        {
+            using AppSession s = StartLobby();
+            s.Command("click forward");
+            Assert.True(s.RunUntilScreen("hotspot textBox \"About\""));
+            VRControllerInputCombinerBase[] hands = UserRigManager.instance.GetComponentsInChildren<VRControllerInputCombinerBase>(true);
+            Assert.Equal(2, hands.Length);
+            Assert.All(hands, hand => Assert.False(hand.gameObject.activeInHierarchy));
+
+            // GoogleVR never reports a connected hand; switch the right one on as UserRigManager does for an available controller
+            hands[0].gameObject.SetActive(true);
+            s.Command("wait 0.2");
+            Assert.DoesNotContain("(open)", s.Screen());
+            s.Command("key JoystickButton0");
+            Assert.True(s.RunUntilScreen("hotspot textBox \"About\" (open)", 3f));
+        }
+
+        [Fact]
+        public void ExitDialogStacksOverDownloadDialogAndIsAnswered()
+        {
+            using AppSession s = new AppSession();
+            Assert.True(s.RunUntilScreen("text \"Download size: 1 MB\""));
+
+            s.Command("key Escape");
+            s.Command("wait 1");
+            string screen = s.Screen();
+            Assert.True(screen.Contains("dialog SimpleDialog(Clone)"), screen);
+            Assert.DoesNotContain("dialog DownloadDialog", screen);
+            Assert.Contains("button [OK]", screen);
+
+            Assert.StartsWith("clicked", s.Command("click Cancel"));
+            Assert.True(s.RunUntilScreen("dialog DownloadDialog", 3f));
+            Assert.DoesNotContain("SimpleDialog", s.Screen());
+            Assert.False(s.app.hasQuit);
+
+            s.Command("wait 0.5");
+            Assert.StartsWith("clicked", s.Command("click Stream"));
+            Assert.True(s.RunUntilScreen("scene 20ImageScene"));
+            Assert.DoesNotContain("dialog", s.Screen());
+        }
+    }
+}
