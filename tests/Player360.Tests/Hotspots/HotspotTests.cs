@@ -1,0 +1,372 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using PanoramaVideoDemo;
+using PanoramaVideoDemo.MediaInteractive.Hotspot;
+using PanoramaVideoDemo.Playback;
+using RenderHeads.Media.AVProVideo;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Player360Tests
+{
+    // The sample scenes as the README's start opens them (Stream or Download in the first dialog), with the log kept.
+    internal sealed class HotspotSession : IDisposable
+    {
+        public readonly AppSession s;
+        public readonly List<string> log = new List<string>();
+        public readonly string opened;
+
+        public HotspotSession(string mode = "Stream", Action<JObject> changeMedia = null, string persistentDataPath = null, string waitFor = "hotspot settings",
+            Action<string> changeData = null)
+        {
+            s = new AppSession(persistentDataPath, changeMedia == null ? changeData : folder =>
+            {
+                string path = Path.Combine(folder, "media.json");
+                JObject media = JObject.Parse(File.ReadAllText(path));
+                changeMedia(media);
+                File.WriteAllText(path, media.ToString());
+            });
+            Application.logMessageReceived += (message, stack, type) => log.Add(type == LogType.Exception ? "EXCEPTION " + message : message);
+            if (mode != null)
+            {
+                Assert.True(s.RunUntil(() => s.Screen().Contains("button [" + mode + "]" + Environment.NewLine), 60));
+                s.Command("click " + mode);
+            }
+            Assert.True(s.RunUntilScreen(waitFor, 60));
+            opened = s.Screen();
+            Assert.True(s.RunUntil(() => UnityEngine.Object.FindObjectsOfType<HotspotElementBase>().All(e => e.loaded || !e.showed)));
+        }
+
+        public string Command(string line) { return s.Command(line); }
+
+        public string Screen() { return s.Screen(); }
+
+        public static HotspotElementBase Hotspot(string label)
+        {
+            return UnityEngine.Object.FindObjectsOfType<HotspotElementBase>().First(h => h.model.label == label);
+        }
+
+        public static JObject Scene(JObject media, int id)
+        {
+            return (JObject)media["media"].First(m => (int)m["id"] == id);
+        }
+
+        public static JObject Marker(JObject media, int scene, string label)
+        {
+            return (JObject)Scene(media, scene)["hotspots"].First(h => (string)h["marker"]["label"] == label);
+        }
+
+        // a press on a button the user sees, as the pointer's click reaches it
+        public static void Press(Selectable target)
+        {
+            PointerEventData data = new PointerEventData(EventSystem.current);
+            ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        public void Dispose()
+        {
+            s.Dispose();
+            Assert.DoesNotContain(log, l => l.StartsWith("EXCEPTION"));
+        }
+    }
+
+    public class HotspotTypeTests
+    {
+        [Fact]
+        public void TextBoxOpensOnItsIconWithItsAudioAndClosesOnClose()
+        {
+            using (HotspotSession h = new HotspotSession())
+            {
+                Assert.Equal("clicked Welcome", h.Command("click Welcome"));
+                AudioSource audio = HotspotSession.Hotspot("Welcome").GetComponentInChildren<AudioSource>();
+                Assert.True(audio.isPlaying);
+                h.Command("wait 0.5");
+                string screen = h.Screen();
+                Assert.Contains("hotspot textBox \"Welcome\" (open)", screen);
+                Assert.Contains("text \"Welcome to the tour\"", screen);
+                Assert.Equal("clicked Close", h.Command("click Close"));
+                h.Command("wait 0.5");
+                Assert.DoesNotContain("Welcome to the tour", h.Screen());
+                Assert.False(audio.isPlaying);
+            }
+        }
+
+        [Fact]
+        public void ImageBoxOpensByGazeAndTakesTheImageAspect()
+        {
+            using (HotspotSession h = new HotspotSession())
+            {
+                h.Command("click VR");
+                h.Command("head -40 0");
+                h.Command("wait 2.5");
+                Assert.Contains("hotspot imageBox \"Picture\" (open)", h.Screen());
+                Assert.Contains("image Image 48x32", h.Screen());
+                RectTransform box = (RectTransform)HotspotSession.Hotspot("Picture").GetComponentInChildren<PanoramaVideoDemo.MediaInteractive.BasicElement.ImageBoxUIView>().transform;
+                Assert.Equal(new Vector2(320f, 213f), box.rect.size);
+            }
+        }
+
+        [Fact]
+        public void VideoBoxPlaysWhileOpenAndReplaysAfterTheEnd()
+        {
+            using (HotspotSession h = new HotspotSession())
+            {
+                h.Command("click Welcome");
+                h.Command("head -120 0");
+                h.Command("click Clip");
+                MediaPlayer player = HotspotSession.Hotspot("Clip").GetComponentInChildren<MediaPlayer>();
+                Assert.True(h.s.RunUntil(() => player.Control.IsPlaying(), 5));
+                Assert.False(HotspotSession.Hotspot("Welcome").contentActivated);
+                Assert.True(h.s.RunUntil(() => player.Control.IsFinished(), 10));
+                h.Command("click Close");
+                Assert.DoesNotContain("(open)", h.Screen());
+                h.Command("head 0 0");
+                h.Command("head -120 0");
+                h.Command("click Clip");
+                Assert.True(h.s.RunUntil(() => player.Control.IsPlaying(), 5));
+                Assert.True(player.Control.GetCurrentTimeMs() < 1000f);
+            }
+        }
+
+        [Fact]
+        public void WebLinkOpensTheAddressBehindTheOverlaySphere()
+        {
+            using (HotspotSession h = new HotspotSession())
+            {
+                MeshRenderer overlay = UnityEngine.Object.FindObjectOfType<PanoramaVideoDemo.MediaMesh.OverlaySphereOnOffAnim>().GetComponent<MeshRenderer>();
+                h.Command("head -160 0");
+                h.Command("click Website");
+                h.Command("wait 1");
+                Assert.Contains("hotspot externalLink \"Website\" (open)", h.Screen());
+                Assert.True(overlay.material.color.a > 0.8f);
+                Assert.Equal("clicked Open link", h.Command("click Open link"));
+                h.Command("wait 1");
+                Assert.Contains("Application.OpenURL() https://www.example.com/player360", h.log);
+                Assert.Equal(new[] { "Activate", "Visit", "Deactivate" }, h.log.Where(l => l.Contains("category=externalLink")).Select(l => l.Split("action=")[1].Split(',')[0]));
+                Assert.DoesNotContain("(open)", h.Screen());
+                Assert.Equal(0f, overlay.material.color.a);
+            }
+        }
+
+        [Fact]
+        public void AudioMarkPlaysAndStopsOnASecondTrigger()
+        {
+            using (HotspotSession h = new HotspotSession(changeMedia: media => HotspotSession.Marker(media, 1, "Ambience")["attributes"]["audioLoop"] = true))
+            {
+                h.Command("head 160 0");
+                h.Command("click Ambience");
+                AudioSource audio = HotspotSession.Hotspot("Ambience").GetComponentInChildren<AudioSource>();
+                h.Command("wait 1");
+                Assert.True(audio.isPlaying);
+                UnityEngine.Host.SetMouse(Vector3.zero, false);
+                h.Command("click Ambience");
+                Assert.False(audio.isPlaying);
+                Assert.DoesNotContain("(open)", h.Screen());
+            }
+        }
+
+        [Fact]
+        public void SceneLinkLoadsItsTargetScene()
+        {
+            using (HotspotSession h = new HotspotSession())
+            {
+                h.Command("head 120 0");
+                Assert.Equal("clicked To the gallery", h.Command("click To the gallery"));
+                Assert.True(h.s.RunUntilScreen("scene 21ImageStereoScene", 30));
+                Assert.Equal(2, DataContainer.instance.selectedSceneId);
+            }
+        }
+
+        [Fact]
+        public void RichMenuPagesItsCardsAndACardStartsItsScene()
+        {
+            Action<JObject> moreCards = media =>
+            {
+                JArray cards = (JArray)HotspotSession.Marker(media, 1, "More tours")["attributes"]["elements"];
+                for (int i = 0; i < 4; i++)
+                {
+                    cards.Add(cards[i % 3].DeepClone());
+                }
+            };
+            using (HotspotSession h = new HotspotSession(changeMedia: moreCards))
+            {
+                h.Command("head 80 0");
+                h.Command("click More tours");
+                h.Command("wait 1");
+                Hotspot_MenuUIManager menu = (Hotspot_MenuUIManager)HotspotSession.Hotspot("More tours");
+                Func<PanoramaVideoDemo.Menu.MenuMediaItem[]> cards = () => menu.GetComponentsInChildren<PanoramaVideoDemo.Menu.MenuMediaItem>();
+                Assert.Equal(6, cards().Length);
+                Assert.Contains("button [>]", h.Screen());
+                Assert.Equal("clicked >", h.Command("click >"));
+                h.Command("wait 1");
+                Assert.Single(cards());
+                HotspotSession.Press(cards()[0].GetComponentsInChildren<Button>().First(b => b.name == "Stream"));
+                Assert.True(h.s.RunUntilScreen("scene 30VideoScene", 30));
+                Assert.Equal(3, DataContainer.instance.selectedSceneId);
+            }
+        }
+
+        [Fact]
+        public void QuizAllowsARetryThenLocksTheRightAnswerAndCloses()
+        {
+            using (HotspotSession h = new HotspotSession())
+            {
+                h.Command("head 40 0");
+                h.Command("click Quiz");
+                h.Command("wait 1");
+                Assert.Equal("clicked Canyon", h.Command("click Canyon"));
+                h.Command("wait 2.5");
+                Assert.Contains("button [Canyon] (disabled)", h.Screen());
+                Assert.Contains("button [River]" + Environment.NewLine, h.Screen());
+                Assert.Equal("clicked River", h.Command("click River"));
+                h.Command("wait 2.2");
+                Assert.Contains("button [Forest] (disabled)", h.Screen());
+                Assert.Contains("button [Close] (disabled)", h.Screen());
+                Assert.Contains("hotspot quiz \"Quiz\" (open)", h.Screen());
+                AudioSource audio = HotspotSession.Hotspot("Quiz").GetComponentInChildren<AudioSource>();
+                Assert.True(h.s.RunUntil(() => audio.isPlaying, 5));
+                Assert.True(h.s.RunUntil(() => !h.Screen().Contains("(open)"), 5));
+            }
+        }
+
+        [Fact]
+        public void SettingsPanelSavesAChangedOption()
+        {
+            using (HotspotSession h = new HotspotSession())
+            {
+                string file = Path.Combine(h.s.persistentDataPath, "UserSetting.json");
+                bool before = (bool)JObject.Parse(File.ReadAllText(file))["enableStreaming"];
+                h.Command("head 0 -30");
+                h.Command("click Settings");
+                h.Command("wait 1");
+                Assert.Equal("clicked Streaming", h.Command("click Streaming"));
+                h.Command("wait 0.5");
+                Assert.Equal(!before, (bool)JObject.Parse(File.ReadAllText(file))["enableStreaming"]);
+            }
+        }
+    }
+
+    public class HotspotSceneTests
+    {
+        private static readonly Action<JObject> startInRiver = media => media["startMedia"] = 3;
+
+        [Fact]
+        public void VideoSceneShowsEachHotspotInItsTimeWindowAndPausesForAnOpenBox()
+        {
+            using (HotspotSession h = new HotspotSession(changeMedia: startInRiver, waitFor: "hotspot textBox \"River facts\""))
+            {
+                PlaybackControllerBase player = PanoramaVideoDemo.SceneVideo.VideoSceneScriptBase.GetCurrentPlayer();
+                Assert.DoesNotContain("\"Bridge\"", h.Screen());
+                Assert.True(h.s.RunUntilScreen("hotspot videoBox \"Side clip\" (open)", 10));
+                h.Command("wait 1");
+                Assert.False(player.isPlaying);
+                h.Command("head -120 0");
+                Assert.Equal("clicked Close", h.Command("click Close"));
+                Assert.True(h.s.RunUntil(() => player.isPlaying, 5));
+                Assert.True(h.s.RunUntil(() => player.currentTime >= 3200, 10));
+                string screen = h.Screen();
+                Assert.DoesNotContain("\"River facts\"", screen);
+                Assert.Contains("hotspot imageBox \"Bridge\"", screen);
+                Assert.Contains("hotspot quiz \"River quiz\"", screen);
+            }
+        }
+
+        [Fact]
+        public void DownloadedSceneOpensWithItsHotspotsLoaded()
+        {
+            using (HotspotSession h = new HotspotSession("Download"))
+            {
+                Assert.Contains("hotspot imageBox \"Picture\"", h.opened);
+                Assert.DoesNotContain("image Icon 4x4", h.opened);
+                Assert.Contains("image Icon 16x16", h.opened);
+            }
+        }
+
+        [Fact]
+        public void TrialWatermarkSurroundsTheViewer()
+        {
+            using (HotspotSession h = new HotspotSession())
+            {
+                Assert.Contains("text \"made with PLAYER360\" x12", h.Screen());
+                Text[] marks = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text == "made with PLAYER360").ToArray();
+                Assert.All(marks, t => Assert.Equal(6f, t.GetComponentInParent<PanoramaVideoDemo.MediaInteractive.SimpleMarker.MarkerText>().transform.localPosition.magnitude, 3));
+            }
+        }
+
+        [Fact]
+        public void HotspotsWorkAfterARestartFromTheSavedSceneData()
+        {
+            string folder;
+            using (HotspotSession first = new HotspotSession("Download"))
+            {
+                folder = first.s.persistentDataPath;
+            }
+            using (HotspotSession h = new HotspotSession(null, persistentDataPath: folder, changeData: data => File.Delete(Path.Combine(data, "media.json"))))
+            {
+                object data = DataContainer.instance.sceneDataManager.GetSceneData(1, false).mediaInteractions[0].miAdditionalData["HotspotModel"];
+                Assert.IsType<JObject>(data);
+                h.Command("click Welcome");
+                h.Command("wait 0.5");
+                Assert.Contains("text \"Welcome to the tour\"", h.Screen());
+            }
+        }
+    }
+
+    // Elements that were never loaded (streaming, outside their time window) and pooled views used again.
+    public class HotspotErrorPathTests
+    {
+        [Fact]
+        public void HidingAndUnloadingHotspotsThatNeverLoadedKeepsTheSceneWorking()
+        {
+            Action<JObject> lateHotspots = media =>
+            {
+                media["startMedia"] = 3;
+                JArray river = (JArray)HotspotSession.Scene(media, 3)["hotspots"];
+                foreach (string label in new[] { "More tours", "Settings" })
+                {
+                    JObject late = (JObject)HotspotSession.Marker(media, 1, label).DeepClone();
+                    late["marker"]["startTime"] = 4;
+                    late["marker"]["endTime"] = 6;
+                    river.Add(late);
+                }
+            };
+            using (HotspotSession h = new HotspotSession(changeMedia: lateHotspots, waitFor: "hotspot textBox \"River facts\""))
+            {
+                UnityEngine.Host.SetPause(true);
+                h.s.app.Step();
+                UnityEngine.Host.SetPause(false);
+                h.s.app.Step();
+                Assert.Contains("hotspot textBox \"River facts\"", h.Screen());
+                Assert.Equal("clicked home", h.Command("click home"));
+                Assert.True(h.s.RunUntilScreen("hotspot textBox \"Welcome\"", 30));
+            }
+        }
+
+        [Fact]
+        public void PooledTriggersAndQuizViewsAnswerOnceAfterTheSceneIsEnteredAgain()
+        {
+            using (HotspotSession h = new HotspotSession())
+            {
+                h.Command("click forward");
+                Assert.True(h.s.RunUntilScreen("scene 21ImageStereoScene", 30));
+                h.Command("click home");
+                Assert.True(h.s.RunUntilScreen("hotspot settings", 30));
+                h.s.RunUntil(() => UnityEngine.Object.FindObjectsOfType<HotspotElementBase>().All(e => e.loaded));
+                h.log.Clear();
+                h.Command("head 40 0");
+                h.Command("click Quiz");
+                h.Command("wait 1");
+                h.Command("click River");
+                h.Command("wait 2.5");
+                Assert.Single(h.log, l => l.Contains("action=Activate, label=Quiz"));
+                Assert.Single(h.log, l => l.Contains("action=Answer"));
+                Assert.Contains("button [Close] (disabled)", h.Screen());
+            }
+        }
+    }
+}
