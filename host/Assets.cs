@@ -358,6 +358,7 @@ namespace Player360.Host
         {
             QuizBoxUIView view = Box<QuizBoxUIView>("QuizBox", out Transform box);
             RectTransform grid = Rect("Answers", box);
+            grid.anchoredPosition = new Vector2(0f, -160f); // the answers sit below the question
             List<object> answers = new List<object>();
             for (int i = 0; i < 6; i++)
             {
@@ -396,7 +397,10 @@ namespace Player360.Host
             GameObject page = Prefab("MenuPage");
             UIPageItem pageItem = Add<UIPageItem>(page, "rectTransform", page.transform, "canvasGroup", Add<CanvasGroup>(page));
             GameObject slider = Prefab("PagingSlider");
-            Add<UIPagingSlider>(slider, "nextButton", WorldButton("Next", slider.transform, ">"), "previousButton", WorldButton("Previous", slider.transform, "<"),
+            Button next = WorldButton("Next", slider.transform, ">"), previous = WorldButton("Previous", slider.transform, "<");
+            ((RectTransform)next.transform).anchoredPosition = new Vector2(150f, 0f); // on both sides of the page indicators
+            ((RectTransform)previous.transform).anchoredPosition = new Vector2(-150f, 0f);
+            Add<UIPagingSlider>(slider, "nextButton", next, "previousButton", previous,
                 "pageIndicatorPrefab", Add<Image>(Prefab("PageIndicator")), "pageIndicatorGroup", Rect("Indicators", slider.transform));
             RectTransform pages = Rect("Pages", box);
             UIPagingManager paging = Add<UIPagingManager>(pages.gameObject, "parent", pages, "sourceLeft", Rect("Left", box), "sourceRight", Rect("Right", box),
