@@ -143,18 +143,11 @@ namespace Player360.Host
             return arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
         }
 
-        // a pointer click on the button the user sees with that label (its text, its image's sprite or its name)
+        // a pointer click on the button the user sees with that label (its text, its image's sprite or its name); of several, the first in view
         private string Click(string label)
         {
-            Selectable target = null;
-            foreach (Selectable s in Visible<Selectable>())
-            {
-                if (string.Equals(Label(s), label, StringComparison.OrdinalIgnoreCase))
-                {
-                    target = s;
-                    break;
-                }
-            }
+            List<Selectable> named = Visible<Selectable>().Where(s => string.Equals(Label(s), label, StringComparison.OrdinalIgnoreCase)).ToList();
+            Selectable target = named.FirstOrDefault(s => ScreenPoint(s) != null) ?? named.FirstOrDefault();
             if (target == null)
             {
                 return "no button \"" + label + "\"";
@@ -180,15 +173,12 @@ namespace Player360.Host
         // a button in the 3D view: the mouse moves to where the camera shows it, then presses and releases (the pointer ray)
         private string PointAndClick(Selectable target, string label)
         {
-            Transform cam = Camera.main.transform;
-            Vector3 local = Quaternion.Inverse(cam.rotation) * (target.transform.position - cam.position);
-            float tan = Mathf.Tan(Camera.main.fieldOfView * Mathf.Deg2Rad / 2f);
-            Vector3 point = new Vector3((local.x / local.z / (tan * Camera.main.aspect) + 1f) / 2f * UnityEngine.Screen.width,
-                (local.y / local.z / tan + 1f) / 2f * UnityEngine.Screen.height, 0f);
-            if (local.z <= 0f || point.x < 0f || point.y < 0f || point.x > UnityEngine.Screen.width || point.y > UnityEngine.Screen.height)
+            Vector3? shown = ScreenPoint(target);
+            if (shown == null)
             {
                 return "\"" + label + "\" is not in view (turn the head)";
             }
+            Vector3 point = shown.Value;
             UnityEngine.Host.SetMouse(point, false);
             Step();
             UnityEngine.Host.SetMouse(point, true);
@@ -198,6 +188,23 @@ namespace Player360.Host
             UnityEngine.Host.SetMouse(new Vector3(-1f, -1f, 0f), false);
             Step();
             return "clicked " + label;
+        }
+
+        // where the camera shows the button: a screen point, or null when it is in a world space canvas out of view
+        private static Vector3? ScreenPoint(Selectable target)
+        {
+            Canvas canvas = target.GetComponentInParent<Canvas>();
+            if (canvas == null || canvas.renderMode != RenderMode.WorldSpace)
+            {
+                return new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
+            }
+            Transform cam = Camera.main.transform;
+            Vector3 local = Quaternion.Inverse(cam.rotation) * (target.transform.position - cam.position);
+            float tan = Mathf.Tan(Camera.main.fieldOfView * Mathf.Deg2Rad / 2f);
+            Vector3 point = new Vector3((local.x / local.z / (tan * Camera.main.aspect) + 1f) / 2f * UnityEngine.Screen.width,
+                (local.y / local.z / tan + 1f) / 2f * UnityEngine.Screen.height, 0f);
+            bool inView = local.z > 0f && point.x >= 0f && point.y >= 0f && point.x <= UnityEngine.Screen.width && point.y <= UnityEngine.Screen.height;
+            return inView ? point : (Vector3?)null;
         }
 
         // a finger (mouse) drag from the middle of the screen, over 10 frames

@@ -165,20 +165,27 @@ namespace Player360.Host
             Transform delete = Group("DeleteGroup"), size = Group("FileSizeGroup"), ready = Group("DownloadReadyGroup"), play = Group("PlayReadyGroup");
             Transform downloading = Group("DownloadingGroup"), download = Rect("DownloadButtonGroup", ready), stream = Rect("StreamingButtonGroup", ready);
             Button downloadButton = WorldButton("Download", download, string.Empty), playButton = WorldButton("Play", play, "Play");
-            download.localPosition = new Vector3(-90f, -90f, 0f); stream.localPosition = new Vector3(90f, -90f, 0f); delete.localPosition = new Vector3(120f, 100f, 0f);
-            play.localPosition = downloading.localPosition = new Vector3(0f, -90f, 0f);
-            return Add<MenuMediaItem>(card.gameObject, "titleText", Text("Title", card), "descriptionText", Text("Description", card),
+            Button streamButton = WorldButton("Stream", stream, "Stream");
+            Add<LocalizableText>(streamButton.GetComponentInChildren<Text>().gameObject, "translateKey", "Menu_Streaming");
+            download.localPosition = new Vector3(-45f, -50f, 0f); stream.localPosition = new Vector3(45f, -50f, 0f); delete.localPosition = new Vector3(60f, 55f, 0f);
+            play.localPosition = downloading.localPosition = new Vector3(0f, -50f, 0f);
+            MenuMediaItem item = Add<MenuMediaItem>(card.gameObject, "titleText", Text("Title", card), "descriptionText", Text("Description", card),
                 "backgroundImage", background, "backgroundImageStreamer", Add<StreamerUIRawImage>(background.gameObject, "targetImage", background),
                 "deleteGroup", delete.gameObject, "deleteButton", WorldButton("Delete", delete, "Delete"),
                 "fileSizeGroup", size.gameObject, "playReadyGroup", play.gameObject, "downloadReadyGroup", ready.gameObject,
                 "downloadingGroup", downloading.gameObject, "loadingGroup", Image("Loading", card, Sprite("loading")).gameObject,
                 "downloadButtonGO", download.gameObject, "downloadButton", downloadButton, "downloadButtonText", downloadButton.GetComponentInChildren<Text>(),
                 "downloadButtonRayInputReaction", downloadButton.GetComponent<RayInputReaction>(),
-                "streamingButtonGO", stream.gameObject, "streamingButton", WorldButton("Stream", stream, "Stream"),
+                "streamingButtonGO", stream.gameObject, "streamingButton", streamButton,
                 "totalDataSizeText", Text("TotalSize", size), "progressBarPercent", Rect("ProgressFill", downloading),
                 "percentText", Text("Percent", downloading), "cancalLoadButton", WorldButton("CancelLoad", downloading, "Cancel"),
                 "downloadedDataSizeText", Text("DownloadedSize", downloading),
                 "playButton", playButton, "playButtonRayInputReaction", playButton.GetComponent<RayInputReaction>());
+            foreach (Button button in card.GetComponentsInChildren<Button>(true))
+            {
+                ((RectTransform)button.transform).sizeDelta = new Vector2(80f, 36f); // small buttons: the cards of a menu page sit 200 apart
+            }
+            return item;
         }
 
         private DynamicSceneUIManager DynamicUI()
@@ -193,15 +200,32 @@ namespace Player360.Host
                 "areaTopCenterRT", Anchor(Rect("TopCenter", o), 0.5f, 1f), "areaBottomLeftRT", Anchor(Rect("BottomLeft", o), 0f, 0f),
                 "areaBottomCenterRT", Anchor(Rect("BottomCenter", o), 0.5f, 0f), "areaMiddleRT", Rect("Middle", o), "areaMiddleSmallRT", Rect("MiddleSmall", o),
                 "userMessageArea", Anchor(Rect("UserMessage", o), 0.5f, 0.1f), "debugText", Anchor((RectTransform)Text("DebugText", o).transform, 1f, 0f).GetComponent<Text>());
-            Canvas vrCanvas = Canvas("VRUI", root.transform, RenderMode.WorldSpace);
+            // the VR bar: below and in front of the user, facing them; it turns after the head and holds still while gazed at
+            GameObject vrRoot = Go("VRUI", root.transform);
+            vrRoot.SetActive(false);
+            Canvas vrCanvas = Canvas("VRCanvas", vrRoot.transform, RenderMode.WorldSpace);
             Transform v = vrCanvas.transform;
-            vrCanvas.gameObject.SetActive(false);
-            DynamicUIContainerVR vr = Add<DynamicUIContainerVR>(v.gameObject,
-                "simpleCommandButtonPrefab", ControlButton<DynamicUIElementControlButton>("VRControlButton"),
-                "playPauseButtonPrefab", ControlButton<DynamicUIElementPlayPauseButton>("VRPlayPauseButton"),
+            v.localPosition = new Vector3(0f, -1.6f, 1.35f);
+            v.localEulerAngles = new Vector3(50f, 0f, 0f);
+            Image focusFrame = Image("FocusFrame", v);
+            RectTransform bar = Rect("BottomBar", v);
+            ((RectTransform)focusFrame.transform).sizeDelta = bar.sizeDelta = new Vector2(480f, 80f);
+            Add<GridLayoutGroup>(bar.gameObject).cellSize = new Vector2(80f, 80f);
+            FollowCameraUI follower = Add<FollowCameraUI>(vrRoot, "followY", true, "flowArea", 30f);
+            DynamicUIContainerVRFocusLock focusLock = Add<DynamicUIContainerVRFocusLock>(vrRoot, "follower", follower,
+                "canvasGroupAnime", Add<SimpleCanvasGroupAnimation>(Add<CanvasGroup>(focusFrame.gameObject).gameObject));
+            Add<UIColliderSetter>(focusFrame.gameObject);
+            RayInputReaction focus = Add<RayInputReaction>(focusFrame.gameObject, "lowPriority", true);
+            focus.onRayInEvent.AddListener(focusLock.FocusOn);
+            focus.onRayOutEvent.AddListener(focusLock.FocusOff);
+            DynamicUIElementBase vrButton = ControlButton<DynamicUIElementControlButton>("VRControlButton");
+            DynamicUIElementBase vrPlayPause = ControlButton<DynamicUIElementPlayPauseButton>("VRPlayPauseButton");
+            vrButton.GetComponent<RayInputReaction>().gazeDelayClickConfirm = vrPlayPause.GetComponent<RayInputReaction>().gazeDelayClickConfirm = true;
+            DynamicUIContainerVR vr = Add<DynamicUIContainerVR>(vrRoot,
+                "simpleCommandButtonPrefab", vrButton, "playPauseButtonPrefab", vrPlayPause,
                 "playerStallIndicatorPrefab", StallIndicator(), "userMessagePrefab", UserMessage(),
                 "visualAreaCanvas", vrCanvas, "bottomBarCanvas", vrCanvas, "topBarCanvas", vrCanvas,
-                "visualAreaBottomRightCornerRT", Rect("BottomRightCorner", v), "bottomBarRT", Rect("BottomBar", v), "topBarRT", Rect("TopBar", v),
+                "visualAreaBottomRightCornerRT", Rect("BottomRightCorner", v), "bottomBarRT", bar, "topBarRT", Rect("TopBar", v),
                 "userMessageArea", Rect("UserMessage", v), "debugText", Text("DebugText", v));
             return Add<DynamicSceneUIManager>(root, "overlayContainer", overlay, "vrContainer", vr);
         }
@@ -250,6 +274,7 @@ namespace Player360.Host
             void Hotspot<T>(string key, params object[] fields) where T : HotspotElementBase
             {
                 GameObject go = Prefab("Hotspot_" + key);
+                Add<SimpleLookAtUser>(go, "lockXRotation", true); // the marker and its box face the viewer, upright
                 Canvas canvas = Canvas("Canvas", go.transform, RenderMode.WorldSpace);
                 HotspotOnOffAnimation switcher = key == nameof(HotspotType.menu) ? Add<MenuOnOffAnim>(Add<CanvasGroup>(go).gameObject) : Add<HotspotOnOffAnimation>(go);
                 Set(Add<T>(go, "canvas", canvas, "parentContainer", canvas.transform, "contentSwitcher", switcher, "triggerIconPrefab", trigger), fields);
@@ -267,10 +292,12 @@ namespace Player360.Host
             Hotspot<Hotspot_TextBoxUI>("textBox", "textBoxUIPrefab", TextBox(), "audioPointPrefab", audio);
             Hotspot<Hotspot_AudioMarkUI>("audio", "audioPointPrefab", audio);
             GameObject marker = Prefab("MarkerImage");
+            Add<SimpleLookAtUser>(marker, "lockXRotation", true);
             InteractiveTriggerUIView markerView = UnityEngine.Object.Instantiate(trigger, Canvas("Canvas", marker.transform, RenderMode.WorldSpace).transform);
             keys.Add(nameof(SimpleMarkerType.markerImage));
             elements.Add(Add<MarkerImage>(marker, "markerView", markerView));
             GameObject watermark = Prefab("MarkerText");
+            Add<SimpleLookAtUser>(watermark, "lockXRotation", true);
             keys.Add(nameof(SimpleMarkerType.markerText));
             elements.Add(Add<MarkerText>(watermark, "markerText", Text("Text", Canvas("Canvas", watermark.transform, RenderMode.WorldSpace).transform)));
             Set(define, "keys", keys.ToArray(), "elements", elements.ToArray());
@@ -395,6 +422,7 @@ namespace Player360.Host
         {
             MenuBoxUIView view = Box<MenuBoxUIView>("MenuBox", out Transform box);
             GameObject page = Prefab("MenuPage");
+            Add<CurvedLayout>(page, "m_layoutMode", UILayoutMode.Grid, "itemXDistance", 200, "itemYDistance", 160, "maxRows", 2); // the page's cards in a centred grid of at most two rows (six: two of three)
             UIPageItem pageItem = Add<UIPageItem>(page, "rectTransform", page.transform, "canvasGroup", Add<CanvasGroup>(page));
             GameObject slider = Prefab("PagingSlider");
             Button next = WorldButton("Next", slider.transform, ">"), previous = WorldButton("Previous", slider.transform, "<");

@@ -71,6 +71,8 @@ namespace Player360.Host
                 "edgeRayBlocker", Add<CanvasGroup>(Rect("EdgeRayBlocker", overlay.transform).gameObject));
             Canvas splash = OverlayCanvas("Splash");
             Image("Logo", splash.transform, Sprite("logo"));
+            Add<PanoramaVideoDemo.Imprint.VersionView>(splash.gameObject, "textUI", Text("Version", splash.transform));
+            Add<SoundEffectManager>(Add<AudioSource>(Root("SoundEffectManager")).gameObject);
             Add<SplashScript>(splash.transform.parent.gameObject, "appStartTest", Add<AppStartTest>(splash.transform.parent.gameObject), "overlayCanvasGO", splash.gameObject,
                 "textureSetter", Sphere("SplashSphere", assets.splashTexture), "multiHubSphereTexture", assets.multiHubTexture, "splashTexture", assets.splashTexture);
         }

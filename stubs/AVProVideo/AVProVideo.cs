@@ -219,7 +219,6 @@ namespace RenderHeads.Media.AVProVideo
 
         public Renderer MeshRenderer
         {
-            get { return _mesh; }
             set { _mesh = value; }
         }
 

@@ -64,9 +64,7 @@ namespace TBE
 
     public class AudioEngine
     {
-        private TBQuat listenerRotation;
-
-        public void setListenerRotation(TBQuat rotation) => listenerRotation = rotation;
+        public void setListenerRotation(TBQuat rotation) { }
     }
 
     public class AudioEngineManager : Singleton<AudioEngineManager>

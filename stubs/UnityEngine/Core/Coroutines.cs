@@ -10,7 +10,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Routine;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Wait;
         internal int m_Frame;
@@ -20,7 +19,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_Owner = owner;
-            m_Routine = routine;
             m_Stack.Push(routine);
         }
     }
@@ -74,8 +72,6 @@ namespace UnityEngine
 
         public virtual bool isDone => m_Done;
         public virtual float progress => m_Progress;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority;
 
         public event Action<AsyncOperation> completed
         {

@@ -12,8 +12,6 @@ namespace UnityEngine
         [NonSerialized] internal int m_Scene;
         [NonSerialized] Transform m_Transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, false)
         {
             m_Scene = Engine.ActiveScene;
@@ -37,7 +35,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool activeInHierarchy => m_ActiveSelf && (m_Transform.m_Parent != null ? m_Transform.m_Parent.gameObject.activeInHierarchy : m_Scene != 0);
-        public GameObject gameObject => this;
 
         internal int sceneHandle
         {

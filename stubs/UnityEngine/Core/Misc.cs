@@ -1,15 +1,13 @@
 // Stand-in for Unity's Animator, Light and TextMesh (state only, nothing is drawn or animated) and for the Android JNI
 // bridge, which exists only on Android devices: in the Editor its calls fail as Unity's do off the device.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
-        public void SetFloat(string name, float value) => m_Parameters[name] = value;
-        public void SetBool(string name, bool value) => m_Parameters[name] = value;
+        public void SetFloat(string name, float value) { }
+        public void SetBool(string name, bool value) { }
     }
 
     public sealed class Light : Behaviour

@@ -216,12 +216,6 @@ namespace UnityEngine
             if (routine != null && routine.m_Owner == owner) routine.m_Done = true;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in s_Coroutines)
-                if (co.m_Owner == owner && co.m_Routine == routine) co.m_Done = true;
-        }
-
         internal static void StopAllCoroutines(Behaviour owner)
         {
             foreach (Coroutine co in s_Coroutines)
@@ -374,11 +368,6 @@ namespace UnityEngine
             for (int n = s_PendingLoads.Count; n > 0; n--)
             {
                 var load = s_PendingLoads[0];
-                if (load.Value != null && !load.Value.allowSceneActivation)
-                {
-                    load.Value.m_Progress = 0.9f;
-                    return;
-                }
                 s_PendingLoads.RemoveAt(0);
                 LoadNow(load.Key);
                 load.Value?.Finish();

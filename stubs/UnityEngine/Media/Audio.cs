@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public enum AudioType
     {
-        UNKNOWN = 0,
         MPEG = 13,
         OGGVORBIS = 14,
         WAV = 20

@@ -33,18 +33,16 @@ namespace UnityEngine
         private Dictionary<int, object> properties = new Dictionary<int, object>();
         private HashSet<string> keywords = new HashSet<string>();
 
-        public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
         public Vector2 mainTextureOffset { get; set; }
         public int renderQueue { get; set; } = 2000;
 
-        public Material(Shader shader) => this.shader = shader;
+        public Material(Shader shader) { }
 
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
             color = source.color;
             mainTexture = source.mainTexture;
             mainTextureOffset = source.mainTextureOffset;

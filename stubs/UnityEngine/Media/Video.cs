@@ -2,7 +2,6 @@
 // count, frame rate and frame size from the MP4 header of its clip's file or its URL (file or http) and advances its
 // time while playing, raising the end and error events; no picture is decoded.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine.Video
@@ -40,8 +39,6 @@ namespace UnityEngine.Video
         private double currentTime;
         private string currentUrl;
         private VideoClip currentClip;
-        private Dictionary<ushort, float> directAudioVolume = new Dictionary<ushort, float>();
-        private Dictionary<ushort, bool> directAudioMute = new Dictionary<ushort, bool>();
 
         public VideoSource source { get; set; }
         public bool isLooping { get; set; }
@@ -133,9 +130,9 @@ namespace UnityEngine.Video
             currentTime = 0;
         }
 
-        public void SetDirectAudioVolume(ushort trackIndex, float volume) => directAudioVolume[trackIndex] = volume;
+        public void SetDirectAudioVolume(ushort trackIndex, float volume) { }
 
-        public void SetDirectAudioMute(ushort trackIndex, bool mute) => directAudioMute[trackIndex] = mute;
+        public void SetDirectAudioMute(ushort trackIndex, bool mute) { }
 
         private void Unload()
         {

@@ -1,17 +1,12 @@
 // Stand-in for Unity's uGUI graphics (Graphic, Image, RawImage, Text, VertexHelper): they hold what they show; nothing is drawn.
 // Like Unity, a change marks the graphic dirty and the rebuild after the frame's updates calls OnPopulateMesh.
-using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
     public class VertexHelper
     {
-        private readonly List<Vector3> m_Positions = new List<Vector3>();
-
-        public void Clear() { m_Positions.Clear(); }
-
-        internal void AddVert(Vector3 position) { m_Positions.Add(position); }
+        public void Clear() { }
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -43,15 +38,7 @@ namespace UnityEngine.UI
 
         public virtual void SetMaterialDirty() { }
 
-        protected virtual void OnPopulateMesh(VertexHelper vh)
-        {
-            vh.Clear();
-            Rect r = rectTransform.rect;
-            vh.AddVert(new Vector3(r.x, r.y));
-            vh.AddVert(new Vector3(r.x, r.y + r.height));
-            vh.AddVert(new Vector3(r.x + r.width, r.y + r.height));
-            vh.AddVert(new Vector3(r.x + r.width, r.y));
-        }
+        protected virtual void OnPopulateMesh(VertexHelper vh) { }
 
         private void LateUpdate()
         {

@@ -13,26 +13,16 @@ namespace UnityEngine.UI
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-        protected bool isPointerInside { get; private set; }
-        protected bool isPointerDown { get; private set; }
 
         public virtual bool IsInteractable() { return m_Interactable && CanvasGroup.Allows(transform, true); }
 
-        public virtual void OnPointerDown(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left)
-                isPointerDown = true;
-        }
+        public virtual void OnPointerDown(PointerEventData eventData) { }
 
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left)
-                isPointerDown = false;
-        }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
 
-        public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -42,7 +32,7 @@ namespace UnityEngine.UI
 
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+        public ButtonClickedEvent onClick { get { return m_OnClick; } }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
@@ -87,7 +77,7 @@ namespace UnityEngine.UI
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
         [NonSerialized] private GameObject m_Dropdown;
 
-        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } }
 
         public void Show()
         {
@@ -126,7 +116,6 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_Horizontal = true;
         [SerializeField] private bool m_Vertical = true;
         [SerializeField] private float m_ScrollSensitivity = 1f;
-        private Vector2 m_Velocity;
 
         private RectTransform viewRect { get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; } }
 
@@ -149,7 +138,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public void StopMovement() { m_Velocity = Vector2.zero; }
+        public void StopMovement() { }
 
         public virtual void OnScroll(PointerEventData data)
         {

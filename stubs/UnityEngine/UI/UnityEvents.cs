@@ -36,7 +36,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2> call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { m_Calls.Remove(call); }
         public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> c in calls) c(arg0, arg1, arg2); }
     }
 }

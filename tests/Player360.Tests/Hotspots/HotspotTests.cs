@@ -8,7 +8,6 @@ using PanoramaVideoDemo.MediaInteractive.Hotspot;
 using PanoramaVideoDemo.Playback;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -59,13 +58,6 @@ namespace Player360Tests
         public static JObject Marker(JObject media, int scene, string label)
         {
             return (JObject)Scene(media, scene)["hotspots"].First(h => (string)h["marker"]["label"] == label);
-        }
-
-        // a press on a button the user sees, as the pointer's click reaches it
-        public static void Press(Selectable target)
-        {
-            PointerEventData data = new PointerEventData(EventSystem.current);
-            ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerClickHandler);
         }
 
         public void Dispose()
@@ -195,7 +187,7 @@ namespace Player360Tests
             };
             using (HotspotSession h = new HotspotSession(changeMedia: moreCards))
             {
-                h.Command("head 80 0");
+                h.Command("head 80 10"); // a little up: the Lobby's own menu cards below are out of view
                 h.Command("click More tours");
                 h.Command("wait 1");
                 Hotspot_MenuUIManager menu = (Hotspot_MenuUIManager)HotspotSession.Hotspot("More tours");
@@ -205,7 +197,7 @@ namespace Player360Tests
                 Assert.Equal("clicked >", h.Command("click >"));
                 h.Command("wait 1");
                 Assert.Single(cards());
-                HotspotSession.Press(cards()[0].GetComponentsInChildren<Button>().First(b => b.name == "Stream"));
+                Assert.Equal("clicked Stream", h.Command("click Stream"));
                 Assert.True(h.s.RunUntilScreen("scene 30VideoScene", 30));
                 Assert.Equal(3, DataContainer.instance.selectedSceneId);
             }
