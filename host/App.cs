@@ -143,10 +143,11 @@ namespace Player360.Host
             return arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
         }
 
-        // a pointer click on the button the user sees with that label (its text, its image's sprite or its name); of several, the first in view
+        // a pointer click on the button the user sees with that label (its text, else its image's sprite) or name; of several, the first in view
         private string Click(string label)
         {
-            List<Selectable> named = Visible<Selectable>().Where(s => string.Equals(Label(s), label, StringComparison.OrdinalIgnoreCase)).ToList();
+            List<Selectable> named = Visible<Selectable>().Where(s => string.Equals(Label(s), label, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(s.gameObject.name, label, StringComparison.OrdinalIgnoreCase)).ToList();
             Selectable target = named.FirstOrDefault(s => ScreenPoint(s) != null) ?? named.FirstOrDefault();
             if (target == null)
             {
@@ -162,7 +163,13 @@ namespace Player360.Host
             {
                 return "\"" + label + "\" is disabled";
             }
-            PointerEventData data = new PointerEventData(EventSystem.current) { position = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f) };
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = ScreenPoint(target).Value };
+            List<RaycastResult> hits = new List<RaycastResult>();
+            EventSystem.current.RaycastAll(data, hits);
+            if (hits.Count == 0 || hits[0].gameObject.GetComponentInParent<Selectable>() != target)
+            {
+                return "\"" + label + "\" is covered" + (hits.Count > 0 ? " by " + hits[0].gameObject.name : string.Empty);
+            }
             ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(target.gameObject, data, ExecuteEvents.pointerClickHandler);
@@ -190,13 +197,14 @@ namespace Player360.Host
             return "clicked " + label;
         }
 
-        // where the camera shows the button: a screen point, or null when it is in a world space canvas out of view
+        // where the camera shows the button (an overlay canvas is in screen pixels): a screen point, or null when it is in a world space canvas out of view
         private static Vector3? ScreenPoint(Selectable target)
         {
             Canvas canvas = target.GetComponentInParent<Canvas>();
             if (canvas == null || canvas.renderMode != RenderMode.WorldSpace)
             {
-                return new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
+                Rect r = ((RectTransform)target.transform).rect;
+                return target.transform.TransformPoint(new Vector3(r.x + r.width / 2f, r.y + r.height / 2f, 0f));
             }
             Transform cam = Camera.main.transform;
             Vector3 local = Quaternion.Inverse(cam.rotation) * (target.transform.position - cam.position);

@@ -127,6 +127,9 @@ namespace Player360.Host
             Text size = sizeText == null ? null : Text("FileSize", root.transform);
             Button okButton = Button("OK", root.transform, out Text okLabel);
             Button cancelButton = Button("Cancel", root.transform, out Text cancelLabel);
+            ((RectTransform)root.transform).sizeDelta = new Vector2(400f, 200f); // the two answers side by side below the question
+            Anchor((RectTransform)okButton.transform, 0f, 0f);
+            Anchor((RectTransform)cancelButton.transform, 1f, 0f);
             T dialog = Add<T>(root, "onOffAnim", anim, question, questionText, ok, okButton, cancel, cancelButton,
                 okText, okLabel, cancelText, cancelLabel);
             return sizeText == null ? dialog : Set(dialog, sizeText, size);
@@ -199,7 +202,7 @@ namespace Player360.Host
                 "overlayCanvas", overlayCanvas, "areaTopLeftRT", Anchor(Rect("TopLeft", o), 0f, 1f), "areaTopRightRT", Anchor(Rect("TopRight", o), 1f, 1f),
                 "areaTopCenterRT", Anchor(Rect("TopCenter", o), 0.5f, 1f), "areaBottomLeftRT", Anchor(Rect("BottomLeft", o), 0f, 0f),
                 "areaBottomCenterRT", Anchor(Rect("BottomCenter", o), 0.5f, 0f), "areaMiddleRT", Rect("Middle", o), "areaMiddleSmallRT", Rect("MiddleSmall", o),
-                "userMessageArea", Anchor(Rect("UserMessage", o), 0.5f, 0.1f), "debugText", Anchor((RectTransform)Text("DebugText", o).transform, 1f, 0f).GetComponent<Text>());
+                "userMessageArea", Anchor(Rect("UserMessage", o), 0.5f, 0.1f), "debugText", Set(Anchor((RectTransform)Text("DebugText", o).transform, 1f, 0f).GetComponent<Text>(), "m_RaycastTarget", false));
             // the VR bar: below and in front of the user, facing them; it turns after the head and holds still while gazed at
             GameObject vrRoot = Go("VRUI", root.transform);
             vrRoot.SetActive(false);
@@ -244,13 +247,13 @@ namespace Player360.Host
         {
             GameObject root = Prefab("PlayPauseOverlay");
             return Add<DynamicUIElementPlayPauseOverlay>(root, "rawInputReaction", Add<RawScreenInputReaction>(root),
-                "centerImage", Image("CenterImage", root.transform));
+                "centerImage", Set(Image("CenterImage", root.transform), "m_RaycastTarget", false));
         }
 
         private DynamicUIElementStreamingStallIndicator StallIndicator()
         {
             GameObject root = Prefab("StallIndicator");
-            return Add<DynamicUIElementStreamingStallIndicator>(root, "indicator", Image("LoadingCircle", root.transform).gameObject);
+            return Add<DynamicUIElementStreamingStallIndicator>(root, "indicator", Image("LoadingCircle", root.transform, Sprite("loading")).gameObject);
         }
 
         private DynamicUIElementUserMessage UserMessage()

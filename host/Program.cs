@@ -12,12 +12,12 @@ namespace Player360.Host
         {
             int port = 8360;
             string persistent = null, data = null, setting = null;
-            for (int i = 0; i + 1 < args.Length; i += 2)
+            for (int i = 0; i < args.Length; i += 2)
             {
-                switch (args[i])
+                switch (i + 1 < args.Length ? args[i] : "")
                 {
                     case "--port": port = int.Parse(args[i + 1]); break;
-                    case "--persistent": persistent = args[i + 1]; break;
+                    case "--persistent": persistent = System.IO.Path.GetFullPath(args[i + 1]); break;
                     case "--data": data = args[i + 1]; break;
                     case "--setting": setting = System.IO.Path.GetFullPath(args[i + 1]); break;
                     default: Console.Error.WriteLine("unknown option " + args[i]); return 1;

@@ -65,6 +65,7 @@ namespace Player360.Host
             Add<UserRigManager>(Root("UserRig"), "cameraDefine", assets.cameraDefine, "controllerDefine", assets.controllerDefine,
                 "defaultEventSystemPrefab", assets.eventSystem);
             Canvas dialogs = OverlayCanvas("PersistantCanvas");
+            dialogs.sortingOrder = 1; // the dialogs over every scene
             Add<PersistantCanvas>(dialogs.transform.parent.gameObject, "staticParent", Rect("Dialogs", dialogs.transform), "dialogPrefab", assets.simpleDialog);
             Canvas overlay = OverlayCanvas("OverlayUI");
             Add<OverlayUIManager>(overlay.transform.parent.gameObject, "switchVRButton", Anchor((RectTransform)Button("SwitchVR", overlay.transform, "VR").transform, 1f, 0f).GetComponent<Button>(),
@@ -107,7 +108,8 @@ namespace Player360.Host
             Add<GalvaRio.ExComponent.ObjectInfo>(root);
             Add<PrepareSceneScript>(root, "apiUpdater", Add<APIUpdater>("APIUpdater", root.transform), "videoTestScript", videoTest,
                 "loadingImage", Image("LoadingImage", canvas, Sprite("loading")), "prepareController", status,
-                "backToHubButton", Button("BackToHub", canvas, "Back to hubs"), "reloadButton", Button("Reload", canvas, "Reload"),
+                "backToHubButton", Anchor((RectTransform)Button("BackToHub", canvas, "Back to hubs").transform, 0f, 0f).GetComponent<Button>(),
+                "reloadButton", Anchor((RectTransform)Button("Reload", canvas, "Reload").transform, 0f, 1f).GetComponent<Button>(),
                 "textureSetter", Sphere("PrepareSphere"), "multiHubSphereTexture", assets.multiHubTexture, "splashTexture", assets.splashTexture,
                 "sceneOpenCloseAnim", Add<MediaSceneOnOffAnim>(canvas.gameObject, "defaultOn", true, "canvasGroup", new object[] { Add<CanvasGroup>(canvas.gameObject) }),
                 "downloadDialogPrefab", assets.downloadDialog);

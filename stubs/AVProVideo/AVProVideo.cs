@@ -1,7 +1,8 @@
 // Stand-in for AVPro Video 1.x (RenderHeads.Media.AVProVideo): the MediaPlayer opens a file or URL, reads the length
-// and frame size from its MP4 header (the VideoPlayer stand-in's reader), advances its time while playing and raises
-// its events; ApplyToMesh puts the player's texture on a mesh, UpdateStereoMaterial and Helper set the stereo
-// material's camera values and keywords. No picture is decoded.
+// and frame size from its MP4 header (the VideoPlayer stand-in's reader), advances its time while playing (held, with
+// Stalled then Unstalled, while an http source's bytes received lag behind the time played) and raises its events;
+// ApplyToMesh puts the player's texture on a mesh, UpdateStereoMaterial and Helper set the stereo material's camera
+// values and keywords. No picture is decoded.
 using System.IO;
 using UnityEngine;
 using UnityEngine.Events;
@@ -94,6 +95,7 @@ namespace RenderHeads.Media.AVProVideo
         private bool playing;
         private bool finished;
         private bool started;
+        private bool stalled;
 
         public IMediaControl Control => this;
         public IMediaInfo Info => this;
@@ -133,7 +135,7 @@ namespace RenderHeads.Media.AVProVideo
                 {
                     Play();
                 }
-            });
+            }, true);
             return true;
         }
 
@@ -143,7 +145,7 @@ namespace RenderHeads.Media.AVProVideo
             media = null;
             texture = null;
             time = 0;
-            playing = finished = started = false;
+            playing = finished = started = stalled = false;
         }
 
         public void Play()
@@ -192,6 +194,15 @@ namespace RenderHeads.Media.AVProVideo
         private void Update()
         {
             if (!playing)
+            {
+                return;
+            }
+            if (stalled != (media.received < media.total && (double)media.received / media.total < time / media.length))
+            {
+                stalled = !stalled;
+                Events.Invoke(this, stalled ? MediaPlayerEvent.EventType.Stalled : MediaPlayerEvent.EventType.Unstalled, ErrorCode.None);
+            }
+            if (stalled)
             {
                 return;
             }

@@ -1,5 +1,6 @@
 // Stand-in helper for Unity's media readers: opens a plain path, a file:// URL or an http(s):// URL and reads an MP4
-// header (movie length, and the video track's frame size and frame count). Shared with the AVPro Video stand-in.
+// header (movie length, and the video track's frame size and frame count); for a streaming player it goes on counting the
+// bytes of an http source as they arrive. Shared with the AVPro Video stand-in.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -19,6 +20,7 @@ namespace UnityEngine
         internal int width, height;
         internal long frameCount;
         internal float frameRate;
+        internal long received, total;
 
         private double trackLength;
         private int trackWidth, trackHeight;
@@ -30,22 +32,27 @@ namespace UnityEngine
 
         internal static string LocalPath(string url) => url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? Uri.UnescapeDataString(url.Substring(7)) : url;
 
-        // Reads the header on a worker thread; done(media, error) runs on the main thread at the next frame.
-        internal static void Open(string url, Action<MediaFile, string> done)
+        // Reads the header on a worker thread; done(media, error) runs on the main thread at the next frame. With keepReceiving, an
+        // http source's other bytes are then read on that thread, counted in received (of total, its Content-Length).
+        internal static void Open(string url, Action<MediaFile, string> done, bool keepReceiving = false)
         {
             Task.Run(async () =>
             {
                 MediaFile media = null;
                 string error = null;
+                Stream s = null;
                 try
                 {
-                    using (Stream s = IsHttp(url) ? await http.GetStreamAsync(url) : File.OpenRead(LocalPath(url)))
-                    {
-                        media = Read(s);
-                    }
+                    HttpResponseMessage response = IsHttp(url) ? (await http.GetAsync(url, HttpCompletionOption.ResponseHeadersRead)).EnsureSuccessStatusCode() : null;
+                    s = response == null ? File.OpenRead(LocalPath(url)) : await response.Content.ReadAsStreamAsync();
+                    media = Read(s);
                     if (media == null)
                     {
                         error = "No video track found in " + url;
+                    }
+                    else if (keepReceiving && response != null)
+                    {
+                        media.total = response.Content.Headers.ContentLength ?? 0;
                     }
                 }
                 catch (Exception e)
@@ -53,12 +60,28 @@ namespace UnityEngine
                     error = e.Message;
                 }
                 Host.RunOnMainThread(() => done(media, error));
+                using (s)
+                {
+                    try
+                    {
+                        byte[] buffer = new byte[81920];
+                        for (int read; media?.total > 0 && (read = s.Read(buffer, 0, buffer.Length)) > 0;)
+                        {
+                            media.received += read;
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        // the download broke off: received stays short of total
+                    }
+                }
             });
         }
 
         private static MediaFile Read(Stream s)
         {
             byte[] h = new byte[16];
+            long offset = 0;
             while (Fill(s, h, 0, 8))
             {
                 long size = Int(h, 0, 4);
@@ -80,6 +103,7 @@ namespace UnityEngine
                         break;
                     }
                     MediaFile m = new MediaFile();
+                    m.received = offset + size;
                     m.Walk(b, 0, b.Length);
                     return m.hasVideo ? m : null;
                 }
@@ -87,6 +111,7 @@ namespace UnityEngine
                 {
                     break;
                 }
+                offset += size;
                 Skip(s, size - head);
             }
             return null;

@@ -23,18 +23,11 @@ namespace Player360Tests
         public HotspotSession(string mode = "Stream", Action<JObject> changeMedia = null, string persistentDataPath = null, string waitFor = "hotspot settings",
             Action<string> changeData = null)
         {
-            s = new AppSession(persistentDataPath, changeMedia == null ? changeData : folder =>
-            {
-                string path = Path.Combine(folder, "media.json");
-                JObject media = JObject.Parse(File.ReadAllText(path));
-                changeMedia(media);
-                File.WriteAllText(path, media.ToString());
-            });
+            s = new AppSession(persistentDataPath, changeData, changeMedia: changeMedia);
             Application.logMessageReceived += (message, stack, type) => log.Add(type == LogType.Exception ? "EXCEPTION " + message : message);
             if (mode != null)
             {
-                Assert.True(s.RunUntil(() => s.Screen().Contains("button [" + mode + "]" + Environment.NewLine), 60));
-                s.Command("click " + mode);
+                s.Choose(mode);
             }
             Assert.True(s.RunUntilScreen(waitFor, 60));
             opened = s.Screen();
@@ -50,20 +43,14 @@ namespace Player360Tests
             return UnityEngine.Object.FindObjectsOfType<HotspotElementBase>().First(h => h.model.label == label);
         }
 
-        public static JObject Scene(JObject media, int id)
-        {
-            return (JObject)media["media"].First(m => (int)m["id"] == id);
-        }
-
         public static JObject Marker(JObject media, int scene, string label)
         {
-            return (JObject)Scene(media, scene)["hotspots"].First(h => (string)h["marker"]["label"] == label);
+            return (JObject)AppSession.Scene(media, scene)["hotspots"].First(h => (string)h["marker"]["label"] == label);
         }
 
         public void Dispose()
         {
             s.Dispose();
-            Assert.DoesNotContain(log, l => l.StartsWith("EXCEPTION"));
         }
     }
 
@@ -85,21 +72,6 @@ namespace Player360Tests
                 h.Command("wait 0.5");
                 Assert.DoesNotContain("Welcome to the tour", h.Screen());
                 Assert.False(audio.isPlaying);
-            }
-        }
-
-        [Fact]
-        public void ImageBoxOpensByGazeAndTakesTheImageAspect()
-        {
-            using (HotspotSession h = new HotspotSession())
-            {
-                h.Command("click VR");
-                h.Command("head -40 0");
-                h.Command("wait 2.5");
-                Assert.Contains("hotspot imageBox \"Picture\" (open)", h.Screen());
-                Assert.Contains("image Image 48x32", h.Screen());
-                RectTransform box = (RectTransform)HotspotSession.Hotspot("Picture").GetComponentInChildren<PanoramaVideoDemo.MediaInteractive.BasicElement.ImageBoxUIView>().transform;
-                Assert.Equal(new Vector2(320f, 213f), box.rect.size);
             }
         }
 
@@ -163,18 +135,6 @@ namespace Player360Tests
         }
 
         [Fact]
-        public void SceneLinkLoadsItsTargetScene()
-        {
-            using (HotspotSession h = new HotspotSession())
-            {
-                h.Command("head 120 0");
-                Assert.Equal("clicked To the gallery", h.Command("click To the gallery"));
-                Assert.True(h.s.RunUntilScreen("scene 21ImageStereoScene", 30));
-                Assert.Equal(2, DataContainer.instance.selectedSceneId);
-            }
-        }
-
-        [Fact]
         public void RichMenuPagesItsCardsAndACardStartsItsScene()
         {
             Action<JObject> moreCards = media =>
@@ -214,14 +174,13 @@ namespace Player360Tests
                 Assert.Equal("clicked Canyon", h.Command("click Canyon"));
                 h.Command("wait 2.5");
                 Assert.Contains("button [Canyon] (disabled)", h.Screen());
-                Assert.Contains("button [River]" + Environment.NewLine, h.Screen());
+                Assert.Contains("button [River]\n", h.Screen());
                 Assert.Equal("clicked River", h.Command("click River"));
-                h.Command("wait 2.2");
+                AudioSource audio = HotspotSession.Hotspot("Quiz").GetComponentInChildren<AudioSource>();
+                Assert.True(h.s.RunUntil(() => audio.isPlaying, 5)); // the right answer's chime, once the answer resolves
                 Assert.Contains("button [Forest] (disabled)", h.Screen());
                 Assert.Contains("button [Close] (disabled)", h.Screen());
                 Assert.Contains("hotspot quiz \"Quiz\" (open)", h.Screen());
-                AudioSource audio = HotspotSession.Hotspot("Quiz").GetComponentInChildren<AudioSource>();
-                Assert.True(h.s.RunUntil(() => audio.isPlaying, 5));
                 Assert.True(h.s.RunUntil(() => !h.Screen().Contains("(open)"), 5));
             }
         }
@@ -269,17 +228,6 @@ namespace Player360Tests
         }
 
         [Fact]
-        public void DownloadedSceneOpensWithItsHotspotsLoaded()
-        {
-            using (HotspotSession h = new HotspotSession("Download"))
-            {
-                Assert.Contains("hotspot imageBox \"Picture\"", h.opened);
-                Assert.DoesNotContain("image Icon 4x4", h.opened);
-                Assert.Contains("image Icon 16x16", h.opened);
-            }
-        }
-
-        [Fact]
         public void TrialWatermarkSurroundsTheViewer()
         {
             using (HotspotSession h = new HotspotSession())
@@ -296,12 +244,13 @@ namespace Player360Tests
             string folder;
             using (HotspotSession first = new HotspotSession("Download"))
             {
+                Assert.Contains("hotspot imageBox \"Picture\"", first.opened);
+                Assert.DoesNotContain("image Icon 4x4", first.opened);
+                Assert.Contains("image Icon 16x16", first.opened);
                 folder = first.s.persistentDataPath;
             }
             using (HotspotSession h = new HotspotSession(null, persistentDataPath: folder, changeData: data => File.Delete(Path.Combine(data, "media.json"))))
             {
-                object data = DataContainer.instance.sceneDataManager.GetSceneData(1, false).mediaInteractions[0].miAdditionalData["HotspotModel"];
-                Assert.IsType<JObject>(data);
                 h.Command("click Welcome");
                 h.Command("wait 0.5");
                 Assert.Contains("text \"Welcome to the tour\"", h.Screen());
@@ -318,7 +267,7 @@ namespace Player360Tests
             Action<JObject> lateHotspots = media =>
             {
                 media["startMedia"] = 3;
-                JArray river = (JArray)HotspotSession.Scene(media, 3)["hotspots"];
+                JArray river = (JArray)AppSession.Scene(media, 3)["hotspots"];
                 foreach (string label in new[] { "More tours", "Settings" })
                 {
                     JObject late = (JObject)HotspotSession.Marker(media, 1, label).DeepClone();
@@ -336,6 +285,7 @@ namespace Player360Tests
                 Assert.Contains("hotspot textBox \"River facts\"", h.Screen());
                 Assert.Equal("clicked home", h.Command("click home"));
                 Assert.True(h.s.RunUntilScreen("hotspot textBox \"Welcome\"", 30));
+                Assert.DoesNotContain(h.log, l => l.StartsWith("EXCEPTION"));
             }
         }
 

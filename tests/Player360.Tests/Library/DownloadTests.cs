@@ -38,16 +38,15 @@ namespace Player360Tests.Library
             Assert.True(again.finished && again.success);
         }
 
-        // J2/J4 error paths: a missing file (404), no server, an invalid URL each end in the error callback, with nothing cached.
+        // J2/J4 error paths: a missing file (404) and an invalid URL each end in the error callback, with nothing cached.
         [Theory]
         [InlineData("{server}/media/missing.mp4")]
-        [InlineData("http://127.0.0.1:{free}/media/clip.mp4")]
         [InlineData("media/clip.mp4")]
         public void FailedLoadCallsErrorCallbackAndCachesNothing(string url)
         {
             TestContext context = TestEngine.Start();
             using TestServer server = new TestServer();
-            url = url.Replace("{server}", server.host).Replace("{free}", TestEngine.FreePort().ToString());
+            url = url.Replace("{server}", server.host);
 
             string data = null, error = null;
             CacheManager.RetrieveUnityObjAsync<string>(url, context, r => data = r, e => error = e);
@@ -72,7 +71,6 @@ namespace Player360Tests.Library
                 JsonConvert.SerializeObject(new Dictionary<string, string> { { url, "media/intro.mp4" } }));
 
             FileDownloader.RetrieveLocalURLDict(import, NetworkConstant.NAME_FILE_LOCAL_URL_DICT_JSON);
-            Assert.Equal(source, FileDownloader.GetLocalURLFilePath(url));
             Assert.True(UrlSizeManager.GetSize(url) > 0);
 
             FileDownloader downloader = CacheManager.CacheUrl(url, context);

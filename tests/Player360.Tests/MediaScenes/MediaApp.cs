@@ -2,40 +2,22 @@ using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Xunit;
 
 namespace Player360Tests
 {
     // The app from the README's start, past the prepare dialog's choice, with the sample data changed first if asked.
     internal static class MediaApp
     {
-        public static AppSession Start(Action<string> changeData = null, string choice = "Stream")
+        public static AppSession Start(Action<JObject> changeMedia = null, string choice = "Stream", Action<string> changeData = null)
         {
-            AppSession s = new AppSession(changeData: changeData);
-            Assert.True(s.RunUntilScreen("button [" + choice + "]\n", 60));
-            s.Command("click " + choice);
-            return s;
+            return new AppSession(changeData: changeData, changeMedia: changeMedia).Choose(choice);
         }
 
-        // media.json with each (from, to) pair replaced
-        public static Action<string> Media(params string[] pairs)
+        // River (3) as the start scene, its side clip not opening by itself (it would pause the video)
+        public static void River(JObject media)
         {
-            return folder =>
-            {
-                string file = Path.Combine(folder, "media.json");
-                string text = File.ReadAllText(file);
-                for (int i = 0; i < pairs.Length; i += 2)
-                {
-                    Assert.Contains(pairs[i], text);
-                    text = text.Replace(pairs[i], pairs[i + 1]);
-                }
-                File.WriteAllText(file, text);
-            };
-        }
-
-        public static Action<string> StartAt(int sceneId, params string[] pairs)
-        {
-            return Media(new[] { "\"startMedia\": 1", "\"startMedia\": " + sceneId }.Concat(pairs).ToArray());
+            media["startMedia"] = 3;
+            AppSession.Scene(media, 3)["hotspots"][2]["marker"]["autoplay"] = false;
         }
 
         // the player's line on the screen: "player 1.2/6.0s playing"

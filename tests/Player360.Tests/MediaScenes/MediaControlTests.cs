@@ -1,13 +1,19 @@
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Player360Tests
 {
     public class MediaControlTests
     {
+        // River's commands, and one without a button (playContinue) that must leave the streaming scene whole.
         [Fact]
         public void ControlButtonsBuiltFromTheSceneCommands()
         {
-            using AppSession s = MediaApp.Start(MediaApp.StartAt(3, "\"autoplay\": true", "\"autoplay\": false"));
+            using AppSession s = MediaApp.Start(media =>
+            {
+                MediaApp.River(media);
+                ((JArray)AppSession.Scene(media, 3)["controls"]).Add(new JObject { ["type"] = "playContinue" });
+            });
             Assert.True(s.RunUntil(() => MediaApp.Player(s).EndsWith("playing")));
             string flat = s.Screen();
             Assert.Contains("button [back]\nbutton [forward]\nbutton [home]\nimage CenterImage play", flat);
@@ -18,18 +24,9 @@ namespace Player360Tests
         }
 
         [Fact]
-        public void CommandWithoutAButtonLeavesTheStreamingSceneWhole()
-        {
-            using AppSession s = MediaApp.Start(MediaApp.StartAt(3, "\"autoplay\": true", "\"autoplay\": false",
-                "\"targetMediaId\": 4, \"playBackPosition\": 0, \"audioVolume\": 100}}", "\"targetMediaId\": 4, \"playBackPosition\": 0, \"audioVolume\": 100}}, {\"type\": \"playContinue\"}"));
-            Assert.True(s.RunUntil(() => MediaApp.Player(s).EndsWith("playing")));
-            Assert.Contains("button [back]\nbutton [forward]\nbutton [home]", s.Screen());
-        }
-
-        [Fact]
         public void CenterTapStaysLockedWhileAWebLinkIsOpenAfterAReplay()
         {
-            using AppSession s = MediaApp.Start(MediaApp.StartAt(4));
+            using AppSession s = MediaApp.Start(media => media["startMedia"] = 4);
             Assert.True(s.RunUntil(() => MediaApp.Player(s).EndsWith("end")));
             MediaApp.Tap(s);
             Assert.True(s.RunUntilScreen("hotspot externalLink \"Canyon info\"\n"));

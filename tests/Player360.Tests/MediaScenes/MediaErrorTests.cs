@@ -10,32 +10,23 @@ namespace Player360Tests
         [InlineData(20000, 100)]
         public void ImageThatCannotBeShownReports510(int width, int height)
         {
-            using AppSession s = MediaApp.Start(folder => File.WriteAllBytes(Path.Combine(folder, "media", "pano-101.png"),
+            using AppSession s = MediaApp.Start(changeData: folder => File.WriteAllBytes(Path.Combine(folder, "media", "pano-101.png"),
                 width > 0 ? TestEngine.Png(width, height) : new byte[] { 1, 2, 3 }));
             Assert.True(s.RunUntilScreen("text \"This image can't be shown.\""));
             Assert.DoesNotContain("sphere MediaMesh", s.Screen());
-            Assert.True(s.RunUntil(() => Report(s).Contains("\"errorCode\":\"510\"")));
+            Assert.True(s.RunUntil(() => s.Reports().Contains("\"errorCode\":\"510\"")));
         }
 
         [Fact]
         public void VideoThatCannotBePlayedReports522()
         {
-            using AppSession s = MediaApp.Start(folder =>
-            {
-                MediaApp.StartAt(3)(folder);
-                File.WriteAllText(Path.Combine(folder, "media", "video-103_fhd.mp4"), "not a video");
-            });
+            using AppSession s = MediaApp.Start(media => media["startMedia"] = 3,
+                changeData: folder => File.WriteAllText(Path.Combine(folder, "media", "video-103_fhd.mp4"), "not a video"));
             Assert.True(s.RunUntilScreen("text \"This video can't be played.\""));
             string screen = s.Screen();
             Assert.Contains("s error", screen);
             Assert.DoesNotContain("hotspot ", screen);
-            Assert.True(s.RunUntil(() => Report(s).Contains("\"errorCode\":\"522\"")));
-        }
-
-        private static string Report(AppSession s)
-        {
-            string file = Path.Combine(s.persistentDataPath, "ContentServerReports.log");
-            return File.Exists(file) ? File.ReadAllText(file) : string.Empty;
+            Assert.True(s.RunUntil(() => s.Reports().Contains("\"errorCode\":\"522\"")));
         }
     }
 }

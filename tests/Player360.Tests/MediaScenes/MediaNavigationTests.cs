@@ -12,6 +12,7 @@ namespace Player360Tests
             Assert.True(s.RunUntilScreen("button [forward]"));
             s.Command("click forward");
             Assert.True(s.RunUntilScreen("scene 21ImageStereoScene"));
+            Assert.True(s.RunUntilScreen("sphere MediaMesh 64x64"));
             Assert.True(s.RunUntilScreen("button [back]"));
             Assert.Equal(2, DataContainer.instance.selectedSceneId);
             s.Command("click back");
@@ -60,7 +61,7 @@ namespace Player360Tests
         [Fact]
         public void EnteringAResetSceneClearsTheWatchCounts()
         {
-            using AppSession s = MediaApp.Start(MediaApp.Media("\"targetMediaId\": 2, \"playBackPosition\"", "\"targetMediaId\": 5, \"playBackPosition\""));
+            using AppSession s = MediaApp.Start(media => AppSession.Scene(media, 1)["controls"][0]["attr"]["targetMediaId"] = 5);
             Assert.True(s.RunUntilScreen("button [forward]"));
             Assert.True(s.RunUntil(() => MediaApp.WatchCount(s, 1) == 1));
             s.Command("click forward");
@@ -73,8 +74,11 @@ namespace Player360Tests
         [Fact]
         public void CommandToTheSameSceneReplaysItInPlace()
         {
-            using AppSession s = MediaApp.Start(MediaApp.StartAt(3, "\"autoplay\": true", "\"autoplay\": false",
-                "\"targetMediaId\": 4, \"playBackPosition\"", "\"targetMediaId\": 3, \"playBackPosition\""));
+            using AppSession s = MediaApp.Start(media =>
+            {
+                MediaApp.River(media);
+                AppSession.Scene(media, 3)["controls"][3]["attr"]["targetMediaId"] = 3;
+            });
             Assert.True(s.RunUntilScreen("player 2."));
             MediaSceneScriptBase scene = MediaSceneScriptBase.currentScene;
             s.Command("click forward");
@@ -86,7 +90,7 @@ namespace Player360Tests
         [Fact]
         public void DebugRefreshRestartsTheHub()
         {
-            using AppSession s = MediaApp.Start(MediaApp.Media("\"debug\": false", "\"debug\": true"));
+            using AppSession s = MediaApp.Start(media => media["debug"] = true);
             Assert.True(s.RunUntilScreen("button [debugRefresh]"));
             s.Command("click debugRefresh");
             Assert.True(s.RunUntilScreen("scene 10Prepare"));

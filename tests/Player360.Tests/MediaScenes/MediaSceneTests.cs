@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using PanoramaVideoDemo;
 using PanoramaVideoDemo.Playback;
 using RenderHeads.Media.AVProVideo;
@@ -9,24 +10,15 @@ namespace Player360Tests
     public class MediaSceneTests
     {
         [Fact]
-        public void ImagesShownWithTheirSize()
-        {
-            using AppSession s = MediaApp.Start();
-            Assert.True(s.RunUntilScreen("sphere MediaMesh 64x32"));
-            s.Command("click forward");
-            Assert.True(s.RunUntilScreen("scene 21ImageStereoScene"));
-            Assert.True(s.RunUntilScreen("sphere MediaMesh 64x64"));
-        }
-
-        [Fact]
         public void VideoPlaysPausesAndReachesItsEndAction()
         {
-            using AppSession s = MediaApp.Start(MediaApp.StartAt(3, "\"autoplay\": true", "\"autoplay\": false"));
+            using AppSession s = MediaApp.Start(MediaApp.River);
             Assert.True(s.RunUntilScreen("player 1."));
             Assert.Contains("sphere MediaMesh 256x128", s.Screen());
             MediaApp.Tap(s);
             string paused = MediaApp.Player(s);
             Assert.EndsWith("paused", paused);
+            s.Command("drag 200 0"); // a drag turns the view, it doesn't toggle play
             s.Command("wait 1");
             Assert.Equal(paused, MediaApp.Player(s));
             MediaApp.Tap(s);
@@ -38,8 +30,13 @@ namespace Player360Tests
         [Fact]
         public void LinkedVideoStartsAtTheLinkStartTime()
         {
-            using AppSession s = MediaApp.Start(MediaApp.Media("\"attributes\": {\"targetMediaId\": 2, \"startTime\": 0}",
-                "\"attributes\": {\"targetMediaId\": 3, \"startTime\": 3}", "\"autoplay\": true", "\"autoplay\": false"));
+            using AppSession s = MediaApp.Start(media =>
+            {
+                AppSession.Scene(media, 3)["hotspots"][2]["marker"]["autoplay"] = false;
+                JToken link = AppSession.Scene(media, 1)["hotspots"][6]["attributes"];
+                link["targetMediaId"] = 3;
+                link["startTime"] = 3;
+            });
             Assert.True(s.RunUntilScreen("hotspot mediaLink"));
             s.Command("head 90 0");
             s.Command("click To the gallery");
@@ -50,7 +47,7 @@ namespace Player360Tests
         [Fact]
         public void VideoPausesWhileTheAppLosesFocus()
         {
-            using AppSession s = MediaApp.Start(MediaApp.StartAt(3, "\"autoplay\": true", "\"autoplay\": false"));
+            using AppSession s = MediaApp.Start(MediaApp.River);
             Assert.True(s.RunUntilScreen("player 1."));
             UnityEngine.Host.SetFocus(false);
             s.Command("wait 0.2");
@@ -66,7 +63,11 @@ namespace Player360Tests
         [Fact]
         public void VideoWhoseEndActionIsItselfLoops()
         {
-            using AppSession s = MediaApp.Start(MediaApp.StartAt(3, "\"autoplay\": true", "\"autoplay\": false", "\"endAction\": 4", "\"endAction\": 3"));
+            using AppSession s = MediaApp.Start(media =>
+            {
+                MediaApp.River(media);
+                AppSession.Scene(media, 3)["endAction"] = 3;
+            });
             Assert.True(s.RunUntilScreen("player 5."));
             Assert.True(s.RunUntilScreen("player 1."));
             Assert.EndsWith("playing", MediaApp.Player(s));
@@ -76,7 +77,7 @@ namespace Player360Tests
         [Fact]
         public void SpatialAudioFollowsTheDownloadedVideo()
         {
-            using AppSession s = MediaApp.Start(MediaApp.StartAt(4), "Download");
+            using AppSession s = MediaApp.Start(media => media["startMedia"] = 4, "Download");
             Assert.True(s.RunUntil(() => MediaApp.Player(s).EndsWith("playing"), 60));
             s.Command("wait 0.5");
             FBSpatialAudioFollowController follower = Object.FindObjectOfType<FBSpatialAudioFollowController>();

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using GalvaRio.Network;
 using Newtonsoft.Json.Linq;
@@ -17,17 +16,10 @@ namespace Player360Tests
         // The app from its start to the open Lobby, the start scene downloaded or streamed (startChoice null: no start dialog).
         public static AppSession Lobby(string startChoice, Action<JObject> changeMedia = null, string persistentDataPath = null, int port = 0)
         {
-            AppSession s = new AppSession(persistentDataPath, port: port, changeData: changeMedia == null ? (Action<string>)null : folder =>
-            {
-                string file = Path.Combine(folder, "media.json");
-                JObject media = JObject.Parse(File.ReadAllText(file));
-                changeMedia(media);
-                File.WriteAllText(file, media.ToString());
-            });
+            AppSession s = new AppSession(persistentDataPath, port: port, changeMedia: changeMedia);
             if (startChoice != null)
             {
-                Assert.True(s.RunUntilScreen("button [" + startChoice + "]"));
-                Click(s, startChoice, () => s.Screen().StartsWith("scene 20ImageScene"));
+                s.Choose(startChoice);
             }
             Assert.True(s.RunUntil(() => MediaSceneScriptBase.currentScene != null && MediaSceneScriptBase.currentScene.isOpen));
             Assert.True(s.RunUntil(() => UnityEngine.Object.FindObjectOfType<MenuMediaListManager>().GetComponent<UnityEngine.CanvasGroup>().interactable));
@@ -35,10 +27,11 @@ namespace Player360Tests
             return s;
         }
 
-        // Clicks (again while the menu still fades in) until the click has its effect.
+        // Clicks once, then runs until the click has its effect.
         public static void Click(AppSession s, string label, Func<bool> done)
         {
-            Assert.True(s.RunUntil(() => { s.Command("click " + label); return done(); }), "click " + label);
+            Assert.Equal("clicked " + label, s.Command("click " + label));
+            Assert.True(s.RunUntil(done), "click " + label);
         }
 
         public static MenuMediaItem[] Cards()
@@ -61,12 +54,6 @@ namespace Player360Tests
             return CacheManager.IsFileCached(DataContainer.instance.sceneDataManager.GetMediaSourceMainUrl(Scene(sceneId).mediaSourceId));
         }
 
-        public static string Reports(AppSession s)
-        {
-            string file = Path.Combine(s.persistentDataPath, "ContentServerReports.log");
-            return File.Exists(file) ? File.ReadAllText(file) : string.Empty;
-        }
-
         public static void Download(AppSession s, MenuMediaItem card)
         {
             Click(s, "Download", () => card.currentStatus == Status.Downloading);
@@ -82,13 +69,13 @@ namespace Player360Tests
             using AppSession s = MenuApp.Lobby("Download");
             MenuMediaItem river = MenuApp.Card("River");
             Assert.True(s.RunUntil(() => river.currentStatus == Status.NotDownloaded));
-            Assert.Contains("image Background 32x16\ntext \"1 MB\"\nbutton [Download]\nbutton [Stream]\ntext \"River\"\ntext \"A mono 360 video", s.Screen().Replace("\r", ""));
+            Assert.Contains("image Background 32x16\ntext \"1 MB\"\nbutton [Download]\nbutton [Stream]\ntext \"River\"\ntext \"A mono 360 video", s.Screen());
 
             MenuApp.Click(s, "Download", () => river.currentStatus == Status.Downloading);
-            Assert.Contains("text \"0%\"\nbutton [Cancel]\ntext \"0 / \"", s.Screen().Replace("\r", ""));
+            Assert.Contains("text \"0%\"\nbutton [Cancel]\ntext \"0 / \"", s.Screen());
             Assert.True(s.RunUntil(() => river.currentStatus == Status.Downloaded));
 
-            Assert.Contains("button [Delete]\nbutton [Play]\ntext \"River\"", s.Screen().Replace("\r", ""));
+            Assert.Contains("button [Delete]\nbutton [Play]\ntext \"River\"", s.Screen());
             Assert.True(DataContainer.instance.sceneDataManager.IsScenePlayable(MenuApp.Scene(3)) && MenuApp.Scene(3).userDownloaded && MenuApp.Cached(3));
         }
 
@@ -134,7 +121,7 @@ namespace Player360Tests
             MenuApp.Download(s, river);
 
             MenuApp.Click(s, "Delete", () => river.currentStatus == Status.NotDownloaded);
-            Assert.Contains("button [Download]\nbutton [Stream]\ntext \"River\"", s.Screen().Replace("\r", ""));
+            Assert.Contains("button [Download]\nbutton [Stream]\ntext \"River\"", s.Screen());
             Assert.False(MenuApp.Cached(3) || MenuApp.Scene(3).userDownloaded);
             Assert.True(MenuApp.Cached(1) && DataContainer.instance.sceneDataManager.IsScenePlayable(MenuApp.Scene(1)));
         }
@@ -144,11 +131,16 @@ namespace Player360Tests
         [Fact]
         public void UpdateDownloadsTheNewVersion()
         {
-            AppSession first = MenuApp.Lobby("Download");
-            MenuApp.Download(first, MenuApp.Card("River"));
-            string oldVideo = DataContainer.instance.sceneDataManager.GetMediaSourceMainUrl(MenuApp.Scene(3).mediaSourceId);
-            first.Command("wait 1");
-            first.Dispose();
+            string oldVideo, persistentDataPath;
+            int port;
+            using (AppSession first = MenuApp.Lobby("Download"))
+            {
+                MenuApp.Download(first, MenuApp.Card("River"));
+                oldVideo = DataContainer.instance.sceneDataManager.GetMediaSourceMainUrl(MenuApp.Scene(3).mediaSourceId);
+                first.Command("wait 1");
+                persistentDataPath = first.persistentDataPath;
+                port = first.port;
+            }
 
             using AppSession s = MenuApp.Lobby(null, media =>
             {
@@ -158,10 +150,10 @@ namespace Player360Tests
                 {
                     quality.Value = quality.Name == "raw" ? "{host}/media/hub-901.png" : "";
                 }
-            }, first.persistentDataPath, first.port);
+            }, persistentDataPath, port);
             MenuMediaItem card = MenuApp.Card("River");
             Assert.True(s.RunUntil(() => card.currentStatus == Status.NeedUpdate));
-            Assert.Contains("button [Update]\nbutton [Stream]\ntext \"River\"", s.Screen().Replace("\r", ""));
+            Assert.Contains("button [Update]\nbutton [Stream]\ntext \"River\"", s.Screen());
 
             MenuApp.Click(s, "Update", () => card.currentStatus == Status.Downloading);
             Assert.True(s.RunUntil(() => card.currentStatus == Status.Downloaded));
@@ -181,7 +173,7 @@ namespace Player360Tests
             s.Command("wait 1");
             Assert.Equal(Status.NotDownloaded, river.currentStatus);
             Assert.False(DataContainer.instance.sceneDataManager.IsSceneDownloading(3) || MenuApp.Scene(3).userDownloaded);
-            Assert.Contains("button [Download]\nbutton [Stream]\ntext \"River\"", s.Screen().Replace("\r", ""));
+            Assert.Contains("button [Download]\nbutton [Stream]\ntext \"River\"", s.Screen());
         }
 
         // The menu goes with its scene: its cards are pooled ("MenuCard") and the Lobby's menu takes them again on return.
@@ -233,7 +225,7 @@ namespace Player360Tests
             Assert.DoesNotContain("[Stream]", s.Screen());
 
             MenuApp.Download(s, river);
-            Assert.Contains("button [Play]\ntext \"River\"", s.Screen().Replace("\r", ""));
+            Assert.Contains("button [Play]\ntext \"River\"", s.Screen());
             Assert.DoesNotContain("[Delete]", s.Screen());
         }
     }
@@ -254,7 +246,7 @@ namespace Player360Tests
             Assert.True(s.RunUntilScreen("There is not enough free storage on this device."));
             Assert.True(s.RunUntil(() => river.currentStatus == Status.NotDownloaded));
             Assert.False(MenuApp.Cached(3));
-            Assert.True(s.RunUntil(() => MenuApp.Reports(s).Contains("\"errorCode\":\"1\"")));
+            Assert.True(s.RunUntil(() => s.Reports().Contains("\"errorCode\":\"1\"")));
         }
 
         // A file of the scene is missing on the server (error 203): reported, the card offers the download again.
@@ -274,8 +266,8 @@ namespace Player360Tests
             MenuApp.Click(s, "Download", () => river.currentStatus == Status.Downloading);
             Assert.True(s.RunUntil(() => river.currentStatus == Status.NotDownloaded));
             Assert.False(DataContainer.instance.sceneDataManager.IsScenePlayable(MenuApp.Scene(3)) || MenuApp.Scene(3).userDownloaded);
-            Assert.True(s.RunUntil(() => MenuApp.Reports(s).Contains("\"errorCode\":\"203\"")));
-            Assert.Contains("MenuMediaItem media id=3", MenuApp.Reports(s));
+            Assert.True(s.RunUntil(() => s.Reports().Contains("\"errorCode\":\"203\"")));
+            Assert.Contains("MenuMediaItem media id=3", s.Reports());
         }
     }
 }

@@ -21,16 +21,15 @@ namespace Player360Tests
         {
             using (AppSession session = new AppSession(appSettingFile: MultiHubSetting()))
             {
-                Assert.True(session.RunUntilScreen("button [Second Hub]" + Environment.NewLine + "image Icon 16x16"), session.Screen());
+                Assert.True(session.RunUntilScreen("button [Second Hub]\nimage Icon 16x16"), session.Screen());
                 string library = session.Screen();
                 Assert.Contains("scene 05ProjectLibrary", library);
                 Assert.Contains("text \"Choose a project\"", library);
-                Assert.Contains("button [Sample Tour]" + Environment.NewLine + "image Icon 16x16", library);
+                Assert.Contains("button [Sample Tour]\nimage Icon 16x16", library);
                 Assert.False(string.IsNullOrEmpty(DataContainer.instance.registryData.registrationCode));
 
                 session.Command("click Second Hub");
-                Assert.True(session.RunUntilScreen("button [Stream]" + Environment.NewLine), session.Screen());
-                session.Command("click Stream");
+                session.Choose("Stream");
                 Assert.True(session.RunUntilScreen("hotspot textBox \"Hello\""), session.Screen());
                 Assert.Contains("scene 20ImageScene", session.Screen());
                 Assert.True(File.Exists(Path.Combine(session.persistentDataPath, "SceneData", "SceneList_Second_Hub.json")));

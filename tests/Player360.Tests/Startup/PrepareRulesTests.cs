@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Newtonsoft.Json.Linq;
 using PanoramaVideoDemo;
 using PanoramaVideoDemo.Model;
 using PanoramaVideoDemo.ScenePrepare;
@@ -16,12 +17,13 @@ namespace Player360Tests
         [Fact]
         public void MediaWithoutHotspotsOrControlsStarts()
         {
-            using AppSession s = new AppSession(changeData: data => StartupTests.EditMedia(data, lobby =>
+            using AppSession s = new AppSession(changeMedia: media =>
             {
-                lobby.Remove("hotspots");
-                lobby.Remove("controls");
-            }));
-            StartupTests.Choose(s);
+                AppSession.Scene(media, 1).Remove("hotspots");
+                AppSession.Scene(media, 1).Remove("controls");
+            });
+            s.Choose("Download");
+            Assert.True(s.RunUntilScreen("sphere MediaMesh 64x32"));
             Assert.DoesNotContain("button [forward]", s.Screen());
             Assert.Empty(DataContainer.instance.sceneDataManager.GetStartSceneData().mediaInteractions);
         }
@@ -52,14 +54,14 @@ namespace Player360Tests
         public void DebugReloadRestartsOnce()
         {
             string persistent;
-            Action<string> debugHub = data => StartupTests.EditMedia(data, root => root["debug"] = true, -1);
-            using (AppSession first = new AppSession(changeData: debugHub))
+            Action<JObject> debugHub = media => media["debug"] = true;
+            using (AppSession first = new AppSession(changeMedia: debugHub))
             {
                 Assert.True(first.RunUntilScreen("button [Download]"));
                 Assert.True(first.RunUntil(() => File.ReadAllText(Path.Combine(first.persistentDataPath, "HubSetting.json")).Contains("\"debugMode\": true")));
                 persistent = first.persistentDataPath;
             }
-            using AppSession s = new AppSession(persistent, debugHub);
+            using AppSession s = new AppSession(persistent, changeMedia: debugHub);
             Assert.True(s.RunUntilScreen("button [Download]"));
             int loads = 0;
             Action<Scene, LoadSceneMode> counter = (scene, mode) => loads += scene.name == "10Prepare" ? 1 : 0;
@@ -67,7 +69,7 @@ namespace Player360Tests
             try
             {
                 Assert.Equal("clicked Reload", s.Command("click Reload"));
-                s.RunUntil(() => loads > 1, 2);
+                s.app.Step(60);
                 Assert.Equal(1, loads);
             }
             finally

@@ -1,9 +1,10 @@
 using System;
-using System.IO;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using PanoramaVideoDemo;
 using Xunit;
 
@@ -12,15 +13,9 @@ namespace Player360Tests
     // The prepare screen's error paths: the error dialog, the report to /api/device/report, offline mode or quit.
     public class StartupErrorTests
     {
-        private static string Reports(AppSession s)
-        {
-            string file = Path.Combine(s.persistentDataPath, "ContentServerReports.log");
-            return File.Exists(file) ? File.ReadAllText(file) : string.Empty;
-        }
-
         private static void CloseApp(AppSession s)
         {
-            Assert.True(s.RunUntilScreen("button [Close app]" + Environment.NewLine));
+            Assert.True(s.RunUntilScreen("button [Close app]\n"));
             s.Command("click Close app");
             Assert.True(s.RunUntil(() => s.app.hasQuit, 5));
         }
@@ -42,7 +37,8 @@ namespace Player360Tests
             string persistent;
             using (AppSession first = new AppSession())
             {
-                StartupTests.Choose(first);
+                first.Choose("Download");
+                Assert.True(first.RunUntilScreen("sphere MediaMesh 64x32"));
                 persistent = first.persistentDataPath;
             }
             using AppSession second = new AppSession(persistent);
@@ -59,14 +55,14 @@ namespace Player360Tests
         [InlineData(911, 120)]
         public void ServerAnswerFailureIsReportedAndQuits(int serverCode, int errorCode)
         {
-            using AppSession s = new AppSession(changeData: data => StartupTests.EditMedia(data, root =>
+            using AppSession s = new AppSession(changeMedia: media =>
             {
-                root["success"] = false;
-                root["code"] = serverCode;
-            }, -1));
+                media["success"] = false;
+                media["code"] = serverCode;
+            });
             Assert.True(s.RunUntilScreen("button [Close app]"));
             Assert.Contains("text \"Something went wrong. Please try again later.\"", s.Screen());
-            Assert.True(s.RunUntil(() => Reports(s).Contains("\"errorCode\":\"" + errorCode + "\"")));
+            Assert.True(s.RunUntil(() => s.Reports().Contains("\"errorCode\":\"" + errorCode + "\"")));
             CloseApp(s);
         }
 
@@ -75,11 +71,12 @@ namespace Player360Tests
         public void FailedFileIsReportedOnce()
         {
             TcpListener slowHost = SlowHost();
-            using AppSession s = new AppSession(changeData: data => StartupTests.EditMedia(data, forest =>
+            using AppSession s = new AppSession(changeMedia: media =>
             {
+                JObject forest = AppSession.Scene(media, 5);
                 forest["source"]["raw"] = "{host}/media/gone-905.png";
                 forest["spatialAudioMedia"] = "http://127.0.0.1:" + ((IPEndPoint)slowHost.LocalEndpoint).Port + "/media/slow-906.wav";
-            }, 4));
+            });
             try
             {
                 Assert.True(s.RunUntilScreen("button [Download]"));
@@ -93,7 +90,8 @@ namespace Player360Tests
                     fails++;
                     failCode = code;
                 });
-                s.RunUntil(() => fails > 1, 2);
+                Assert.True(s.RunUntil(() => fails > 0));
+                s.app.Step(60);
                 Assert.Equal(1, fails);
                 Assert.Equal(203, failCode);
                 Assert.True(scenes.IsSceneDownloading(5));
@@ -111,11 +109,13 @@ namespace Player360Tests
             listener.Start();
             new Thread(() =>
             {
+                List<TcpClient> clients = new List<TcpClient>();
                 try
                 {
                     while (true)
                     {
                         TcpClient client = listener.AcceptTcpClient();
+                        clients.Add(client);
                         NetworkStream stream = client.GetStream();
                         byte[] buffer = new byte[4096];
                         bool head = Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)).StartsWith("HEAD");
@@ -130,6 +130,10 @@ namespace Player360Tests
                 catch (Exception)
                 {
                     // stopped
+                }
+                finally
+                {
+                    clients.ForEach(c => c.Close());
                 }
             }) { IsBackground = true }.Start();
             return listener;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using PanoramaVideoDemo;
 using PanoramaVideoDemo.Model;
 using Xunit;
@@ -11,33 +10,13 @@ namespace Player360Tests
     // The start-up path as the host runs it: splash, prepare screen, API data, download or stream, the start scene.
     public class StartupTests
     {
-        // Changes a media item of the content server's data (0: the start scene Lobby; -1: the root).
-        internal static void EditMedia(string dataFolder, Action<JObject> edit, int index = 0)
-        {
-            string file = Path.Combine(dataFolder, "media.json");
-            JObject root = JObject.Parse(File.ReadAllText(file));
-            edit(index < 0 ? root : (JObject)root["media"][index]);
-            File.WriteAllText(file, root.ToString());
-        }
-
-        // Answers the prepare screen's dialog (once it shows the size) with "Download" or "Stream"; the start scene shows.
-        internal static void Choose(AppSession s, string answer = "Download")
-        {
-            Assert.True(s.RunUntil(() =>
-            {
-                string screen = s.Screen();
-                return screen.Contains("text \"Download size: 1 MB\"") && screen.Contains("button [" + answer + "]" + Environment.NewLine);
-            }));
-            Assert.Equal("clicked " + answer, s.Command("click " + answer));
-            Assert.True(s.RunUntilScreen("scene 20ImageScene"));
-            Assert.True(s.RunUntilScreen("sphere MediaMesh 64x32"));
-        }
-
         [Fact]
         public void DownloadChosenReachesStartScene()
         {
             using AppSession s = new AppSession();
-            Choose(s);
+            Assert.True(s.RunUntilScreen("text \"Download size: 1 MB\""));
+            s.Choose("Download");
+            Assert.True(s.RunUntilScreen("sphere MediaMesh 64x32"));
             SceneDataModel start = DataContainer.instance.sceneDataManager.GetStartSceneData();
             Assert.Equal("Lobby", start.name);
             Assert.True(start.userDownloaded);
@@ -50,7 +29,8 @@ namespace Player360Tests
         public void StreamChosenReachesStartSceneWithoutDownload()
         {
             using AppSession s = new AppSession();
-            Choose(s, "Stream");
+            s.Choose("Stream");
+            Assert.True(s.RunUntilScreen("sphere MediaMesh 64x32"));
             SceneDataModel start = DataContainer.instance.sceneDataManager.GetStartSceneData();
             Assert.True(DataContainer.instance.selectedSceneStreaming);
             Assert.False(start.userDownloaded);
@@ -64,7 +44,8 @@ namespace Player360Tests
             int port;
             using (AppSession first = new AppSession())
             {
-                Choose(first);
+                first.Choose("Download");
+                Assert.True(first.RunUntilScreen("sphere MediaMesh 64x32"));
                 persistent = first.persistentDataPath;
                 port = first.port;
             }

@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using Player360.Host;
+using Xunit;
 
 namespace Player360Tests
 {
@@ -14,23 +17,52 @@ namespace Player360Tests
         public readonly int port;
 
         // persistentDataPath: reuse a folder for a restart; data: a copy of the sample data the test may change first;
-        // appSettingFile: another app setting than Resources/AppSetting.json (e.g. multi-hub); port: the same server address for a restart.
-        public AppSession(string persistentDataPath = null, Action<string> changeData = null, string appSettingFile = null, int port = 0)
+        // appSettingFile: another app setting than Resources/AppSetting.json (e.g. multi-hub); port: the same server address for a restart;
+        // changeMedia: an edit of the copied media.json (its root object).
+        public AppSession(string persistentDataPath = null, Action<string> changeData = null, string appSettingFile = null, int port = 0, Action<JObject> changeMedia = null)
         {
             this.port = port > 0 ? port : TestEngine.FreePort();
             this.persistentDataPath = persistentDataPath ?? TestEngine.NewFolder("persistent");
-            if (changeData != null)
+            if (changeData != null || changeMedia != null)
             {
                 dataFolder = TestEngine.NewFolder("data");
                 CopyFolder(Path.Combine(AppContext.BaseDirectory, "data"), dataFolder);
-                changeData(dataFolder);
+                changeData?.Invoke(dataFolder);
+                if (changeMedia != null)
+                {
+                    string file = Path.Combine(dataFolder, "media.json");
+                    JObject media = JObject.Parse(File.ReadAllText(file));
+                    changeMedia(media);
+                    File.WriteAllText(file, media.ToString());
+                }
             }
             app = new App(this.port, this.persistentDataPath, dataFolder, false, appSettingFile);
         }
 
+        // a media item of media.json by its id
+        public static JObject Scene(JObject media, int id)
+        {
+            return (JObject)media["media"].First(m => (int)m["id"] == id);
+        }
+
         public string Screen()
         {
-            return app.Screen();
+            return app.Screen().Replace("\r\n", "\n");
+        }
+
+        // Answers the prepare screen's dialog with "Download" or "Stream": one click once the button shows.
+        public AppSession Choose(string answer)
+        {
+            Assert.True(RunUntilScreen("button [" + answer + "]\n", 60));
+            Assert.Equal("clicked " + answer, Command("click " + answer));
+            return this;
+        }
+
+        // the error reports the app sent to the content server
+        public string Reports()
+        {
+            string file = Path.Combine(persistentDataPath, "ContentServerReports.log");
+            return File.Exists(file) ? File.ReadAllText(file) : string.Empty;
         }
 
         public string Command(string line)
@@ -56,7 +88,7 @@ namespace Player360Tests
 
         public bool RunUntilScreen(string text, float timeoutSeconds = 20f)
         {
-            return RunUntil(() => app.Screen().Contains(text), timeoutSeconds);
+            return RunUntil(() => Screen().Contains(text), timeoutSeconds);
         }
 
         public void Dispose()

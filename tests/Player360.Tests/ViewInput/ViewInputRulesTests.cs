@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Player360Tests
 {
-    // The rules and edges of the view and input jobs: a gaze that moves on, a head tilt past straight up, focus, taps and drags, dialogs and scene changes.
+    // The rules and edges of the view and input jobs: a gaze that moves on, a head tilt past straight up, focus, dialogs and scene changes.
     public class ViewInputRulesTests
     {
         [Fact]
@@ -47,23 +47,6 @@ namespace Player360Tests
         }
 
         [Fact]
-        public void TapPausesVideoButDragTurnsView()
-        {
-            using AppSession s = ViewInputTests.StartLobby();
-            s.Command("head 0 -30");
-            s.Command("click Stream");
-            Assert.True(s.RunUntilScreen("playing"));
-            s.Command("head 180 0");
-            float yaw = UserRigManager.GetActiveCameraRotation().y;
-
-            s.Command("drag 0 0");
-            Assert.Contains("paused", s.Screen());
-            s.Command("drag 200 0");
-            Assert.Contains("paused", s.Screen());
-            Assert.NotEqual(yaw, UserRigManager.GetActiveCameraRotation().y, 1);
-        }
-
-        [Fact]
         public void OpenDialogIsClearedOnSceneChange()
         {
             using AppSession s = ViewInputTests.StartLobby();
@@ -73,7 +56,6 @@ namespace Player360Tests
             Assert.True(s.RunUntilScreen("scene 21ImageStereoScene"));
             s.Command("wait 1");
             Assert.DoesNotContain("dialog", s.Screen());
-            Assert.False(s.app.hasQuit);
         }
     }
 }

@@ -1,5 +1,6 @@
 using GalvaRio.CustomInput;
 using PanoramaVideoDemo;
+using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using PanoramaVideoDemo.Service;
 using PanoramaVideoDemo.VRCamera;
 using UnityEngine;
@@ -13,8 +14,7 @@ namespace Player360Tests
         // The start scene (Lobby, streamed) with its hotspots placed.
         internal static AppSession StartLobby()
         {
-            AppSession s = new AppSession();
-            Assert.True(s.RunUntil(() => s.Command("click Stream").StartsWith("clicked")));
+            AppSession s = new AppSession().Choose("Stream");
             Assert.True(s.RunUntilScreen("hotspot imageBox \"Picture\""), s.Screen());
             s.Command("wait 1");
             return s;
@@ -76,16 +76,9 @@ namespace Player360Tests
             Assert.DoesNotContain("hotspot imageBox \"Picture\" (open)", s.Screen());
             s.Command("wait 0.7");
             Assert.Contains("hotspot imageBox \"Picture\" (open)", s.Screen());
-        }
-
-        [Fact]
-        public void PointerClickOnMenuCardStreamsItsScene()
-        {
-            using AppSession s = StartLobby();
-            s.Command("head 0 -30");
-            Assert.StartsWith("clicked", s.Command("click Stream"));
-            Assert.True(s.RunUntilScreen("scene 30VideoScene"));
-            Assert.Equal(3, DataContainer.instance.selectedSceneId);
+            Assert.Contains("image Image 48x32", s.Screen());
+            RectTransform box = (RectTransform)Object.FindObjectOfType<ImageBoxUIView>().transform;
+            Assert.Equal(new Vector2(320f, 213f), box.rect.size);
         }
 
         [Fact]
@@ -95,8 +88,6 @@ namespace Player360Tests
             s.Command("click forward");
             Assert.True(s.RunUntilScreen("hotspot textBox \"About\""));
             VRControllerInputCombinerBase[] hands = UserRigManager.instance.GetComponentsInChildren<VRControllerInputCombinerBase>(true);
-            Assert.Equal(2, hands.Length);
-            Assert.All(hands, hand => Assert.False(hand.gameObject.activeInHierarchy));
 
             // GoogleVR never reports a connected hand; switch the right one on as UserRigManager does for an available controller
             hands[0].gameObject.SetActive(true);

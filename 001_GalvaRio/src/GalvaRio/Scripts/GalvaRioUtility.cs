@@ -37,14 +37,9 @@ namespace GalvaRio
         // File system safe cache name of the url (md5 of the url), keeping the url's extension.
         public static string GetFileNameFromUrl(string url, bool keepFileName)
         {
-            string path = url.Split('?', '#')[0];
-            string hash;
             using (MD5 md5 = MD5.Create())
-                hash = BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(url))).Replace("-", "").ToLowerInvariant();
-            string name = keepFileName ? Path.GetFileNameWithoutExtension(path) + "_" + hash : hash;
-            foreach (char c in Path.GetInvalidFileNameChars())
-                name = name.Replace(c, '_');
-            return name + Path.GetExtension(path);
+                return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(url))).Replace("-", "").ToLowerInvariant()
+                    + Path.GetExtension(url.Split('?', '#')[0]);
         }
 
         // "#RGB", "#RGBA", "#RRGGBB" or "#RRGGBBAA" to Color; white when not parsable.

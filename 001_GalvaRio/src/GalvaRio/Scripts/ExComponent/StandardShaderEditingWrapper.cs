@@ -13,17 +13,13 @@ namespace GalvaRio.ExComponent
             Fade = 2
         }
 
-        private Renderer targetRenderer;
         private Material[] materials;
         private StandardShaderRenderMode? renderMode;
 
         private Material[] GetMaterials()
         {
             if (materials == null)
-            {
-                targetRenderer = GetComponent<Renderer>();
-                materials = targetRenderer.materials;
-            }
+                materials = GetComponent<Renderer>().materials;
             return materials;
         }
 
@@ -45,8 +41,7 @@ namespace GalvaRio.ExComponent
 
         public void SetEnableRendering(bool enable)
         {
-            GetMaterials();
-            targetRenderer.enabled = enable;
+            GetComponent<Renderer>().enabled = enable;
         }
 
         public void SetRenderMode(StandardShaderRenderMode mode)

@@ -26,7 +26,7 @@ namespace PanoramaVideoDemo.MediaInteractive.SimpleMarker
         {
             showImage = Convert.ToInt32(additionalData["showImage"]);
             showText = additionalData["showText"] as string;
-            showTextCondition = (LabelShowType)Enum.Parse(typeof(LabelShowType), additionalData["showText_Condition"].ToString());
+            showTextCondition = AppUtility.ParseStringToEnum(additionalData["showText_Condition"].ToString(), LabelShowType.notShow);
         }
 
         protected override void Load_Step_Immediate()
