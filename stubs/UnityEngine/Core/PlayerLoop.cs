@@ -18,6 +18,7 @@ namespace UnityEngine
         internal static int ActiveScene = 1;
         internal static int s_Deferred;
         internal static bool s_QuitRequested;
+        internal static int s_Generation;
         internal static event Action onReset;
         internal static readonly Dictionary<string, Action> s_SceneBuilders = new Dictionary<string, Action>();
         internal static readonly Dictionary<int, string> s_SceneNames = new Dictionary<int, string>();
@@ -27,7 +28,7 @@ namespace UnityEngine
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<Object> s_DestroyQueue = new List<Object>();
         static readonly List<KeyValuePair<string, AsyncOperation>> s_PendingLoads = new List<KeyValuePair<string, AsyncOperation>>();
-        static readonly ConcurrentQueue<Action> s_MainQueue = new ConcurrentQueue<Action>();
+        static readonly ConcurrentQueue<KeyValuePair<int, Action>> s_MainQueue = new ConcurrentQueue<KeyValuePair<int, Action>>();
         static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
         static Thread s_MainThread;
         static int s_LastScene = 1;
@@ -284,17 +285,21 @@ namespace UnityEngine
         #endregion
 
         #region Frame
-        internal static void RunOnMainThread(Action action) => s_MainQueue.Enqueue(action);
+        internal static void RunOnMainThread(Action action) => RunOnMainThread(action, s_Generation);
+
+        // Work that began before a reset (an older generation) is dropped, not run against the fresh engine.
+        internal static void RunOnMainThread(Action action, int generation) => s_MainQueue.Enqueue(new KeyValuePair<int, Action>(generation, action));
 
         internal static void Frame(float deltaTime)
         {
             s_MainThread = Thread.CurrentThread;
             Time.Advance(deltaTime);
-            for (int n = s_MainQueue.Count; n > 0 && s_MainQueue.TryDequeue(out Action a); n--)
+            for (int n = s_MainQueue.Count; n > 0 && s_MainQueue.TryDequeue(out KeyValuePair<int, Action> a); n--)
             {
+                if (a.Key != s_Generation) continue;
                 try
                 {
-                    a();
+                    a.Value();
                 }
                 catch (Exception e)
                 {
@@ -414,6 +419,7 @@ namespace UnityEngine
             s_DestroyQueue.Clear();
             s_PendingLoads.Clear();
             s_MainQueue.Clear();
+            s_Generation++;
             s_SceneBuilders.Clear();
             s_SceneNames.Clear();
             s_Resources.Clear();

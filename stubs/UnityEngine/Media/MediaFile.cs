@@ -36,6 +36,7 @@ namespace UnityEngine
         // http source's other bytes are then read on that thread, counted in received (of total, its Content-Length).
         internal static void Open(string url, Action<MediaFile, string> done, bool keepReceiving = false)
         {
+            int generation = Engine.s_Generation;
             Task.Run(async () =>
             {
                 MediaFile media = null;
@@ -59,7 +60,7 @@ namespace UnityEngine
                 {
                     error = e.Message;
                 }
-                Host.RunOnMainThread(() => done(media, error));
+                Engine.RunOnMainThread(() => done(media, error), generation);
                 using (s)
                 {
                     try

@@ -37,6 +37,7 @@ namespace UnityEngine.Networking
         private UnityWebRequestAsyncOperation operation;
         private Dictionary<string, string> responseHeaders;
         private long expectedBytes = -1;
+        private int generation;
 
         public string url { get; set; }
         public string method { get; set; }
@@ -81,6 +82,7 @@ namespace UnityEngine.Networking
                 cancel.CancelAfter(timeout * 1000);
             }
             CancellationToken token = cancel.Token;
+            generation = Engine.s_Generation;
             Task.Run(() => Run(token));
             return operation;
         }
@@ -179,7 +181,7 @@ namespace UnityEngine.Networking
                 outcome = Result.ConnectionError;
                 failure = "Cannot connect to destination host";
             }
-            Host.RunOnMainThread(() => Complete(code, outcome, failure, headers, true));
+            Engine.RunOnMainThread(() => Complete(code, outcome, failure, headers, true), generation);
         }
 
         private async Task Pump(Stream body, CancellationToken token)
@@ -190,7 +192,7 @@ namespace UnityEngine.Networking
             {
                 byte[] chunk = new byte[read];
                 Array.Copy(buffer, chunk, read);
-                Host.RunOnMainThread(() => Deliver(chunk));
+                Engine.RunOnMainThread(() => Deliver(chunk), generation);
             }
         }
 
