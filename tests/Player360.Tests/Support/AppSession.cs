@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Player360.Host;
 using Xunit;
@@ -70,20 +69,10 @@ namespace Player360Tests
             return app.Command(line);
         }
 
-        // Runs frames (with a short real pause, so web requests complete) until the condition holds.
+        // Runs frames until the condition holds or the app quits; the timeout is in the app's own time (see TestEngine.RunUntil).
         public bool RunUntil(Func<bool> condition, float timeoutSeconds = 20f)
         {
-            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (watch.Elapsed.TotalSeconds > timeoutSeconds || app.hasQuit)
-                {
-                    return condition();
-                }
-                app.Step();
-                Thread.Sleep(2);
-            }
-            return true;
+            return TestEngine.RunUntil(() => app.hasQuit || condition(), timeoutSeconds) && condition();
         }
 
         public bool RunUntilScreen(string text, float timeoutSeconds = 20f)
