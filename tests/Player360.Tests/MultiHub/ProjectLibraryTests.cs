@@ -21,6 +21,7 @@ namespace Player360Tests
         {
             using (AppSession session = new AppSession(appSettingFile: MultiHubSetting()))
             {
+                Assert.True(session.RunUntilScreen("button [Sample Tour]\nimage Icon 16x16"), session.Screen());
                 Assert.True(session.RunUntilScreen("button [Second Hub]\nimage Icon 16x16"), session.Screen());
                 string library = session.Screen();
                 Assert.Contains("scene 05ProjectLibrary", library);
