@@ -1,3 +1,4 @@
+using PanoramaVideoDemo.Service;
 using Xunit;
 
 namespace Player360Tests
@@ -13,7 +14,10 @@ namespace Player360Tests
             s.Command("head 90 0");
             s.Command("wait 2");
             s.Command("head 24 -44");
-            Assert.True(s.RunUntilScreen("scene 21ImageStereoScene", 4f), s.Screen());
+            // forward: the Gallery (scene 2, its 64x64 stereo image), still in the VR view
+            Assert.True(s.RunUntilScreen("sphere MediaMesh 64x64", 4f), s.Screen());
+            Assert.Contains("scene 21ImageStereoScene", s.Screen());
+            Assert.True(VRSystemService.stereoViewEnabled);
         }
     }
 }

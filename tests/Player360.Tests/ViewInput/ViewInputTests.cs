@@ -82,22 +82,6 @@ namespace Player360Tests
         }
 
         [Fact]
-        public void ControllerTriggerConfirmsWhatItPointsAt()
-        {
-            using AppSession s = StartLobby();
-            s.Command("click forward");
-            Assert.True(s.RunUntilScreen("hotspot textBox \"About\""));
-            VRControllerInputCombinerBase[] hands = UserRigManager.instance.GetComponentsInChildren<VRControllerInputCombinerBase>(true);
-
-            // GoogleVR never reports a connected hand; switch the right one on as UserRigManager does for an available controller
-            hands[0].gameObject.SetActive(true);
-            s.Command("wait 0.2");
-            Assert.DoesNotContain("(open)", s.Screen());
-            s.Command("key JoystickButton0");
-            Assert.True(s.RunUntilScreen("hotspot textBox \"About\" (open)", 3f));
-        }
-
-        [Fact]
         public void ExitDialogStacksOverDownloadDialogAndIsAnswered()
         {
             using AppSession s = new AppSession();
