@@ -1,4 +1,5 @@
 using System.IO;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Player360Tests
@@ -17,16 +18,21 @@ namespace Player360Tests
             Assert.True(s.RunUntil(() => s.Reports().Contains("\"errorCode\":\"510\"")));
         }
 
+        // a video without hotspots and without the watermark: the scene has no hotspot manager
         [Fact]
         public void VideoThatCannotBePlayedReports522()
         {
-            using AppSession s = MediaApp.Start(media => media["startMedia"] = 3,
-                changeData: folder => File.WriteAllText(Path.Combine(folder, "media", "video-103_fhd.mp4"), "not a video"));
+            using AppSession s = MediaApp.Start(media =>
+            {
+                media["startMedia"] = 3;
+                media["enableWatermark"] = false;
+                AppSession.Scene(media, 3)["hotspots"] = new JArray();
+            }, changeData: folder => File.WriteAllText(Path.Combine(folder, "media", "video-103_fhd.mp4"), "not a video"));
             Assert.True(s.RunUntilScreen("text \"This video can't be played.\""));
-            string screen = s.Screen();
-            Assert.Contains("s error", screen);
-            Assert.DoesNotContain("hotspot ", screen);
+            Assert.Contains("s error", s.Screen());
             Assert.True(s.RunUntil(() => s.Reports().Contains("\"errorCode\":\"522\"")));
+            s.Command("wait 1");
+            Assert.DoesNotContain("\"errorCode\":\"0\"", s.Reports());
         }
     }
 }

@@ -189,7 +189,7 @@ namespace PanoramaVideoDemo.SceneVideo
             else
             {
                 meshController.SetMediaOpen(false);
-                mediaInteractiveManager.ClearMIElements();
+                if (mediaInteractiveManager != null) { mediaInteractiveManager.ClearMIElements(); }
             }
         }
 
