@@ -24,6 +24,21 @@ namespace Player360Tests
         }
 
         [Fact]
+        public void ForwardCommandStartsTheVideoAtItsPlayBackPosition()
+        {
+            using AppSession s = MediaApp.Start(media =>
+            {
+                AppSession.Scene(media, 1)["controls"][0]["attr"]["targetMediaId"] = 3;
+                AppSession.Scene(media, 1)["controls"][0]["attr"]["playBackPosition"] = 4;
+                AppSession.Scene(media, 3)["hotspots"][2]["marker"]["autoplay"] = false;
+            });
+            Assert.True(s.RunUntilScreen("button [forward]"));
+            s.Command("click forward");
+            Assert.True(s.RunUntil(() => MediaApp.Player(s).EndsWith("playing")));
+            Assert.StartsWith("player 4.", MediaApp.Player(s));
+        }
+
+        [Fact]
         public void EscapeGoesBackThenAsksBeforeQuitting()
         {
             using AppSession s = MediaApp.Start();

@@ -59,10 +59,10 @@ namespace PanoramaVideoDemo
                     //Do nothing
                     break;
                 case CommandType.previous:
-                    SceneJump(param.targetSceneEntry.targetSceneId, true);
+                    SceneJump(param.targetSceneEntry.targetSceneId, true, param.targetSceneEntry.targetSceneStartTimeMs);
                     break;
                 case CommandType.forward:
-                    SceneJump(param.targetSceneEntry.targetSceneId, true);
+                    SceneJump(param.targetSceneEntry.targetSceneId, true, param.targetSceneEntry.targetSceneStartTimeMs);
                     break;
                 case CommandType.back:
                     if (param.targetSceneEntry.targetSceneId <= 0)
@@ -71,7 +71,7 @@ namespace PanoramaVideoDemo
                     }
                     else
                     {
-                        SceneJump(param.targetSceneEntry.targetSceneId, true);
+                        SceneJump(param.targetSceneEntry.targetSceneId, true, param.targetSceneEntry.targetSceneStartTimeMs);
                     }
                     break;
                 case CommandType.home:
@@ -82,7 +82,7 @@ namespace PanoramaVideoDemo
                     }
                     else
                     {
-                        SceneJump(param.targetSceneEntry.targetSceneId);
+                        SceneJump(param.targetSceneEntry.targetSceneId, true, param.targetSceneEntry.targetSceneStartTimeMs);
                     }
                     break;
                 case CommandType.backToHubSelector:
@@ -103,9 +103,9 @@ namespace PanoramaVideoDemo
             }
         }
 
-        private static void SceneJump(int sceneId, bool stackBack = true)
+        private static void SceneJump(int sceneId, bool stackBack = true, int startTime = 0)
         {
-            NavigationManager.StartLoadScene(sceneId, DataContainer.instance.selectedSceneStreaming, 0, stackBack, true, null); //Same mode as last play scene
+            NavigationManager.StartLoadScene(sceneId, DataContainer.instance.selectedSceneStreaming, startTime, stackBack, true, null); //Same mode as last play scene
         }
 
         private static void BackAction()
