@@ -120,7 +120,6 @@ public class PrepareSceneScript : MonoBehaviour
 
         UserRigManager.instance.ShowVisualObjects(true);
 
-        downloadAllMedia = DataContainer.instance.userSettingData.enableDownloadAllMediaAtStart;
 
         StartCoroutine(ProcessSplash());
     }
@@ -260,6 +259,7 @@ public class PrepareSceneScript : MonoBehaviour
 
             SceneDataModel preparedScene = startScene;
 
+            downloadAllMedia = DataContainer.instance.userSettingData.enableDownloadAllMediaAtStart;
             if (downloadAllMedia)
             {
                 scenePlayable = DataContainer.instance.sceneDataManager.AreAllScenesPlayable();
