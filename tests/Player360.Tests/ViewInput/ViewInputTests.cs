@@ -47,6 +47,17 @@ namespace Player360Tests
             Assert.True(camera.GetComponentInChildren<ScreenInputDevice>().enabled);
         }
 
+        // the hub's default user setting (optionDefaultStereoView) on a first start
+        [Fact]
+        public void HubDefaultOpensTheFirstSceneInTheVRView()
+        {
+            using AppSession s = new AppSession(changeMedia: media => media["optionDefaultStereoView"] = true).Choose("Stream");
+            Assert.True(s.RunUntilScreen("sphere MediaMesh 64x32"));
+            Assert.True(s.RunUntil(() => VRSystemService.xrNodeList.Count > 0));
+            Assert.True(VRSystemService.stereoViewEnabled);
+            Assert.DoesNotContain("button [VR]", s.Screen());
+        }
+
         [Fact]
         public void DragAndHeadTurnLookAround()
         {

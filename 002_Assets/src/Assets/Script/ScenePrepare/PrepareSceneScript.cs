@@ -583,6 +583,12 @@ public class PrepareSceneScript : MonoBehaviour
 
         yield return new WaitUntil(() => !sceneOpenCloseAnim.isDoingAnim);
 
+        // the hub's default: open the first scene in the VR view
+        if (DataContainer.instance.userSettingData.vrModeEnableAtStart && !VRSystemService.stereoViewEnabled)
+        {
+            VRSystemService.SwitchVRView();
+        }
+
         // start new scene
         NavigationManager.StartLoadScene(DataContainer.instance.sceneDataManager.GetStartSceneData(dialogAnswerStreaming).id, dialogAnswerStreaming);
     }
