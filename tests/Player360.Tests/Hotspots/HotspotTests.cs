@@ -227,6 +227,26 @@ namespace Player360Tests
             }
         }
 
+        // River looping (its end action is itself): the side clip's time window comes round again
+        [Fact]
+        public void VideoBoxPlaysItsClipEachTimeItsTimeWindowOpens()
+        {
+            using (HotspotSession h = new HotspotSession(changeMedia: media =>
+            {
+                startInRiver(media);
+                AppSession.Scene(media, 3)["endAction"] = 3;
+                HotspotSession.Marker(media, 3, "Side clip")["attributes"]["pauseVideo"] = false;
+            }, waitFor: "hotspot videoBox \"Side clip\" (open)"))
+            {
+                PlaybackControllerBase player = PanoramaVideoDemo.SceneVideo.VideoSceneScriptBase.GetCurrentPlayer();
+                MediaPlayer clip = HotspotSession.Hotspot("Side clip").GetComponentInChildren<MediaPlayer>();
+                Assert.True(h.s.RunUntil(() => player.currentTime >= 5500, 10));
+                Assert.True(h.s.RunUntil(() => player.currentTime >= 1500 && player.currentTime < 5000, 10));
+                Assert.Contains("hotspot videoBox \"Side clip\" (open)", h.Screen());
+                Assert.True(h.s.RunUntil(() => clip.Control.IsPlaying(), 3));
+            }
+        }
+
         [Fact]
         public void TrialWatermarkSurroundsTheViewer()
         {

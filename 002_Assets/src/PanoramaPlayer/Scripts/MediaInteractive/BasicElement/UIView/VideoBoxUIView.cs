@@ -47,6 +47,7 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement
 
             //State
             UnloadVideo();
+            videoUrl = string.Empty;
         }
 
         public void SetVideoUrl(string newVideoUrl)
@@ -92,7 +93,6 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement
             player.CloseVideo();
             videoLoaded = false;
             player.m_VideoPath = string.Empty;
-            videoUrl = string.Empty;
 
             shouldVideoPlay = videoLoaded = finishedPlaying = false;
         }
