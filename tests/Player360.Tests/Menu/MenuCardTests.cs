@@ -73,6 +73,7 @@ namespace Player360Tests
 
             MenuApp.Click(s, "Download", () => river.currentStatus == Status.Downloading);
             Assert.Contains("text \"0%\"\nbutton [Cancel]\ntext \"0 / \"", s.Screen());
+            Assert.True(s.RunUntilScreen("text \"100%\"\nbutton [Cancel]\ntext \"1 / \""));
             Assert.True(s.RunUntil(() => river.currentStatus == Status.Downloaded));
 
             Assert.Contains("button [Delete]\nbutton [Play]\ntext \"River\"", s.Screen());

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using PanoramaVideoDemo;
 using PanoramaVideoDemo.Model;
 using Xunit;
@@ -13,9 +14,10 @@ namespace Player360Tests
         [Fact]
         public void DownloadChosenReachesStartScene()
         {
-            using AppSession s = new AppSession();
+            using AppSession s = new AppSession(changeMedia: media => media["loadingStory"] = JArray.Parse("[{'pos': 1, 'text': '[percent]% loaded, [mb] of [targetmb]', 'duration': 3000, 'next': -1}]"));
             Assert.True(s.RunUntilScreen("text \"Download size: 1 MB\""));
             s.Choose("Download");
+            Assert.True(s.RunUntilScreen("text \"100% loaded, 1 MB of 1 MB\""));
             Assert.True(s.RunUntilScreen("sphere MediaMesh 64x32"));
             SceneDataModel start = DataContainer.instance.sceneDataManager.GetStartSceneData();
             Assert.Equal("Lobby", start.name);

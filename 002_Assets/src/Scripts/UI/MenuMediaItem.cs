@@ -225,7 +225,7 @@ namespace PanoramaVideoDemo.Menu
             percentText.text = progress + "%";
             float normalizedVal = ((float)progress) / 100;
             progressBarPercent.anchorMax = new Vector2(normalizedVal, 1.0f);
-            downloadedDataSizeText.text = (int)(normalizedVal * totalFileSize) + " / ";
+            downloadedDataSizeText.text = AppUtility.GetMBIntFromFloat(normalizedVal * totalFileSize) + " / ";
         }
 
         void SwitchStatus(MenuMediaItemStatus status)

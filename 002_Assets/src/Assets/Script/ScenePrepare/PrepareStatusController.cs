@@ -104,7 +104,7 @@ public class PrepareStatusController : MonoBehaviour
                 }
 
             case "mb":
-                return ((int)(totalSize * percentFloat)).ToString() + " MB";
+                return AppUtility.GetMBIntFromFloat(totalSize * percentFloat).ToString() + " MB";
             default:
                 return macro;
         }
