@@ -93,18 +93,12 @@ namespace Player360Tests
             Assert.False(MenuApp.Cached(3));
         }
 
-        // "download all media at start" (the hub's default, taken at the first start): at the next start every menu scene is
-        // downloaded and its card plays it from the device.
+        // "download all media at start" (the hub's default, taken on the first start): every menu scene is downloaded with the
+        // start scene and its card plays it from the device.
         [Fact]
         public void PlayStartsASceneDownloadedAtStart()
         {
-            Action<JObject> autoDownload = media => media["optionAutoDownload"] = true;
-            string persistentDataPath;
-            using (AppSession first = MenuApp.Lobby("Stream", autoDownload))
-            {
-                persistentDataPath = first.persistentDataPath;
-            }
-            using AppSession s = MenuApp.Lobby("Download", autoDownload, persistentDataPath);
+            using AppSession s = MenuApp.Lobby("Download", media => media["optionAutoDownload"] = true);
             Assert.True(s.RunUntil(() => MenuApp.Cards().All(c => c.currentStatus == Status.Downloaded)));
             Assert.True(new[] { 3, 4, 5 }.All(id => MenuApp.Scene(id).userDownloaded));
 

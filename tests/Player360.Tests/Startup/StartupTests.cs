@@ -27,16 +27,6 @@ namespace Player360Tests
             Assert.True(File.Exists(Path.Combine(s.persistentDataPath, "SceneData", "Scene_1_True.json")));
         }
 
-        // the hub's default user setting (optionAutoDownload) applies on a first start
-        [Fact]
-        public void AutoDownloadHubDownloadsAllMediaAtFirstStart()
-        {
-            using AppSession s = new AppSession(changeMedia: media => media["optionAutoDownload"] = true);
-            s.Choose("Download");
-            Assert.True(s.RunUntilScreen("sphere MediaMesh 64x32"));
-            Assert.True(DataContainer.instance.sceneDataManager.AreAllScenesPlayable());
-        }
-
         [Fact]
         public void StreamChosenReachesStartSceneWithoutDownload()
         {
