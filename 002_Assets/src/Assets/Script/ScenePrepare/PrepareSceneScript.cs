@@ -120,7 +120,6 @@ public class PrepareSceneScript : MonoBehaviour
 
         UserRigManager.instance.ShowVisualObjects(true);
 
-        downloadAllMedia = DataContainer.instance.userSettingData.enableDownloadAllMediaAtStart;
 
         StartCoroutine(ProcessSplash());
     }
@@ -260,6 +259,7 @@ public class PrepareSceneScript : MonoBehaviour
 
             SceneDataModel preparedScene = startScene;
 
+            downloadAllMedia = DataContainer.instance.userSettingData.enableDownloadAllMediaAtStart;
             if (downloadAllMedia)
             {
                 scenePlayable = DataContainer.instance.sceneDataManager.AreAllScenesPlayable();
@@ -582,6 +582,12 @@ public class PrepareSceneScript : MonoBehaviour
         yield return null;
 
         yield return new WaitUntil(() => !sceneOpenCloseAnim.isDoingAnim);
+
+        // the hub's default: open the first scene in the VR view
+        if (DataContainer.instance.userSettingData.vrModeEnableAtStart && !VRSystemService.stereoViewEnabled)
+        {
+            VRSystemService.SwitchVRView();
+        }
 
         // start new scene
         NavigationManager.StartLoadScene(DataContainer.instance.sceneDataManager.GetStartSceneData(dialogAnswerStreaming).id, dialogAnswerStreaming);
