@@ -196,12 +196,19 @@ namespace Player360.Host
             GameObject root = Prefab("DynamicUI");
             Canvas overlayCanvas = Canvas("OverlayUI", root.transform, RenderMode.ScreenSpaceOverlay);
             Transform o = overlayCanvas.transform;
+            RectTransform Area(string name, float x, float y)
+            {
+                RectTransform area = Anchor(Rect(name, o), x, y);
+                area.sizeDelta = new Vector2(200f, 100f); // an area's two controls side by side
+                Add<GridLayoutGroup>(area.gameObject);
+                return area;
+            }
             DynamicUIContainerScreenOverlay overlay = Add<DynamicUIContainerScreenOverlay>(o.gameObject,
                 "simpleCommandButtonPrefab", ControlButton<DynamicUIElementControlButton>("ControlButton"),
                 "onScreenPlayPausePrefab", PlayPauseOverlay(), "playerStallIndicatorPrefab", StallIndicator(), "userMessagePrefab", UserMessage(),
-                "overlayCanvas", overlayCanvas, "areaTopLeftRT", Anchor(Rect("TopLeft", o), 0f, 1f), "areaTopRightRT", Anchor(Rect("TopRight", o), 1f, 1f),
-                "areaTopCenterRT", Anchor(Rect("TopCenter", o), 0.5f, 1f), "areaBottomLeftRT", Anchor(Rect("BottomLeft", o), 0f, 0f),
-                "areaBottomCenterRT", Anchor(Rect("BottomCenter", o), 0.5f, 0f), "areaMiddleRT", Rect("Middle", o), "areaMiddleSmallRT", Rect("MiddleSmall", o),
+                "overlayCanvas", overlayCanvas, "areaTopLeftRT", Area("TopLeft", 0f, 1f), "areaTopRightRT", Area("TopRight", 1f, 1f),
+                "areaTopCenterRT", Area("TopCenter", 0.5f, 1f), "areaBottomLeftRT", Area("BottomLeft", 0f, 0f),
+                "areaBottomCenterRT", Area("BottomCenter", 0.5f, 0f), "areaMiddleRT", Rect("Middle", o), "areaMiddleSmallRT", Rect("MiddleSmall", o),
                 "userMessageArea", Anchor(Rect("UserMessage", o), 0.5f, 0.1f), "debugText", Set(Anchor((RectTransform)Text("DebugText", o).transform, 1f, 0f).GetComponent<Text>(), "m_RaycastTarget", false));
             // the VR bar: below and in front of the user, facing them; it turns after the head and holds still while gazed at
             GameObject vrRoot = Go("VRUI", root.transform);

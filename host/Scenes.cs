@@ -82,7 +82,7 @@ namespace Player360.Host
         {
             Transform canvas = OverlayCanvas("ProjectLibrary").transform;
             Add<ProjectLibraryScript>(canvas.parent.gameObject, "descriptionText1", Text("Description1", canvas), "descriptionText2", Text("Description2", canvas),
-                "userMessageText", Text("UserMessage", canvas), "hubButtonParent", Rect("HubList", canvas), "hubButtonPrefab", assets.hubButton);
+                "userMessageText", Text("UserMessage", canvas), "hubButtonParent", Add<GridLayoutGroup>(Rect("HubList", canvas).gameObject).transform, "hubButtonPrefab", assets.hubButton);
         }
 
         private void Prepare()

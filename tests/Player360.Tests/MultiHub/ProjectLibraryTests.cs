@@ -21,18 +21,17 @@ namespace Player360Tests
         {
             using (AppSession session = new AppSession(appSettingFile: MultiHubSetting()))
             {
-                Assert.True(session.RunUntilScreen("button [Second Hub]\nimage Icon 16x16"), session.Screen());
+                Assert.True(session.RunUntilScreen("button [Sample Tour]\nimage Icon 16x16\nbutton [Second Hub]\nimage Icon 16x16"), session.Screen());
                 string library = session.Screen();
                 Assert.Contains("scene 05ProjectLibrary", library);
                 Assert.Contains("text \"Choose a project\"", library);
-                Assert.Contains("button [Sample Tour]\nimage Icon 16x16", library);
                 Assert.False(string.IsNullOrEmpty(DataContainer.instance.registryData.registrationCode));
 
-                session.Command("click Second Hub");
+                Assert.Equal("clicked Sample Tour", session.Command("click Sample Tour"));
                 session.Choose("Stream");
-                Assert.True(session.RunUntilScreen("hotspot textBox \"Hello\""), session.Screen());
+                Assert.True(session.RunUntilScreen("hotspot textBox \"Welcome\""), session.Screen());
                 Assert.Contains("scene 20ImageScene", session.Screen());
-                Assert.True(File.Exists(Path.Combine(session.persistentDataPath, "SceneData", "SceneList_Second_Hub.json")));
+                Assert.True(File.Exists(Path.Combine(session.persistentDataPath, "SceneData", "SceneList_Sample_Tour.json")));
             }
         }
 
