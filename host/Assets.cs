@@ -230,7 +230,6 @@ namespace Player360.Host
             focus.onRayOutEvent.AddListener(focusLock.FocusOff);
             DynamicUIElementBase vrButton = ControlButton<DynamicUIElementControlButton>("VRControlButton");
             DynamicUIElementBase vrPlayPause = ControlButton<DynamicUIElementPlayPauseButton>("VRPlayPauseButton");
-            vrButton.GetComponent<RayInputReaction>().gazeDelayClickConfirm = vrPlayPause.GetComponent<RayInputReaction>().gazeDelayClickConfirm = true;
             DynamicUIContainerVR vr = Add<DynamicUIContainerVR>(vrRoot,
                 "simpleCommandButtonPrefab", vrButton, "playPauseButtonPrefab", vrPlayPause,
                 "playerStallIndicatorPrefab", StallIndicator(), "userMessagePrefab", UserMessage(),
@@ -326,7 +325,7 @@ namespace Player360.Host
                 "featureButtonCollider", button.GetComponent<BoxCollider>());
         }
 
-        // a button in the 3D view: the gaze or a pointer ray presses it (collider sized to the rect, ray events wired to the button)
+        // a button in the 3D view: the gaze (after the gaze time) or a pointer ray presses it (collider sized to the rect, ray events wired to the button)
         private static Button WorldButton(string name, Transform parent, string label)
         {
             Button button = Button(name, parent, label);
@@ -338,7 +337,7 @@ namespace Player360.Host
         {
             Add<UIColliderSetter>(button.gameObject);
             ButtonWrapper wrapper = Add<ButtonWrapper>(button.gameObject);
-            RayInputReaction reaction = Add<RayInputReaction>(button.gameObject);
+            RayInputReaction reaction = Add<RayInputReaction>(button.gameObject, "gazeDelayClickConfirm", true);
             reaction.onRayInEvent.AddListener(wrapper.Enter);
             reaction.onRayOutEvent.AddListener(wrapper.Exit);
             reaction.onRayDownEvent.AddListener(wrapper.Down);
@@ -418,14 +417,25 @@ namespace Player360.Host
             {
                 Toggle toggle = Add<Toggle>(Image(name, panel).gameObject);
                 ((RectTransform)toggle.transform).anchoredPosition = new Vector2(0f, y);
+                ((RectTransform)toggle.transform).sizeDelta = new Vector2(180f, 40f);
                 Add<UIColliderSetter>(toggle.gameObject);
-                Add<RayInputReaction>(toggle.gameObject).onConfirmEvent.AddListener(Add<ToggleWrapper>(toggle.gameObject).Click);
+                Add<RayInputReaction>(toggle.gameObject, "gazeDelayClickConfirm", true).onConfirmEvent.AddListener(Add<ToggleWrapper>(toggle.gameObject).Click);
                 return toggle;
+            }
+            Button Link(string name, string label, float x)
+            {
+                RectTransform link = (RectTransform)WorldButton(name, panel, label).transform;
+                link.anchoredPosition = new Vector2(x, -200f);
+                link.sizeDelta = new Vector2(100f, 40f);
+                return link.GetComponent<Button>();
             }
             RectTransform close = (RectTransform)WorldButton("Close", panel, "Close").transform;
             close.anchoredPosition = new Vector2(150f, 150f);
-            return Add<UserSettingPanel>(root, "closeButton", close.GetComponent<Button>(), "controllerToggle", Option("Controller", 150f),
-                "downloadAllToggle", Option("DownloadAll", 50f), "googleAnalyticToggle", Option("Analytics", -50f), "streamingToggle", Option("Streaming", -150f));
+            // the toggles above and below the hotspot's centre (the press or gaze that opens the panel meets none of them), the links below them
+            return Add<UserSettingPanel>(root, "closeButton", close.GetComponent<Button>(), "controllerToggle", Option("Controller", 140f),
+                "downloadAllToggle", Option("DownloadAll", 90f), "googleAnalyticToggle", Option("Analytics", -90f), "streamingToggle", Option("Streaming", -140f),
+                "dataPolicyButton", Link("DataPolicy", "Data policy", -110f), "cookieNoticeButton", Link("CookieNotice", "Cookie notice", 0f),
+                "imprintButton", Link("Imprint", "Imprint", 110f));
         }
 
         private MenuBoxUIView MenuBox()

@@ -186,18 +186,24 @@ namespace Player360Tests
         }
 
         [Fact]
-        public void SettingsPanelSavesAChangedOption()
+        public void SettingsPanelSavesAChangedOptionAndShowsTheHubsTexts()
         {
             using (HotspotSession h = new HotspotSession())
             {
                 string file = Path.Combine(h.s.persistentDataPath, "UserSetting.json");
-                bool before = (bool)JObject.Parse(File.ReadAllText(file))["enableStreaming"];
+                string saved = File.ReadAllText(file);
+                bool before = (bool)JObject.Parse(saved)["enableStreaming"];
                 h.Command("head 0 -30");
                 h.Command("click Settings");
                 h.Command("wait 1");
+                Assert.Equal(saved, File.ReadAllText(file)); // opening the panel changes no option
                 Assert.Equal("clicked Streaming", h.Command("click Streaming"));
                 h.Command("wait 0.5");
                 Assert.Equal(!before, (bool)JObject.Parse(File.ReadAllText(file))["enableStreaming"]);
+
+                Assert.Contains("button [Data policy]\nbutton [Cookie notice]\nbutton [Imprint]", h.Screen());
+                Assert.Equal("clicked Imprint", h.Command("click Imprint"));
+                Assert.Contains("dialog SimpleDialog(Clone)\ntext \"Sample imprint: PLAYER360 sample content.\"", h.Screen());
             }
         }
     }
