@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
+using GalvaRio.CustomInput;
 using PanoramaVideoDemo;
 using PanoramaVideoDemo.MediaInteractive.Hotspot;
 using PanoramaVideoDemo.Playback;
@@ -97,7 +98,7 @@ namespace Player360.Host
         }
 
         #region commands
-        public const string HELP = "commands: click <button label or name> | key <KeyCode> (Escape = back) | drag <dx> <dy> (drag 0 0 taps the middle) | head <yaw> [pitch] | wait <seconds> | screen | quit";
+        public const string HELP = "commands: click <button label or name> | key <KeyCode> (Escape = back) | drag <dx> <dy> (drag 0 0 taps the middle) | head <yaw> [pitch] | focus on|off | pause on|off | wait <seconds> | screen | quit";
 
         public string Command(string line)
         {
@@ -124,6 +125,14 @@ namespace Player360.Host
                     float[] h = Numbers(arg);
                     Head(h[0], h.Length > 1 ? h[1] : 0f);
                     return "head " + head.x + " " + head.y;
+                case "focus":
+                    UnityEngine.Host.SetFocus(OnOff(arg));
+                    Step();
+                    return "focus " + arg;
+                case "pause":
+                    UnityEngine.Host.SetPause(OnOff(arg));
+                    Step();
+                    return "pause " + arg;
                 case "wait":
                     Wait(Numbers(arg)[0]);
                     return "time " + Time.time.ToString("0.0", CultureInfo.InvariantCulture);
@@ -141,6 +150,15 @@ namespace Player360.Host
         private static float[] Numbers(string arg)
         {
             return arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+        }
+
+        private static bool OnOff(string arg)
+        {
+            if (arg != "on" && arg != "off")
+            {
+                throw new ArgumentException("on or off, not \"" + arg + "\"");
+            }
+            return arg == "on";
         }
 
         // a pointer click on the button the user sees with that label (its text, else its image's sprite) or name; of several, the first in view
@@ -184,6 +202,10 @@ namespace Player360.Host
             if (shown == null)
             {
                 return "\"" + label + "\" is not in view (turn the head)";
+            }
+            if (ScreenInputDevice.instance == null || !ScreenInputDevice.instance.isActiveAndEnabled)
+            {
+                return "the pointer is off (VR view): \"" + label + "\" answers the gaze (turn the head to it and wait)";
             }
             Vector3 point = shown.Value;
             UnityEngine.Host.SetMouse(point, false);
@@ -232,10 +254,11 @@ namespace Player360.Host
             Step();
         }
 
-        // the phone's sensors (the head pose); in the Editor's flat view the same turn is Alt + mouse move
+        // the phone's sensors (the head pose); in the Editor's flat view the same turn is Alt + mouse move, from where the camera looks
         private void Head(float yaw, float pitch)
         {
-            Vector2 delta = new Vector2(yaw, pitch) - head;
+            Vector3 view = Camera.main != null ? Camera.main.transform.eulerAngles : Vector3.zero;
+            Vector2 delta = new Vector2(Mathf.Repeat(yaw - view.y + 180f, 360f) - 180f, pitch + Mathf.Repeat(view.x + 180f, 360f) - 180f);
             head = new Vector2(yaw, pitch);
             InputTracking.SetHeadPose(Quaternion.Euler(-pitch, yaw, 0f));
             Vector3 mouse = Input.mousePosition;
