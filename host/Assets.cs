@@ -92,7 +92,7 @@ namespace Player360.Host
             MediaMeshController sphere = MediaMesh("MediaSphere"), cube = MediaMesh("MediaCube");
             Set(mediaMesh, "keys", new object[] { SceneViewType.sphere, SceneViewType.cube, SceneViewType.v_Sphere, SceneViewType.v_Sphere_Stereo },
                 "elements", new object[] { sphere, cube, sphere, sphere });
-            testClips = new VideoClip[] { Clip("test4K"), Clip("test3K"), Clip("testFullHD"), Clip("testHD") };
+            testClips = new VideoClip[] { Clip("video-103_4k"), Clip("video-103"), Clip("video-103_fhd"), Clip("video-103_hd") };
         }
 
         public TextAsset appSettingText, hubDefaultSettingText;
@@ -102,9 +102,15 @@ namespace Player360.Host
             return new TextAsset(File.ReadAllText(Path.Combine(folder, file))) { name = Path.GetFileNameWithoutExtension(file) };
         }
 
+        // a video file of the sample content, for the scenes' test videos (the prepare scene's compatibility test, the stereo scene's flip test)
+        public static string SampleVideo(string name)
+        {
+            return Path.Combine(System.AppContext.BaseDirectory, "data", "media", name + ".mp4");
+        }
+
         private static VideoClip Clip(string name)
         {
-            return new VideoClip(name + ".mp4");
+            return new VideoClip(SampleVideo(name));
         }
 
         public static GameObject Prefab(string name, bool rect = true)

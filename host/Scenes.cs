@@ -29,7 +29,7 @@ namespace Player360.Host
             Register("05ProjectLibrary", ProjectLibrary);
             Register("10Prepare", Prepare);
             Register("20ImageScene", () => MediaScene<Image2DSceneScript>("defaultBackgroundTexture", Texture("background")));
-            Register("21ImageStereoScene", () => MediaScene<Image3DSceneScript>("stereoMatSetter", Add<AVProStereoMaterialSetter>("StereoMaterial", null, "testMediaPlayer", Add<MediaPlayer>("FlipTestPlayer", null))));
+            Register("21ImageStereoScene", () => MediaScene<Image3DSceneScript>("stereoMatSetter", Add<AVProStereoMaterialSetter>("StereoMaterial", null, "testMediaPlayer", Add<MediaPlayer>("FlipTestPlayer", null, "m_VideoPath", Assets.SampleVideo("video-104_hd")))));
             Register("30VideoScene", () => VideoScene<MonoVideoSceneScript>(false));
             Register("31VideoStereoScene", () => VideoScene<StereoVideoSceneScript>(true));
         }

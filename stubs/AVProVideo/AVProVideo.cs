@@ -1,6 +1,7 @@
-// Stand-in for AVPro Video 1.x (RenderHeads.Media.AVProVideo): the MediaPlayer opens a file or URL, reads the length
-// and frame size from its MP4 header (the VideoPlayer stand-in's reader), advances its time while playing (held, with
-// Stalled then Unstalled, while an http source's bytes received lag behind the time played) and raises its events;
+// Stand-in for AVPro Video 1.x (RenderHeads.Media.AVProVideo): the MediaPlayer opens a file or URL (at Start the path
+// its scene set), reads the length and frame size from its MP4 header (the VideoPlayer stand-in's reader),
+// advances its time while playing (held, with Stalled then Unstalled, while an http source's bytes received lag behind
+// the time played) and raises its events;
 // ApplyToMesh puts the player's texture on a mesh, UpdateStereoMaterial and Helper set the stereo material's camera
 // values and keywords. No picture is decoded.
 using System.IO;
@@ -137,6 +138,14 @@ namespace RenderHeads.Media.AVProVideo
                 }
             }, true);
             return true;
+        }
+
+        private void Start()
+        {
+            if (openTicket == 0 && !string.IsNullOrEmpty(m_VideoPath)) // the scene's path, when nothing was opened yet
+            {
+                OpenVideoFromFile(FileLocation.AbsolutePathOrURL, m_VideoPath, m_AutoStart);
+            }
         }
 
         public void CloseVideo()

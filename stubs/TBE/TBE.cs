@@ -1,6 +1,6 @@
 // Stand-in for the Facebook 360 Spatial Workstation audio SDK (namespace TBE): a SpatDecoderFile opens a .tbe file
 // and advances its play time while playing (its own clock, or the external clock it is given); the audio engine
-// keeps the listener rotation. No sound is made.
+// takes the listener rotation and drops it. No sound is made.
 using System;
 using System.IO;
 using UnityEngine;
