@@ -254,11 +254,12 @@ namespace Player360.Host
             Step();
         }
 
-        // the phone's sensors (the head pose); in the Editor's flat view the same turn is Alt + mouse move, from where the camera looks
+        // the phone's sensors (the head pose); in the Editor's flat view the same turn is Alt + mouse move, from the rig's device pose as it is
         private void Head(float yaw, float pitch)
         {
-            Vector3 view = Camera.main != null ? Camera.main.transform.eulerAngles : Vector3.zero;
-            Vector2 delta = new Vector2(Mathf.Repeat(yaw - view.y + 180f, 360f) - 180f, pitch + Mathf.Repeat(view.x + 180f, 360f) - 180f);
+            Transform device = Camera.main == null ? null : Camera.main.transform.parent.Cast<Transform>().FirstOrDefault(t => t.name == "DevicePose");
+            Vector3 pose = device != null ? device.eulerAngles : Vector3.zero;
+            Vector2 delta = new Vector2(Mathf.Repeat(yaw - pose.y + 180f, 360f) - 180f, pitch + Mathf.Repeat(pose.x + 180f, 360f) - 180f);
             head = new Vector2(yaw, pitch);
             InputTracking.SetHeadPose(Quaternion.Euler(-pitch, yaw, 0f));
             Vector3 mouse = Input.mousePosition;
