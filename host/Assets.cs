@@ -92,7 +92,7 @@ namespace Player360.Host
             MediaMeshController sphere = MediaMesh("MediaSphere"), cube = MediaMesh("MediaCube");
             Set(mediaMesh, "keys", new object[] { SceneViewType.sphere, SceneViewType.cube, SceneViewType.v_Sphere, SceneViewType.v_Sphere_Stereo },
                 "elements", new object[] { sphere, cube, sphere, sphere });
-            testClips = new VideoClip[] { Clip("test4K"), Clip("test3K"), Clip("testFullHD"), Clip("testHD") };
+            testClips = new VideoClip[] { Clip("video-103_4k"), Clip("video-103"), Clip("video-103_fhd"), Clip("video-103_hd") };
         }
 
         public TextAsset appSettingText, hubDefaultSettingText;
@@ -102,9 +102,15 @@ namespace Player360.Host
             return new TextAsset(File.ReadAllText(Path.Combine(folder, file))) { name = Path.GetFileNameWithoutExtension(file) };
         }
 
+        // a video file of the sample content, for the scenes' test videos (the prepare scene's compatibility test, the stereo scene's flip test)
+        public static string SampleVideo(string name)
+        {
+            return Path.Combine(System.AppContext.BaseDirectory, "data", "media", name + ".mp4");
+        }
+
         private static VideoClip Clip(string name)
         {
-            return new VideoClip(name + ".mp4");
+            return new VideoClip(SampleVideo(name));
         }
 
         public static GameObject Prefab(string name, bool rect = true)
@@ -196,12 +202,19 @@ namespace Player360.Host
             GameObject root = Prefab("DynamicUI");
             Canvas overlayCanvas = Canvas("OverlayUI", root.transform, RenderMode.ScreenSpaceOverlay);
             Transform o = overlayCanvas.transform;
+            RectTransform Area(string name, float x, float y)
+            {
+                RectTransform area = Anchor(Rect(name, o), x, y);
+                area.sizeDelta = new Vector2(200f, 100f); // an area's two controls side by side
+                Add<GridLayoutGroup>(area.gameObject);
+                return area;
+            }
             DynamicUIContainerScreenOverlay overlay = Add<DynamicUIContainerScreenOverlay>(o.gameObject,
                 "simpleCommandButtonPrefab", ControlButton<DynamicUIElementControlButton>("ControlButton"),
                 "onScreenPlayPausePrefab", PlayPauseOverlay(), "playerStallIndicatorPrefab", StallIndicator(), "userMessagePrefab", UserMessage(),
-                "overlayCanvas", overlayCanvas, "areaTopLeftRT", Anchor(Rect("TopLeft", o), 0f, 1f), "areaTopRightRT", Anchor(Rect("TopRight", o), 1f, 1f),
-                "areaTopCenterRT", Anchor(Rect("TopCenter", o), 0.5f, 1f), "areaBottomLeftRT", Anchor(Rect("BottomLeft", o), 0f, 0f),
-                "areaBottomCenterRT", Anchor(Rect("BottomCenter", o), 0.5f, 0f), "areaMiddleRT", Rect("Middle", o), "areaMiddleSmallRT", Rect("MiddleSmall", o),
+                "overlayCanvas", overlayCanvas, "areaTopLeftRT", Area("TopLeft", 0f, 1f), "areaTopRightRT", Area("TopRight", 1f, 1f),
+                "areaTopCenterRT", Area("TopCenter", 0.5f, 1f), "areaBottomLeftRT", Area("BottomLeft", 0f, 0f),
+                "areaBottomCenterRT", Area("BottomCenter", 0.5f, 0f), "areaMiddleRT", Rect("Middle", o), "areaMiddleSmallRT", Rect("MiddleSmall", o),
                 "userMessageArea", Anchor(Rect("UserMessage", o), 0.5f, 0.1f), "debugText", Set(Anchor((RectTransform)Text("DebugText", o).transform, 1f, 0f).GetComponent<Text>(), "m_RaycastTarget", false));
             // the VR bar: below and in front of the user, facing them; it turns after the head and holds still while gazed at
             GameObject vrRoot = Go("VRUI", root.transform);
@@ -223,7 +236,6 @@ namespace Player360.Host
             focus.onRayOutEvent.AddListener(focusLock.FocusOff);
             DynamicUIElementBase vrButton = ControlButton<DynamicUIElementControlButton>("VRControlButton");
             DynamicUIElementBase vrPlayPause = ControlButton<DynamicUIElementPlayPauseButton>("VRPlayPauseButton");
-            vrButton.GetComponent<RayInputReaction>().gazeDelayClickConfirm = vrPlayPause.GetComponent<RayInputReaction>().gazeDelayClickConfirm = true;
             DynamicUIContainerVR vr = Add<DynamicUIContainerVR>(vrRoot,
                 "simpleCommandButtonPrefab", vrButton, "playPauseButtonPrefab", vrPlayPause,
                 "playerStallIndicatorPrefab", StallIndicator(), "userMessagePrefab", UserMessage(),
@@ -319,7 +331,7 @@ namespace Player360.Host
                 "featureButtonCollider", button.GetComponent<BoxCollider>());
         }
 
-        // a button in the 3D view: the gaze or a pointer ray presses it (collider sized to the rect, ray events wired to the button)
+        // a button in the 3D view: the gaze (after the gaze time) or a pointer ray presses it (collider sized to the rect, ray events wired to the button)
         private static Button WorldButton(string name, Transform parent, string label)
         {
             Button button = Button(name, parent, label);
@@ -331,7 +343,7 @@ namespace Player360.Host
         {
             Add<UIColliderSetter>(button.gameObject);
             ButtonWrapper wrapper = Add<ButtonWrapper>(button.gameObject);
-            RayInputReaction reaction = Add<RayInputReaction>(button.gameObject);
+            RayInputReaction reaction = Add<RayInputReaction>(button.gameObject, "gazeDelayClickConfirm", true);
             reaction.onRayInEvent.AddListener(wrapper.Enter);
             reaction.onRayOutEvent.AddListener(wrapper.Exit);
             reaction.onRayDownEvent.AddListener(wrapper.Down);
@@ -411,14 +423,25 @@ namespace Player360.Host
             {
                 Toggle toggle = Add<Toggle>(Image(name, panel).gameObject);
                 ((RectTransform)toggle.transform).anchoredPosition = new Vector2(0f, y);
+                ((RectTransform)toggle.transform).sizeDelta = new Vector2(180f, 40f);
                 Add<UIColliderSetter>(toggle.gameObject);
-                Add<RayInputReaction>(toggle.gameObject).onConfirmEvent.AddListener(Add<ToggleWrapper>(toggle.gameObject).Click);
+                Add<RayInputReaction>(toggle.gameObject, "gazeDelayClickConfirm", true).onConfirmEvent.AddListener(Add<ToggleWrapper>(toggle.gameObject).Click);
                 return toggle;
+            }
+            Button Link(string name, string label, float x)
+            {
+                RectTransform link = (RectTransform)WorldButton(name, panel, label).transform;
+                link.anchoredPosition = new Vector2(x, -200f);
+                link.sizeDelta = new Vector2(100f, 40f);
+                return link.GetComponent<Button>();
             }
             RectTransform close = (RectTransform)WorldButton("Close", panel, "Close").transform;
             close.anchoredPosition = new Vector2(150f, 150f);
-            return Add<UserSettingPanel>(root, "closeButton", close.GetComponent<Button>(), "controllerToggle", Option("Controller", 150f),
-                "downloadAllToggle", Option("DownloadAll", 50f), "googleAnalyticToggle", Option("Analytics", -50f), "streamingToggle", Option("Streaming", -150f));
+            // the toggles above and below the hotspot's centre (the press or gaze that opens the panel meets none of them), the links below them
+            return Add<UserSettingPanel>(root, "closeButton", close.GetComponent<Button>(), "controllerToggle", Option("Controller", 140f),
+                "downloadAllToggle", Option("DownloadAll", 90f), "googleAnalyticToggle", Option("Analytics", -90f), "streamingToggle", Option("Streaming", -140f),
+                "dataPolicyButton", Link("DataPolicy", "Data policy", -110f), "cookieNoticeButton", Link("CookieNotice", "Cookie notice", 0f),
+                "imprintButton", Link("Imprint", "Imprint", 110f));
         }
 
         private MenuBoxUIView MenuBox()

@@ -29,7 +29,7 @@ namespace Player360.Host
             Register("05ProjectLibrary", ProjectLibrary);
             Register("10Prepare", Prepare);
             Register("20ImageScene", () => MediaScene<Image2DSceneScript>("defaultBackgroundTexture", Texture("background")));
-            Register("21ImageStereoScene", () => MediaScene<Image3DSceneScript>("stereoMatSetter", Add<AVProStereoMaterialSetter>("StereoMaterial", null, "testMediaPlayer", Add<MediaPlayer>("FlipTestPlayer", null))));
+            Register("21ImageStereoScene", () => MediaScene<Image3DSceneScript>("stereoMatSetter", Add<AVProStereoMaterialSetter>("StereoMaterial", null, "testMediaPlayer", Add<MediaPlayer>("FlipTestPlayer", null, "m_VideoPath", Assets.SampleVideo("video-104_hd")))));
             Register("30VideoScene", () => VideoScene<MonoVideoSceneScript>(false));
             Register("31VideoStereoScene", () => VideoScene<StereoVideoSceneScript>(true));
         }
@@ -82,7 +82,7 @@ namespace Player360.Host
         {
             Transform canvas = OverlayCanvas("ProjectLibrary").transform;
             Add<ProjectLibraryScript>(canvas.parent.gameObject, "descriptionText1", Text("Description1", canvas), "descriptionText2", Text("Description2", canvas),
-                "userMessageText", Text("UserMessage", canvas), "hubButtonParent", Rect("HubList", canvas), "hubButtonPrefab", assets.hubButton);
+                "userMessageText", Text("UserMessage", canvas), "hubButtonParent", Add<GridLayoutGroup>(Rect("HubList", canvas).gameObject).transform, "hubButtonPrefab", assets.hubButton);
         }
 
         private void Prepare()
