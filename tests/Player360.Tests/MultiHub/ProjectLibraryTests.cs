@@ -36,6 +36,28 @@ namespace Player360Tests
             }
         }
 
+        // A fresh registration keeps the hub's saved settings: the trial watermark still shows when its API is down.
+        [Fact]
+        public void HubOpenedOfflineAfterARegistrationKeepsItsWatermark()
+        {
+            string persistent;
+            using (AppSession first = new AppSession(appSettingFile: MultiHubSetting()))
+            {
+                Assert.True(first.RunUntilScreen("button [Second Hub]"), first.Screen());
+                first.Command("click Second Hub");
+                first.Choose("Download");
+                Assert.True(first.RunUntilScreen("text \"made with PLAYER360\" x12"), first.Screen());
+                persistent = first.persistentDataPath;
+            }
+            using (AppSession second = new AppSession(persistent, data => File.Delete(Path.Combine(data, "hub2", "media.json")), MultiHubSetting()))
+            {
+                Assert.True(second.RunUntilScreen("button [Second Hub]"), second.Screen());
+                second.Command("click Second Hub");
+                Assert.True(second.RunUntilScreen("text \"No connection to the server: offline mode.\""), second.Screen());
+                Assert.True(second.RunUntilScreen("text \"made with PLAYER360\" x12", 5), second.Screen());
+            }
+        }
+
         [Fact]
         public void FailedRegistrationShowsTheSavedHubsWithTheError()
         {

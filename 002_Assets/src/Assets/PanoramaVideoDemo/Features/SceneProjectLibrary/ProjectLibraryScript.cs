@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using GalvaRio.Network;
+using PanoramaVideoDemo.Model;
 using PanoramaVideoDemo.Model.UserData;
 using PanoramaVideoDemo.Service;
 using UnityEngine;
@@ -26,6 +28,16 @@ namespace PanoramaVideoDemo.SceneProjectLibrary
         {
             Debug.Log("ProjectLibraryScript.OnRegisterSuccess() device registered, deviceCode=" + deviceCode + ", hubs=" + hubLibrary.hubList.Count);
             DataContainer.instance.SetRegistryCode(deviceCode);
+            //the registry's hub list holds default hub settings: keep those saved from each hub's API (the trial watermark among them)
+            List<HubInfoModel> savedHubs = DataContainer.instance.hubLibraryData.hubList ?? new List<HubInfoModel>();
+            foreach (HubInfoModel hub in hubLibrary.hubList)
+            {
+                HubInfoModel savedHub = savedHubs.Find(saved => saved.hubName == hub.hubName);
+                if (savedHub != null && savedHub.hubSetting != null)
+                {
+                    hub.hubSetting = savedHub.hubSetting;
+                }
+            }
             DataContainer.instance.SaveHubEntryInfo(hubLibrary);
             ShowHubList();
         }
