@@ -289,6 +289,28 @@ namespace Player360Tests
             }
         }
 
+        // River's Bridge picture fails; its pooled image box then serves the Lobby's Picture, through a River box that never loaded.
+        [Fact]
+        public void PooledImageBoxAfterAFailedPictureAnswersOnlyTheNextRequest()
+        {
+            Action<JObject> failedBridge = media =>
+            {
+                MediaApp.River(media);
+                JObject bridge = HotspotSession.Marker(media, 3, "Bridge");
+                JObject never = (JObject)bridge.DeepClone();
+                never["marker"]["startTime"] = 5;
+                ((JArray)AppSession.Scene(media, 3)["hotspots"]).Add(never);
+                bridge["attributes"]["imgUrl"] = "{host}/media/gone-399.png";
+            };
+            using (HotspotSession h = new HotspotSession(changeMedia: failedBridge, waitFor: "hotspot imageBox \"Bridge\""))
+            {
+                Assert.Equal("clicked home", h.Command("click home"));
+                Assert.True(h.s.RunUntilScreen("hotspot settings", 30));
+                Assert.True(h.s.RunUntil(() => HotspotSession.Hotspot("Picture").loaded, 5));
+                Assert.DoesNotContain(h.log, l => l.StartsWith("EXCEPTION"));
+            }
+        }
+
         [Fact]
         public void PooledTriggersAndQuizViewsAnswerOnceAfterTheSceneIsEnteredAgain()
         {

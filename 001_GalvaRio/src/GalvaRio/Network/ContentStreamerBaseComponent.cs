@@ -21,8 +21,8 @@ namespace GalvaRio.Network
 
         protected void SetInitialParameter(string targetUrl, System.Action successCallback, System.Action<string> failCallback)
         {
-            successEvent += successCallback;
-            failEvent += failCallback;
+            successEvent = successCallback;
+            failEvent = failCallback;
             url = targetUrl;
         }
         protected void OnSuccess()

@@ -22,14 +22,14 @@ namespace GalvaRio.Network {
         }
 
         public void StartRetrieveImage(string newUrl, Action successCallback, Action<string> failCallback, params string[] param) {
-            url = newUrl;
+            SetInitialParameter(newUrl, successCallback, failCallback);
 
             var useCache = !(noCache || !PlatformSpec.hasLocalStorage);
 
             if(!useCache) {
-                DataLoader.Create<Texture2D>(url, t => { RetrieveTexture_Success(t); successCallback?.Invoke(); }, failCallback, true, param);
+                DataLoader.Create<Texture2D>(url, RetrieveTexture_Success, failCallback, true, param);
             } else {
-                CacheManager.RetrieveUnityObjAsync<Texture2D>(url, useContext == null ? this : useContext, t => { RetrieveTexture_Success(t); successCallback?.Invoke(); }, failCallback, param);
+                CacheManager.RetrieveUnityObjAsync<Texture2D>(url, useContext == null ? this : useContext, RetrieveTexture_Success, failCallback, param);
             }
         }
 
