@@ -289,6 +289,18 @@ namespace Player360Tests
             }
         }
 
+        // Download mode, a hotspot audio that can't be decoded: the scene still finishes loading.
+        [Fact]
+        public void UndecodableHotspotAudioStillLetsTheSceneLoad()
+        {
+            using (HotspotSession h = new HotspotSession("Download",
+                media => HotspotSession.Marker(media, 1, "Welcome")["attributes"]["audioUrl"] = "{host}/media/noise-499.mp3",
+                changeData: data => File.WriteAllText(Path.Combine(data, "media", "noise-499.mp3"), "not audio")))
+            {
+                Assert.Contains("text \"made with PLAYER360\" x12", h.Screen());
+            }
+        }
+
         // River's Bridge picture fails; its pooled image box then serves the Lobby's Picture, through a River box that never loaded.
         [Fact]
         public void PooledImageBoxAfterAFailedPictureAnswersOnlyTheNextRequest()
@@ -304,9 +316,11 @@ namespace Player360Tests
             };
             using (HotspotSession h = new HotspotSession(changeMedia: failedBridge, waitFor: "hotspot imageBox \"Bridge\""))
             {
+                Assert.True(h.s.RunUntil(() => h.log.Any(l => l.Contains("failed. url=http://127.0.0.1:" + h.s.port + "/media/gone-399.png"))));
                 Assert.Equal("clicked home", h.Command("click home"));
                 Assert.True(h.s.RunUntilScreen("hotspot settings", 30));
-                Assert.True(h.s.RunUntil(() => HotspotSession.Hotspot("Picture").loaded, 5));
+                Assert.Equal("clicked Picture", h.Command("click Picture"));
+                Assert.True(h.s.RunUntilScreen("hotspot imageBox \"Picture\" (open)\nbutton [Close]\nimage Image 48x32", 5), h.Screen());
                 Assert.DoesNotContain(h.log, l => l.StartsWith("EXCEPTION"));
             }
         }

@@ -129,7 +129,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         {
             IEnumerator asyncLoadImage = Load_Step_Async_LoadTriggerImage();
             while (asyncLoadImage.MoveNext())
-                yield return asyncLoadImage.Current;
+                yield return null;
         }
         
         protected IEnumerator Load_Step_Async_LoadTriggerImage()

@@ -16,7 +16,8 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
     public enum HotspotTriggerType
     {
         instant,
-        gazeDelay
+        gazeDelay,
+        OnceOnly
     }
 
     public enum HotspotLabelShowType

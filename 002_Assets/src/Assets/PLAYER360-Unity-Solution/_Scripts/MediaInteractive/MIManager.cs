@@ -179,7 +179,7 @@ namespace PanoramaVideoDemo.MediaInteractive
             var asyncLoad = this.Load_Step_Async();
             while (asyncLoad.MoveNext())
             {
-                yield return asyncLoad.Current;
+                yield return null;
             }
 
             this.loaded = true;

@@ -5,6 +5,7 @@ using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using GalvaRio.Network;
 using UnityEngine;
 using UnityEngine.UI;
+using MarkerTrigger = PanoramaVideoDemo.MediaInteractive.Hotspot.HotspotTriggerType;
 
 namespace PanoramaVideoDemo.MediaInteractive.Hotspot
 {
@@ -58,10 +59,10 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         protected override IEnumerator Load_Step_Async()
         {
             IEnumerator asyncLoadBase = base.Load_Step_Async();
-            while (asyncLoadBase.MoveNext()) { yield return asyncLoadBase.Current; }
+            while (asyncLoadBase.MoveNext()) { yield return null; }
 
             IEnumerator asyncLoadContent = Load_Step_Async_ContentAudio();
-            while (asyncLoadContent.MoveNext()) { yield return asyncLoadContent.Current; }
+            while (asyncLoadContent.MoveNext()) { yield return null; }
         }
 
         IEnumerator Load_Step_Async_ContentAudio()
@@ -74,7 +75,10 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         {
             if (audioPoint.IsAudioPlaying())
             {
-                OnFeatureClose();
+                if (model.markerTrigger != MarkerTrigger.OnceOnly)
+                {
+                    OnFeatureClose();
+                }
             }
             else
             {

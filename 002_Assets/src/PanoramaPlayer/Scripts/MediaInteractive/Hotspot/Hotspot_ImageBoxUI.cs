@@ -90,15 +90,15 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         protected override IEnumerator Load_Step_Async()
         {
             IEnumerator asyncLoadBase = base.Load_Step_Async();
-            while (asyncLoadBase.MoveNext()) { yield return asyncLoadBase.Current; }
+            while (asyncLoadBase.MoveNext()) { yield return null; }
 
             IEnumerator asyncLoadContent = Load_Step_Async_ContentImage();
-            while (asyncLoadContent.MoveNext()) { yield return asyncLoadContent.Current; }
+            while (asyncLoadContent.MoveNext()) { yield return null; }
 
             if (audioPoint != null)
             {
                 IEnumerator asyncLoadAudio = Load_Step_Async_ContentAudio();
-                while (asyncLoadAudio.MoveNext()) { yield return asyncLoadAudio.Current; }
+                while (asyncLoadAudio.MoveNext()) { yield return null; }
             }
         }
 

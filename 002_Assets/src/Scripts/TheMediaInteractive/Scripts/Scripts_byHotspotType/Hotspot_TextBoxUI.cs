@@ -87,13 +87,13 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         {
             IEnumerator asyncLoadBase = base.Load_Step_Async();
             while (asyncLoadBase.MoveNext())
-                yield return asyncLoadBase.Current;
+                yield return null;
             
             if (audioPoint != null)
             {
                 IEnumerator asyncLoadAudio = Load_Step_Async_ContentAudio();
                 while (asyncLoadAudio.MoveNext())
-                    yield return asyncLoadAudio.Current;
+                    yield return null;
             }
         }
         

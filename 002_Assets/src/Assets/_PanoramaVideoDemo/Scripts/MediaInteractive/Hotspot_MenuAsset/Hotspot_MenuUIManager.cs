@@ -86,13 +86,13 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             //common async load first
             IEnumerator parentCoroutine = base.Load_Step_Async();
             while (parentCoroutine.MoveNext()) {
-                yield return parentCoroutine.Current;
+                yield return null;
             }
 
             //add all the item inside the menu list
             IEnumerator menuLoadCoroutine = menuBoxUI.LoadMenu(menuItemDataList);
             while (menuLoadCoroutine.MoveNext()) {
-                yield return menuLoadCoroutine.Current;
+                yield return null;
             }
 
             if (!contentActivated) {

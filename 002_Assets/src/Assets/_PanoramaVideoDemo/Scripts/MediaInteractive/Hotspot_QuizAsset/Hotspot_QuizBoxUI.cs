@@ -84,20 +84,20 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot {
             //read base content
             IEnumerator asyncLoadBase = base.Load_Step_Async();
             while (asyncLoadBase.MoveNext()) {
-                yield return asyncLoadBase.Current;
+                yield return null;
             }
 
             if (quizModel.questionImageSourceId > 0) {
                 IEnumerator asyncLoadContent = Load_Step_Async_QuizImageContent();
                 while (asyncLoadContent.MoveNext()) {
-                    yield return asyncLoadContent.Current;
+                    yield return null;
                 }
             }
 
             if (model.audioContent.audioSourceId > 0) {
                 IEnumerator asyncLoadAudio = Load_Step_Async_ContentAudio();
                 while (asyncLoadAudio.MoveNext()) {
-                    yield return asyncLoadAudio.Current;
+                    yield return null;
                 }
             }
         }
