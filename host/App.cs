@@ -85,7 +85,8 @@ namespace Player360.Host
             for (int i = 0; i < frames && !hasQuit; i++)
             {
                 UnityEngine.Host.Frame(1f / FPS);
-                if (realTime)
+                // tests run the frames at once, but not ahead of the network: its answers take the real time they take
+                if (realTime || UnityEngine.Host.isWaitingForNetwork)
                 {
                     Thread.Sleep(1000 / FPS);
                 }

@@ -19,6 +19,7 @@ namespace UnityEngine
         internal static int s_Deferred;
         internal static bool s_QuitRequested;
         internal static int s_Generation;
+        internal static int s_RequestsInFlight; // web requests and media opens of this generation not answered yet (main thread only)
         internal static event Action onReset;
         internal static readonly Dictionary<string, Action> s_SceneBuilders = new Dictionary<string, Action>();
         internal static readonly Dictionary<int, string> s_SceneNames = new Dictionary<int, string>();
@@ -420,6 +421,7 @@ namespace UnityEngine
             s_PendingLoads.Clear();
             s_MainQueue.Clear();
             s_Generation++;
+            s_RequestsInFlight = 0;
             s_SceneBuilders.Clear();
             s_SceneNames.Clear();
             s_Resources.Clear();
@@ -438,6 +440,7 @@ namespace UnityEngine
     {
         public static string persistentDataPath { get => Application.s_PersistentDataPath; set => Application.s_PersistentDataPath = value; }
         public static bool isQuitRequested => Engine.s_QuitRequested;
+        public static bool isWaitingForNetwork => Engine.s_RequestsInFlight > 0;
 
         public static void RegisterScene(string name, Action build) => Engine.s_SceneBuilders[name] = build;
 

@@ -37,6 +37,7 @@ namespace UnityEngine
         internal static void Open(string url, Action<MediaFile, string> done, bool keepReceiving = false)
         {
             int generation = Engine.s_Generation;
+            Engine.s_RequestsInFlight++;
             Task.Run(async () =>
             {
                 MediaFile media = null;
@@ -60,7 +61,11 @@ namespace UnityEngine
                 {
                     error = e.Message;
                 }
-                Engine.RunOnMainThread(() => done(media, error), generation);
+                Engine.RunOnMainThread(() =>
+                {
+                    Engine.s_RequestsInFlight--;
+                    done(media, error);
+                }, generation);
                 using (s)
                 {
                     try

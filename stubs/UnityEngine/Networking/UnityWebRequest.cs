@@ -83,6 +83,7 @@ namespace UnityEngine.Networking
             }
             CancellationToken token = cancel.Token;
             generation = Engine.s_Generation;
+            Engine.s_RequestsInFlight++;
             Task.Run(() => Run(token));
             return operation;
         }
@@ -215,6 +216,10 @@ namespace UnityEngine.Networking
             if (isDone)
             {
                 return;
+            }
+            if (generation == Engine.s_Generation)
+            {
+                Engine.s_RequestsInFlight--;
             }
             responseCode = code;
             result = outcome;

@@ -63,7 +63,7 @@ namespace Player360Tests
             {
                 Assert.Equal("clicked Welcome", h.Command("click Welcome"));
                 AudioSource audio = HotspotSession.Hotspot("Welcome").GetComponentInChildren<AudioSource>();
-                Assert.True(audio.isPlaying);
+                Assert.True(h.s.RunUntil(() => audio.isPlaying)); // at once, or as soon as its audio has arrived
                 h.Command("wait 0.5");
                 string screen = h.Screen();
                 Assert.Contains("hotspot textBox \"Welcome\" (open)", screen);
@@ -125,8 +125,7 @@ namespace Player360Tests
                 h.Command("head 160 0");
                 h.Command("click Ambience");
                 AudioSource audio = HotspotSession.Hotspot("Ambience").GetComponentInChildren<AudioSource>();
-                h.Command("wait 1");
-                Assert.True(audio.isPlaying);
+                Assert.True(h.s.RunUntil(() => audio.isPlaying)); // at once, or as soon as its audio has arrived
                 UnityEngine.Host.SetMouse(Vector3.zero, false);
                 h.Command("click Ambience");
                 Assert.False(audio.isPlaying);
