@@ -93,6 +93,19 @@ namespace Player360Tests
         }
 
         [Fact]
+        public void GazeHeldOnAMenuCardButtonClicksIt()
+        {
+            using AppSession s = StartLobby();
+            EnterStereo(s);
+            Transform stream = System.Array.Find(Object.FindObjectOfType<PanoramaVideoDemo.Menu.MenuMediaItem>().GetComponentsInChildren<UnityEngine.UI.Button>(), b => b.name == "Stream").transform;
+            Vector3 to = stream.position - UserRigManager.GetActiveCamera().transform.position;
+            s.Command(System.FormattableString.Invariant($"head {Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg} {Mathf.Atan2(to.y, new Vector2(to.x, to.z).magnitude) * Mathf.Rad2Deg}"));
+            s.Command("wait 1");
+            Assert.Equal(1, DataContainer.instance.selectedSceneId);
+            Assert.True(s.RunUntil(() => DataContainer.instance.selectedSceneId != 1, 5));
+        }
+
+        [Fact]
         public void ExitDialogStacksOverDownloadDialogAndIsAnswered()
         {
             using AppSession s = new AppSession();
