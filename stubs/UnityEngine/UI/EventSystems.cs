@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.EventSystems: the event system, pointer event data, the handler interfaces,
-// ExecuteEvents (handlers found on a GameObject's enabled components) and a GraphicRaycaster that hits a Canvas's Graphics
+// ExecuteEvents (handlers found on a GameObject's enabled components) and, in UnityEngine.UI as in Unity, a GraphicRaycaster that hits a Canvas's Graphics
 // (an overlay canvas in screen pixels, other canvases through Camera.main).
 using System.Collections.Generic;
 
@@ -33,7 +33,7 @@ namespace UnityEngine.EventSystems
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
-            foreach (GraphicRaycaster raycaster in GraphicRaycaster.s_Raycasters.ToArray())
+            foreach (UI.GraphicRaycaster raycaster in UI.GraphicRaycaster.s_Raycasters.ToArray())
             {
                 if (raycaster != null && raycaster.isActiveAndEnabled)
                     raycaster.Raycast(eventData, raycastResults);
@@ -100,7 +100,11 @@ namespace UnityEngine.EventSystems
             }
             return handled;
         }
-    }
+    }}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.EventSystems;
 
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : UIBehaviour
@@ -126,10 +130,10 @@ namespace UnityEngine.EventSystems
                     return;
                 ray = cam.ScreenPointToRay(eventData.position);
             }
-            UI.Graphic[] graphics = GetComponentsInChildren<UI.Graphic>();
+            Graphic[] graphics = GetComponentsInChildren<Graphic>();
             for (int i = 0; i < graphics.Length; i++)
             {
-                UI.Graphic graphic = graphics[i];
+                Graphic graphic = graphics[i];
                 if (!graphic.raycastTarget || !graphic.isActiveAndEnabled || !CanvasGroup.Allows(graphic.transform, false))
                     continue;
                 RectTransform rt = graphic.rectTransform;
