@@ -128,5 +128,13 @@ namespace Player360Tests
             Assert.True(s.RunUntilScreen("scene 20ImageScene"));
             Assert.DoesNotContain("dialog", s.Screen());
         }
+
+        // The splash screen shows the app's version.
+        [Fact]
+        public void SplashShowsTheAppVersion()
+        {
+            using AppSession s = new AppSession();
+            Assert.True(s.RunUntilScreen("text \"" + Application.version + "\"", 3f), s.Screen());
+        }
     }
 }

@@ -4,7 +4,9 @@ using GalvaRio.CustomInput;
 using GalvaRio.CustomInput.Wrapper;
 using GalvaRio.UI;
 using PanoramaVideoDemo;
+using PanoramaVideoDemo.Model;
 using PanoramaVideoDemo.Playback;
+using PanoramaVideoDemo.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -130,6 +132,88 @@ namespace Player360Tests
             Assert.True(player.isPlaying);
             Assert.Same(player.texture, spheres[0].material.mainTexture);
             Assert.Same(player.texture, spheres[1].material.mainTexture);
+        }
+
+        private static RectTransform Child(string name, Transform parent)
+        {
+            RectTransform rect = (RectTransform)new GameObject(name, typeof(RectTransform)).transform;
+            rect.SetParent(parent, false);
+            return rect;
+        }
+
+        // A cylinder layout set 2 in front of its canvas' origin: its items, 2 apart on the flat row, sit on the circle of its radius around the view centre.
+        [Fact]
+        public void CylinderLayoutAwayFromCanvasOriginCurvesItemsOnItsRadius()
+        {
+            TestEngine.Start();
+            RectTransform content = Child("Content", new GameObject("Canvas", typeof(RectTransform)).transform);
+            content.localPosition = new Vector3(0f, 0f, 2f);
+            content.gameObject.AddComponent<CurvedLayout>();
+            CurvedLayout layout = content.GetComponent<CurvedLayout>();
+            TestEngine.Set(layout, "enableCurve", true);
+            TestEngine.Set(layout, "m_layoutMode", UILayoutMode.Horizontal);
+            TestEngine.Set(layout, "itemXDistance", 2);
+            RectTransform left = Child("Left", content), right = Child("Right", content);
+            Host.Frame(1f / 30f);
+
+            Vector3 viewCenter = new Vector3(0f, 0f, -2f);
+            Assert.Equal(4f, Vector3.Distance(left.position, viewCenter), 2);
+            Assert.Equal(4f, Vector3.Distance(right.position, viewCenter), 2);
+            Assert.Equal(-right.position.x, left.position.x, 2);
+        }
+
+        // A menu box's pages cleared and new ones added in the same frame (its content reloaded): the first new page shows.
+        [Fact]
+        public void PagesClearedAndAddedInOneFrameShowTheFirstNewPage()
+        {
+            TestEngine.Start();
+            RectTransform pages = (RectTransform)new GameObject("Pages", typeof(RectTransform)).transform;
+            RectTransform source = Child("Right", pages);
+            source.localPosition = new Vector3(300f, 0f, 0f);
+            UIPagingManager paging = pages.gameObject.AddComponent<UIPagingManager>();
+            TestEngine.Set(paging, "parent", pages);
+            TestEngine.Set(paging, "sourceLeft", Child("Left", pages));
+            TestEngine.Set(paging, "sourceRight", source);
+            UIPageItem Page()
+            {
+                GameObject page = new GameObject("Page", typeof(RectTransform));
+                UIPageItem item = page.AddComponent<UIPageItem>();
+                TestEngine.Set(item, "rectTransform", page.transform);
+                TestEngine.Set(item, "canvasGroup", page.AddComponent<CanvasGroup>());
+                return item;
+            }
+            paging.AddPage(Page());
+            paging.AddPage(Page());
+            Host.Frame(1f / 30f);
+
+            paging.ClearPages();
+            UIPageItem first = Page();
+            paging.AddPage(first);
+            paging.AddPage(Page());
+            Assert.True(TestEngine.RunUntil(() => first.GetComponent<CanvasGroup>().alpha == 1f, 2f));
+            Assert.True(first.gameObject.activeInHierarchy);
+        }
+
+        // The rolling text area hidden (an error) and shown again with a new text list: the new list rolls.
+        [Fact]
+        public void RollingTextHiddenAndShownRollsTheNewList()
+        {
+            TestEngine.Start();
+            GameObject area = new GameObject("RollingTextArea", typeof(RectTransform));
+            Text text = Child("RollingText", area.transform).gameObject.AddComponent<Text>();
+            text.gameObject.AddComponent<CanvasGroup>();
+            area.SetActive(false);
+            RollingTextScript rolling = area.AddComponent<RollingTextScript>();
+            TestEngine.Set(rolling, "textComponent", text);
+            area.SetActive(true);
+            rolling.SetTextList(new[] { new RollingTextGroupModel(1, "Preparing") });
+            Assert.True(TestEngine.RunUntil(() => text.text == "Preparing", 2f));
+
+            area.SetActive(false);
+            Host.Frame(1f / 30f);
+            area.SetActive(true);
+            rolling.SetTextList(new[] { new RollingTextGroupModel(1, "Downloading") });
+            Assert.True(TestEngine.RunUntil(() => text.text == "Downloading", 2f));
         }
     }
 }

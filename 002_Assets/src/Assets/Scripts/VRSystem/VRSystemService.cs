@@ -319,7 +319,10 @@ namespace PanoramaVideoDemo.Service
             if (AppManager.instance != null)
                 AppManager.instance.StartCoroutine(StereoModeChangeDelay(stereoViewEnabled));
             else
+            {
+                vrSystem.SwitchStereoView(stereoViewEnabled);
                 StereoModeChange(stereoViewEnabled);
+            }
 
             if (isVRTogglable)
             {

@@ -91,6 +91,8 @@ namespace PanoramaVideoDemo.UI {
                 Destroy(pageItemList[i].gameObject);
             }
             pageItemList.Clear();
+            currentPage = null;
+            isDoingAnim.Clear();
         }
 
         public void MoveToNextPage() {

@@ -9,11 +9,11 @@ namespace PanoramaVideoDemo.Imprint {
 
 		private void Start() {
 			if(textMesh != null) {
-				textMesh.gameObject.SetActive(false);
+				textMesh.gameObject.SetActive(true);
 				textMesh.text = DataContainer.instance.appDeviceInfo.appVersion;
 			}
 			if(textUI != null) {
-				textUI.gameObject.SetActive(false);
+				textUI.gameObject.SetActive(true);
 				textUI.text = DataContainer.instance.appDeviceInfo.appVersion;
 			}
 		}

@@ -304,7 +304,7 @@ namespace PanoramaVideoDemo.UI
                 // 先计算item当前在圆柱体上的投影点
                 // 点为自己Z轴方向与圆柱轴线的点
                 Vector3 itemPos = item.position;
-                Vector3 pointOnChord = rectTransform.TransformPoint(rectTransform.localPosition.SetOneValue(MethodExtend.CoordinateAxis.y, item.localPosition.y));
+                Vector3 pointOnChord = rectTransform.TransformPoint(Vector3.zero.SetOneValue(MethodExtend.CoordinateAxis.y, item.localPosition.y));
                 // 实际点为
                 Vector3 touchPointOnCircle = rectTransform.TransformPoint(new Vector3(0, item.localPosition.y, rectTransform.InverseTransformPoint(viewCenter).z));
                 // 把点转换到球面上

@@ -47,7 +47,7 @@ namespace PanoramaVideoDemo
                 instance = this;
             }
 
-            usedControllerNode = XRNode.RightHand;
+            usedControllerNode = XRNode.Head;
 
             Awake_InitCamera();
             Awake_InitEventSystem();

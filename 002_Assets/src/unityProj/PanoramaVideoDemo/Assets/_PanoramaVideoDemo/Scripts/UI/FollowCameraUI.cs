@@ -117,7 +117,7 @@ namespace PanoramaVideoDemo.UI
                 }
             }
 
-            transform.localEulerAngles = new Vector3(newX, newY, newZ);
+            transform.eulerAngles = new Vector3(newX, newY, newZ);
         }
 
         private void GetCalValue(float currentAxisAngle, float cameraAxisAngle,

@@ -66,8 +66,12 @@ namespace PanoramaVideoDemo.UI
             {
                 currentId = rollingTextDict.First().Key;
             }
-            if (rollingTextDict.ContainsKey(currentId) && runningCoroutine == null)
+            if (rollingTextDict.ContainsKey(currentId))
             {
+                if (runningCoroutine != null)
+                {
+                    StopCoroutine(runningCoroutine);
+                }
                 runningCoroutine = StartCoroutine(Rolling());
             }
         }
