@@ -47,7 +47,7 @@ namespace PanoramaVideoDemo
                 instance = this;
             }
 
-            usedControllerNode = XRNode.Head;
+            usedControllerNode = XRNode.RightHand;
 
             Awake_InitCamera();
             Awake_InitEventSystem();
