@@ -56,6 +56,25 @@ namespace Player360Tests.Library
             Assert.True(!Directory.Exists(NetworkConstant.PATH_CACHE) || Directory.GetFiles(NetworkConstant.PATH_CACHE).Length == 0);
         }
 
+        // A request cancelled while it is out ends there: neither callback follows.
+        [Fact]
+        public void CancelledRequestCallsNoCallback()
+        {
+            TestEngine.Start();
+            using TestServer server = new TestServer();
+            string url = server.Add("api/v3/media", "{\"success\":true}");
+            string result = null, error = null;
+            BaseJsonCommunication<string> request = new BaseJsonCommunication<string>(url, "GET", string.Empty, r => result = r, e => error = e);
+            request.CancelCommunication();
+            for (int i = 0; i < 5; i++)
+            {
+                UnityEngine.Host.Frame(1f / 30f);
+            }
+            Assert.True(request.finished);
+            Assert.Null(result);
+            Assert.Null(error);
+        }
+
         // J5: files downloaded beforehand and listed in the import mapping are copied into the cache instead of downloaded.
         [Fact]
         public void ImportedFileIsCopiedInsteadOfDownloaded()
@@ -78,6 +97,25 @@ namespace Player360Tests.Library
             Assert.True(downloader.success);
             Assert.Equal(clip, File.ReadAllBytes(CacheManager.GetCachedFilePath(url)));
             Assert.False(File.Exists(source));
+        }
+
+        // J5: a file the import mapping lists but the import folder lacks is downloaded instead.
+        [Fact]
+        public void FileMissingFromImportIsDownloaded()
+        {
+            TestContext context = TestEngine.Start();
+            using TestServer server = new TestServer();
+            string import = TestEngine.NewFolder("import");
+            byte[] clip = Encoding.UTF8.GetBytes("online clip");
+            string url = server.Add("media/outro.mp4", clip);
+            File.WriteAllText(Path.Combine(import, NetworkConstant.NAME_FILE_LOCAL_URL_DICT_JSON),
+                JsonConvert.SerializeObject(new Dictionary<string, string> { { url, "media/outro.mp4" } }));
+
+            FileDownloader.RetrieveLocalURLDict(import, NetworkConstant.NAME_FILE_LOCAL_URL_DICT_JSON);
+            FileDownloader downloader = CacheManager.CacheUrl(url, context);
+            Assert.True(TestEngine.RunUntil(() => downloader.finished));
+            Assert.True(downloader.success);
+            Assert.Equal(clip, File.ReadAllBytes(CacheManager.GetCachedFilePath(url)));
         }
     }
 }

@@ -1,3 +1,4 @@
+using GalvaRio.CustomInput;
 using PanoramaVideoDemo;
 using UnityEngine;
 using Xunit;
@@ -30,6 +31,30 @@ namespace Player360Tests
             Vector3 forward = UserRigManager.GetActiveCamera().transform.forward;
             Assert.Equal(0.87f, forward.y, 2);
             Assert.Equal(0.5f, forward.z, 2);
+        }
+
+        // A gaze device switched off and on again (the VR view left and entered again) while it points at a reaction enters it again.
+        [Fact]
+        public void GazeDeviceSwitchedOffAndOnEntersItsReactionAgain()
+        {
+            TestEngine.Start();
+            RayInputDevice gaze = new GameObject("Gaze").AddComponent<RayInputDevice>();
+            TestEngine.Set(gaze, "includedLayers", (LayerMask)(-1));
+            GameObject marker = new GameObject("Marker");
+            marker.transform.position = new Vector3(0f, 0f, 5f);
+            marker.AddComponent<BoxCollider>();
+            RayInputReaction reaction = marker.AddComponent<RayInputReaction>();
+            int ins = 0, outs = 0;
+            reaction.onRayInEvent.AddListener(() => ins++);
+            reaction.onRayOutEvent.AddListener(() => outs++);
+            Host.Frame(1f / 30f);
+
+            gaze.enabled = false;
+            gaze.enabled = true;
+            Host.Frame(1f / 30f);
+            gaze.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            Host.Frame(1f / 30f);
+            Assert.Equal((2, 2), (ins, outs));
         }
 
         [Fact]

@@ -100,6 +100,7 @@ namespace GalvaRio.Network
             if (texture.width < 9 && texture.height < 9)
             {
                 Debug.LogWarning("UnityObjectLoader texture has error.");
+                UnityEngine.Object.Destroy(texture);
                 return null;
             }
             return (T)((object)texture);
@@ -111,9 +112,11 @@ namespace GalvaRio.Network
             if (PlatformSpec.IsApple())
                 format = TextureFormat.PVRTC_RGBA4;
             Texture2D spriteTexture = new Texture2D(2, 2, format, false);
-            spriteTexture.LoadImage(inputData);
-            if (spriteTexture == null)
+            if (!spriteTexture.LoadImage(inputData))
+            {
+                UnityEngine.Object.Destroy(spriteTexture);
                 return null;
+            }
             spriteTexture.wrapMode = TextureWrapMode.Clamp;
             Sprite sprite = Sprite.Create(spriteTexture, new Rect(0, 0, spriteTexture.width, spriteTexture.height), new Vector2());
 

@@ -85,6 +85,7 @@ namespace GalvaRio.Network
                 Texture2D tex = GetTextureFromRequest();
                 loadedTexture = new Texture2D(tex.width, tex.height, tex.format, true);
                 loadedTexture.LoadImage(uwr.downloadHandler.data);
+                Object.Destroy(tex);
             }
             else
                 loadedTexture = GetTextureFromRequest();

@@ -163,7 +163,8 @@ namespace GalvaRio.Network {
                 if(_deleteSource) FileManager.DeleteFile(imageFolderPath);
 
                 Dictionary<string, float> urlSizeDicts = new Dictionary<string, float>();
-                foreach(var pair in urlLocalDict.Keys) {
+                foreach(var pair in urlLocalDict.Keys.ToList()) {
+                    if(!FileManager.ExistFile(GetLocalURLFilePath(pair))) { urlLocalDict.Remove(pair); continue; }
                     urlSizeDicts.Add(pair, UrlSizeManager.FileSizeLongToFloatMB(new FileInfo(GetLocalURLFilePath(pair)).Length));
                 }
                 UrlSizeManager.LoadLocalUrlSize(urlSizeDicts);
@@ -288,7 +289,7 @@ namespace GalvaRio.Network {
                 if(path == null || !Directory.Exists(path)) continue;
                 string[] tempFiles = Directory.GetFiles(path);
                 foreach(var tempFile in tempFiles) {
-                    if(tempFile.EndsWith(TEMPFILE_SUFFIX)) FileManager.DeleteFile(GalvaRioUtility.PathCombiner(path, tempFile));
+                    if(tempFile.EndsWith(TEMPFILE_SUFFIX)) FileManager.DeleteFile(tempFile);
                 }
             }
         }

@@ -43,7 +43,7 @@ namespace GalvaRio.Network {
                     // 往[]里面加值的格式不是常见的写法。
                     var array = (JArray)item.Value;
                     foreach(var subitem in array) {
-                        result.AddField(item.Name + "[]", subitem.ToString(Formatting.None).Trim('"'));
+                        result.AddField(item.Name + "[]", subitem.Type == JTokenType.String ? (string)subitem : subitem.ToString(Formatting.None).Trim('"'));
                     }
                 } else {
                     result.AddField(item.Name, item.Value.ToString());

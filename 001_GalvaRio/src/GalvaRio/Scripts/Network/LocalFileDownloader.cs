@@ -52,16 +52,19 @@ namespace GalvaRio.Network {
             destStream = File.Create(tempFilePath);
             sourceStream = File.OpenRead(url);
 
-            while(canContinue) {
-                canContinue = CopyNext(sourceStream, destStream);
-                progress = (int)(1f * completeLength / totalLength * 100f);
-                yield return null;
-            }
-            progress = 100;
+            try {
+                while(canContinue) {
+                    canContinue = CopyNext(sourceStream, destStream);
+                    progress = (int)(1f * completeLength / totalLength * 100f);
+                    yield return null;
+                }
+                progress = 100;
 
-            destStream.Flush();
-            destStream.Dispose();
-            sourceStream.Dispose();
+                destStream.Flush();
+            } finally {
+                destStream.Dispose();
+                sourceStream.Dispose();
+            }
             if(deleteSource) FileManager.DeleteFile(url);
 
             yield return null;

@@ -13,12 +13,12 @@ namespace GalvaRio.IO
 
         static void AddBundle(string bundleName)
         {
-            loadedAssetBundle.Add(bundleName, AssetBundle.LoadFromFile(GalvaRioUtility.PathCombiner(NetworkConstant.PATH_ASSETBUNDLE, bundleName)));
+            loadedAssetBundle[bundleName] = AssetBundle.LoadFromFile(GalvaRioUtility.PathCombiner(NetworkConstant.PATH_ASSETBUNDLE, bundleName));
         }
 
         public static AssetBundle GetBundle(string bundleName)
         {
-            if (!loadedAssetBundle.ContainsKey(bundleName))
+            if (!loadedAssetBundle.ContainsKey(bundleName) || loadedAssetBundle[bundleName] == null)
             {
                 AddBundle(bundleName);
             }
@@ -27,7 +27,10 @@ namespace GalvaRio.IO
 
         public static void UnloadBundle(string bundleName)
         {
-            loadedAssetBundle[bundleName].Unload(false);
+            if (loadedAssetBundle[bundleName] != null)
+            {
+                loadedAssetBundle[bundleName].Unload(false);
+            }
             loadedAssetBundle.Remove(bundleName);
         }
     }

@@ -44,6 +44,14 @@ namespace GalvaRio.IO
             catch
             {
                 Debug.LogError("AssetBundleLoader: load failed, name=" + url + " bundlename=" + bundleName);
+                if (!finished)
+                {
+                    SetError("AssetBundleLoader: load failed, name=" + url + " bundlename=" + bundleName);
+                    if (callBack != null)
+                    {
+                        callBack(null);
+                    }
+                }
             }
         }
 
@@ -77,8 +85,12 @@ namespace GalvaRio.IO
 
         protected override void LoadFinished()
         {
+            if (finished)
+            {
+                return;
+            }
             finished = true;
-            success = true;
+            success = loadedData != null;
             if (callBack != null)
             {
                 callBack(loadedData);

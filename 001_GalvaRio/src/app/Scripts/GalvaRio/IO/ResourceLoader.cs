@@ -76,8 +76,12 @@ namespace GalvaRio.IO
 
         protected override void LoadFinished()
         {
+            if (finished)
+            {
+                return;
+            }
             finished = true;
-            success = true;
+            success = loadedData != null;
             if (callBack != null)
             {
                 callBack(loadedData);

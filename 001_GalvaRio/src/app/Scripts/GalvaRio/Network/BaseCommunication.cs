@@ -111,6 +111,7 @@ namespace GalvaRio.Network
             {
                 Debug.LogError("BaseCommunication.OnRequestFinished(), responseCode=" + request.responseCode + " Error=" + request.error);
                 ProcessCommunicationError(request.error);
+                request.Dispose();
                 return;
             }
 
@@ -127,6 +128,7 @@ namespace GalvaRio.Network
             if (!string.IsNullOrEmpty(checkState))//has some problem
             {
                 ProcessCommunicationError(checkState);
+                request.Dispose();
                 return;
             }
             success = true;
@@ -149,6 +151,7 @@ namespace GalvaRio.Network
             Debug.Log("Request aborted. \r\nurl=" + request.url);
             success = false;
             finished = true;
+            requestOperation.completed -= RequestCompleted;
             request.Abort();
             request.Dispose();
         }

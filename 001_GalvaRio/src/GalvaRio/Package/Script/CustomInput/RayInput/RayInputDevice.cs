@@ -69,6 +69,7 @@ namespace GalvaRio.CustomInput {
         protected override void ClearAllReaction() {
             //Clear Event
             ReleaseGazeInputReaction(lastInputReaction);
+            lastInputReaction.Clear();
             ClearTopReaction();
 
             this.ClearBindedReaction<RayInputReaction>();
@@ -255,6 +256,7 @@ namespace GalvaRio.CustomInput {
             keyInputReact.RemoveKeyDownUpEvent("Confirm", GazeInputDownUp);
         }
         private void SetGazeClickable(bool isOn) {
+            StopAllCoroutines();
             if (isOn&&enableGazeClickProtection) {
                 StartCoroutine(EnableGazeClick_Delay());
             } else {

@@ -41,7 +41,9 @@ namespace GalvaRio.CustomInput {
         }
 
         public void RayIn() {
-            onRayInEvent.Invoke();
+            if (activeRayCount == 0) {
+                onRayInEvent.Invoke();
+            }
             activeRayCount++;
         }
 

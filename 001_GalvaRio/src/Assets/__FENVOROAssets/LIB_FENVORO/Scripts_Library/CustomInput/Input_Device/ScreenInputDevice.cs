@@ -62,7 +62,7 @@ namespace GalvaRio.CustomInput {
       touchDistanceDict = new Dictionary<int, float>();
 
       if (!screenEdgeChanged) SetScreenEdge(0, 0);
-      pixelDragThreshold = thresholdInch * Screen.dpi;
+      if (Screen.dpi > 0f) pixelDragThreshold = thresholdInch * Screen.dpi;
     }
 
     /// <summary>
@@ -235,6 +235,7 @@ namespace GalvaRio.CustomInput {
         HashSet<RayInputReaction> tempExcept = new HashSet<RayInputReaction>(touchDict[touchId]);
         tempExcept.ExceptWith(activeReaction);
         foreach (RayInputReaction gir in tempExcept) {
+          gir.RayUp();
           gir.RayOut();
         }
         if (!touchDict.ContainsKey(touchId)) touchDict[touchId] = new HashSet<RayInputReaction>();
@@ -247,6 +248,7 @@ namespace GalvaRio.CustomInput {
         }
         bool isClick = touchDistanceDict[touchId] < pixelDragThreshold;
         foreach (RayInputReaction gir in touchDict[touchId]) {
+          gir.RayUp();
           if (isClick) gir.Confirm();
           gir.RayOut();
         }
