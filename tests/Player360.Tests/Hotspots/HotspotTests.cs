@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using PanoramaVideoDemo;
+using PanoramaVideoDemo.MediaInteractive;
 using PanoramaVideoDemo.MediaInteractive.Hotspot;
 using PanoramaVideoDemo.Playback;
 using RenderHeads.Media.AVProVideo;
@@ -205,6 +207,19 @@ namespace Player360Tests
                 Assert.Contains("dialog SimpleDialog(Clone)\ntext \"Sample imprint: PLAYER360 sample content.\"", h.Screen());
             }
         }
+
+        // The quiz counts as loaded only once its icon and its question picture have arrived.
+        [Fact]
+        public void QuizLoadsOnceItsIconAndQuestionPictureHaveArrived()
+        {
+            using (AppSession s = new AppSession().Choose("Stream"))
+            {
+                Hotspot_QuizBoxUI quiz = null;
+                Assert.True(s.RunUntil(() => (quiz = UnityEngine.Object.FindObjectsOfType<Hotspot_QuizBoxUI>().FirstOrDefault(q => q.loaded)) != null, 60));
+                Assert.Equal(16, quiz.GetComponentsInChildren<RawImage>().First(i => i.name == "Icon").texture.width);
+                Assert.NotNull(quiz.GetComponentsInChildren<Image>().First(i => i.name == "QuestionBackground").sprite);
+            }
+        }
     }
 
     public class HotspotSceneTests
@@ -249,6 +264,30 @@ namespace Player360Tests
                 Assert.True(h.s.RunUntil(() => player.currentTime >= 1500 && player.currentTime < 5000, 10));
                 Assert.Contains("hotspot videoBox \"Side clip\" (open)", h.Screen());
                 Assert.True(h.s.RunUntil(() => clip.Control.IsPlaying(), 3));
+            }
+        }
+
+        // River facts opens by itself at 2 s and pauses the video; Bridge, that pauses too but was never opened, leaves at 2 s
+        [Fact]
+        public void HidingAnUnopenedPausingHotspotKeepsTheVideoPausedForTheOpenBox()
+        {
+            using (HotspotSession h = new HotspotSession(changeMedia: media =>
+            {
+                MediaApp.River(media);
+                JObject facts = HotspotSession.Marker(media, 3, "River facts");
+                facts["marker"]["startTime"] = 2;
+                facts["marker"]["endTime"] = 6;
+                facts["marker"]["autoplay"] = true;
+                facts["attributes"]["pauseVideo"] = true;
+                HotspotSession.Marker(media, 3, "Bridge")["marker"]["startTime"] = 0;
+                HotspotSession.Marker(media, 3, "Bridge")["marker"]["endTime"] = 2;
+            }, waitFor: "hotspot imageBox \"Bridge\""))
+            {
+                PlaybackControllerBase player = PanoramaVideoDemo.SceneVideo.VideoSceneScriptBase.GetCurrentPlayer();
+                Assert.True(h.s.RunUntilScreen("hotspot textBox \"River facts\" (open)", 10));
+                h.Command("wait 1");
+                Assert.DoesNotContain("\"Bridge\"", h.Screen());
+                Assert.False(player.isPlaying);
             }
         }
 
@@ -323,6 +362,33 @@ namespace Player360Tests
                 changeData: data => File.WriteAllText(Path.Combine(data, "media", "noise-499.mp3"), "not audio")))
             {
                 Assert.Contains("text \"made with PLAYER360\" x12", h.Screen());
+            }
+        }
+
+        // A marker sent without its label: the scene and its hotspots still load, that one without a label.
+        [Fact]
+        public void MarkerWithoutALabelStillLetsTheSceneLoad()
+        {
+            using (HotspotSession h = new HotspotSession(changeMedia: media => ((JObject)HotspotSession.Marker(media, 1, "Picture")["marker"]).Remove("label")))
+            {
+                Assert.Contains("hotspot imageBox \"\"\nbutton [FeatureButton]\nimage Icon 16x16", h.Screen());
+            }
+        }
+
+        // A settings hotspot built without a content switcher (its panel always shows) still loads.
+        [Fact]
+        public void SettingsHotspotWithoutAContentSwitcherLoads()
+        {
+            using (AppSession s = new AppSession())
+            {
+                GameObject[] features = (GameObject[])typeof(AppFeatureAsset).GetField("elements", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(Resources.Load<AppFeatureAsset>("FeatureAssetCollection"));
+                MIManager manager = features.Select(f => f.GetComponent<MIManager>()).First(m => m != null);
+                MIDefineObject define = (MIDefineObject)typeof(MIManager).GetField("preDefinedElementsObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+                TestEngine.Set(define.GetElementPrefab("settings"), "contentSwitcher", null);
+                s.Choose("Stream");
+                Assert.True(s.RunUntilScreen("hotspot settings", 60));
+                Assert.True(s.RunUntil(() => HotspotSession.Hotspot("Settings").loaded));
             }
         }
 

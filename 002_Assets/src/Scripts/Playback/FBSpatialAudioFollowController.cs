@@ -58,7 +58,7 @@ namespace PanoramaVideoDemo.Playback
             StartCoroutine(Play_Delay());
         }
 
-        int GetOriginalPlayerTimeMs()
+        int GetOriginalPlayerTimeMs(bool useOffset)
         {
             if (useOffset)
             {
@@ -69,7 +69,7 @@ namespace PanoramaVideoDemo.Playback
 
         private void OriginPlayer_onSeekEvent()
         {
-            fbSpatialPlayer.seekToMs(GetOriginalPlayerTimeMs());
+            fbSpatialPlayer.seekToMs(GetOriginalPlayerTimeMs(useOffset));
         }
 
         private void OriginPlayer_onEndEvent()
@@ -118,7 +118,7 @@ namespace PanoramaVideoDemo.Playback
 
         void Update_Sync(bool useOffset)
         {
-            float deltaDiff = originPlayer == null ? 0f : Mathf.Abs(GetOriginalPlayerTimeMs() - (int)fbSpatialPlayer.getElapsedTimeInMs());
+            float deltaDiff = originPlayer == null ? 0f : Mathf.Abs(GetOriginalPlayerTimeMs(useOffset) - (int)fbSpatialPlayer.getElapsedTimeInMs());
             if (deltaDiff < minDeltaDiff)
             {
                 return;
@@ -129,7 +129,7 @@ namespace PanoramaVideoDemo.Playback
             }
             if (originPlayer != null && fbSpatialPlayer.getPlayState() == TBE.PlayState.PLAYING)
             {
-                fbSpatialPlayer.setExternalClockInMs(GetOriginalPlayerTimeMs());
+                fbSpatialPlayer.setExternalClockInMs(GetOriginalPlayerTimeMs(useOffset));
                 lastSync = Time.timeSinceLevelLoad;
             }
         }

@@ -75,13 +75,14 @@ namespace PanoramaVideoDemo.Playback
             hasError = true;
         }
 
-        public override Texture2D GetCurrentTexture()
+        public override Texture GetCurrentTexture()
         {
-            return (Texture2D)player.texture;
+            return player.texture;
         }
         public override void Load(string url, bool autoPlay, bool loop)
         {
             base.Load(url, autoPlay, loop);
+            hasError = false;
             actionQueue.Enqueue(ActionQueueName.load);
         }
 
@@ -148,6 +149,7 @@ namespace PanoramaVideoDemo.Playback
             }
             if (hasError)
             {
+                isDoingAction = false;
                 yield break;
             }
             yield return null;
@@ -193,7 +195,7 @@ namespace PanoramaVideoDemo.Playback
             player.Play();
             yield return null;
 
-            long targetFrame = (long)(1f * seekPosition / (player.frameCount * 1f / player.frameRate * 1000) * player.frameCount);
+            long targetFrame = System.Math.Min((long)(1f * seekPosition / (player.frameCount * 1f / player.frameRate * 1000) * player.frameCount), (long)player.frameCount - 1);
 
             player.frame = targetFrame;
 

@@ -109,7 +109,7 @@ namespace PanoramaVideoDemo.Model.ApiV3
                 answer.isCorrect = answers[i].correct;
                 data.answers.Add(answer);
             }
-            data.layout = UILayoutMode.Horizontal;
+            data.layout = System.Enum.TryParse(layout, true, out UILayoutMode parsedLayout) ? parsedLayout : UILayoutMode.Horizontal;
             data.resolveTimeMs = resolveTime;
             data.showResultTimeMs = showResultTime;
             data.shuffleAnswers = shuffleAnswers;

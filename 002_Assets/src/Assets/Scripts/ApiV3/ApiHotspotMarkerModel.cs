@@ -47,7 +47,7 @@ namespace PanoramaVideoDemo.Model.ApiV3
 
             TranslateCoordinate();
 
-            label = label.Replace("\\r\\n", "\r\n");
+            label = label?.Replace("\\r\\n", "\r\n");
 
             if (instanceTriggerStr.Contains(trigger))
             {

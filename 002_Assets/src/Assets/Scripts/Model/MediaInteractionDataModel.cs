@@ -25,10 +25,10 @@ namespace PanoramaVideoDemo.Model
         [JsonProperty()]
         public string miType { get; private set; }
 
-        public void SetPhysicData(Vector2 newPos, Vector3 newSize, float newDis, Quaternion newQuaternion = new Quaternion())
+        public void SetPhysicData(Vector2 newPos, Vector3 newSize, float newDis, Quaternion? newQuaternion = null)
         {
             miPhysicData.position = newPos;
-            miPhysicData.rotation = newQuaternion;
+            miPhysicData.rotation = newQuaternion ?? Quaternion.identity;
             miPhysicData.size = newSize;
             miPhysicData.distance = newDis;
         }

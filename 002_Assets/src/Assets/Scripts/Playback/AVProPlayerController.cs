@@ -45,7 +45,7 @@ namespace PanoramaVideoDemo.Playback
         }
         public override float currentPlayProgress
         {
-            get { return ((float)currentTime / (float)totalDuration); }
+            get { return totalDuration == 0 ? 0f : ((float)currentTime / (float)totalDuration); }
         }
         public override bool isPlayReady { get { return player.Control != null && player.Control.CanPlay() && isDataReady; } }
         public override int currentTime {
@@ -70,7 +70,7 @@ namespace PanoramaVideoDemo.Playback
         public bool showOpened;
         #endregion
 
-        public override Texture2D GetCurrentTexture()
+        public override Texture GetCurrentTexture()
         {
             return (Texture2D)player.TextureProducer.GetTexture(0);
         }
@@ -112,6 +112,7 @@ namespace PanoramaVideoDemo.Playback
         {
             if (!isStereo)
             {
+                player.m_StereoPacking = StereoPacking.None;
                 return;
             }
             base.SetStereoContent(isStereo, sType);

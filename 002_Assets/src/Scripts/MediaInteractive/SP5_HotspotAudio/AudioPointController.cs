@@ -128,7 +128,7 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement {
 				spotAudioSource.GetSpectrumData(spectrum, 0, FFTWindow.Rectangular);
 
 				float total = 0f;
-				for(int i = 0; i < spectrum.Length - 1; i++) {
+				for(int i = 0; i < spectrum.Length; i++) {
 					total += spectrum[i];
 				}
 				strength = total;

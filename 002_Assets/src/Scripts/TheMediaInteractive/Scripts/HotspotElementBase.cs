@@ -129,7 +129,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         {
             IEnumerator asyncLoadImage = Load_Step_Async_LoadTriggerImage();
             while (asyncLoadImage.MoveNext())
-                yield return null;
+                yield return asyncLoadImage.Current;
         }
         
         protected IEnumerator Load_Step_Async_LoadTriggerImage()
@@ -194,7 +194,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
                 ActivateContent(true, true);
             }
 
-            if (!show)
+            if (!show && contentActivated)
             {
                 ActivateContent(false, true);
             }

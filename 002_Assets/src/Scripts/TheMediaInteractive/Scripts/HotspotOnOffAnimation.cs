@@ -30,6 +30,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         public void SetContentBox(RectTransform newTransform)
         {
             this.contentboxTransform = newTransform;
+            this.contentboxCanvasGroup = newTransform != null ? newTransform.GetComponent<CanvasGroup>() : null;
         }
 
         protected override void UpdateValue(float value)

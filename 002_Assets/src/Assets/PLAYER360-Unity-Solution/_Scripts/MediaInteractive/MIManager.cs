@@ -179,7 +179,7 @@ namespace PanoramaVideoDemo.MediaInteractive
             var asyncLoad = this.Load_Step_Async();
             while (asyncLoad.MoveNext())
             {
-                yield return null;
+                yield return asyncLoad.Current;
             }
 
             this.loaded = true;

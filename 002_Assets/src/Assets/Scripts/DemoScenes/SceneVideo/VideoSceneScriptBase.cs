@@ -89,7 +89,7 @@ namespace PanoramaVideoDemo.SceneVideo
             }
             if (string.IsNullOrEmpty(videoPath))
             {
-                ErrorCallback(521, GalvaRio.LocalizeReader.GetString("Error_Video_NotPlayable"), "VideoSceneScriptBase media file format wrong! sceneid=" + usedMedia.id + " path=" + videoPath, string.Empty);
+                ErrorCallback(521, GalvaRio.LocalizeReader.GetString("Error_Video_NotPlayable"), "VideoSceneScriptBase media file format wrong! sceneid=" + usedMedia?.id + " path=" + videoPath, string.Empty);
             }
         }
 
@@ -108,8 +108,8 @@ namespace PanoramaVideoDemo.SceneVideo
             {
                 player.Load(videoPath, false, usedMedia.loop);
                 base.StartCoroutine(LoadMainMedia_Async());
+                base.StartCoroutine(CreateTBEAudioObject());
             }
-            base.StartCoroutine(CreateTBEAudioObject());
         }
 
         protected IEnumerator LoadMainMedia_Async()

@@ -59,7 +59,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         protected override IEnumerator Load_Step_Async()
         {
             IEnumerator asyncLoadBase = base.Load_Step_Async();
-            while (asyncLoadBase.MoveNext()) { yield return null; }
+            while (asyncLoadBase.MoveNext()) { yield return asyncLoadBase.Current; }
 
             IEnumerator asyncLoadContent = Load_Step_Async_ContentAudio();
             while (asyncLoadContent.MoveNext()) { yield return null; }

@@ -87,7 +87,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         {
             IEnumerator asyncLoadBase = base.Load_Step_Async();
             while (asyncLoadBase.MoveNext())
-                yield return null;
+                yield return asyncLoadBase.Current;
             
             if (audioPoint != null)
             {

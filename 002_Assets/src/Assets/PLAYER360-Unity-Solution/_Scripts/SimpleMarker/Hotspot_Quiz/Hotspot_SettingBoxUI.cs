@@ -44,8 +44,8 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             if (this.contentSwitcher != null)
             {
                 this.contentSwitcher.SetContentBox(inst);
+                this.contentSwitcher.Switch(false, true);
             }
-            this.contentSwitcher.Switch(false, true);
             
         }
 

@@ -86,7 +86,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             //common async load first
             IEnumerator parentCoroutine = base.Load_Step_Async();
             while (parentCoroutine.MoveNext()) {
-                yield return null;
+                yield return parentCoroutine.Current;
             }
 
             //add all the item inside the menu list
@@ -136,7 +136,10 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         }
 
         IEnumerator WaitForContentSwitchOff() {
-            if (contentSwitcher == null) yield break;
+            if (contentSwitcher == null) {
+                if (menuBoxUI != null) menuBoxUI.gameObject.SetActive(false);
+                yield break;
+            }
             yield return null;
 
             yield return new WaitUntil(() => { return contentSwitcher.isDoingAnim == false; });

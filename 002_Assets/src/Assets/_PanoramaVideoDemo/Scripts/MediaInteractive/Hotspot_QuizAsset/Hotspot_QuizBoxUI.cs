@@ -84,13 +84,13 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot {
             //read base content
             IEnumerator asyncLoadBase = base.Load_Step_Async();
             while (asyncLoadBase.MoveNext()) {
-                yield return null;
+                yield return asyncLoadBase.Current;
             }
 
             if (quizModel.questionImageSourceId > 0) {
                 IEnumerator asyncLoadContent = Load_Step_Async_QuizImageContent();
                 while (asyncLoadContent.MoveNext()) {
-                    yield return null;
+                    yield return asyncLoadContent.Current;
                 }
             }
 

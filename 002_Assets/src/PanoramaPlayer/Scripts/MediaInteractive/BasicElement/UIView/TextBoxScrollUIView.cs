@@ -35,6 +35,7 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement
 				}
 			}
 			contentTextList.Clear ();
+			contentTextInitInstance.text = string.Empty;
 
             //title text
             titleText.text = string.Empty;
