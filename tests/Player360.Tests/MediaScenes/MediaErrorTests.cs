@@ -1,5 +1,8 @@
+using System;
 using System.IO;
 using Newtonsoft.Json.Linq;
+using PanoramaVideoDemo.Playback;
+using UnityEngine;
 using Xunit;
 
 namespace Player360Tests
@@ -33,6 +36,21 @@ namespace Player360Tests
             Assert.True(s.RunUntil(() => s.Reports().Contains("\"errorCode\":\"522\"")));
             s.Command("wait 1");
             Assert.DoesNotContain("\"errorCode\":\"0\"", s.Reports());
+        }
+
+        // The Unity player (no host scene holds it), driven as the video scene drives its player: a load after a failed load still plays.
+        [Fact]
+        public void UnityPlayerPlaysALoadAfterAFailedLoad()
+        {
+            TestEngine.Start();
+            GameObject owner = new GameObject("Player");
+            owner.AddComponent<AudioSource>();
+            UnityPlayerController player = owner.AddComponent<UnityPlayerController>();
+            player.Load(Path.Combine(AppContext.BaseDirectory, "data", "media", "missing-103.mp4"), true, false);
+            Assert.True(TestEngine.RunUntil(() => player.hasError));
+            player.Load(Path.Combine(AppContext.BaseDirectory, "data", "media", "video-103.mp4"), true, false);
+            Assert.True(TestEngine.RunUntil(() => player.isPlaying));
+            Assert.False(player.hasError);
         }
     }
 }
