@@ -517,7 +517,8 @@ namespace PanoramaVideoDemo
                     removeResourceIdSet.UnionWith(GetSceneData(idInRemoveList, true).requiredResources);
                 }
 
-                if (eraseTrace)
+                // linked scenes stay: those dropped from the server set too are erased by their own call.
+                if (eraseTrace && idInRemoveList == removeSceneId)
                 {
                     if (SceneExist(idInRemoveList))
                     {
@@ -545,6 +546,11 @@ namespace PanoramaVideoDemo
                 //4. Erase Media source data here if erase reference.
                 //- We do this here dues to there may be some sources that is not used yet exist in sourceDict, 
                 // so SaveDeleteResources() might not remove it, and this sources have to be cleaned.
+                // Sources that a remaining scene still requires stay.
+                foreach (SceneDataModel model in sceneDataDict.Values.Concat(newSceneDataDict.Values))
+                {
+                    removeResourceIdSet.ExceptWith(model.requiredResources);
+                }
                 foreach (var sourceIdToRemove in removeResourceIdSet)
                 {
                     mediaSourceDict.Remove(sourceIdToRemove);

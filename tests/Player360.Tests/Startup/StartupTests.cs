@@ -66,5 +66,38 @@ namespace Player360Tests
             Assert.False(DataContainer.instance.offlineMode);
             Assert.Equal(written, cached.Select(File.GetLastWriteTimeUtc).ToArray());
         }
+
+        // The server drops a scene: the scenes it links stay (Canyon 4 links the Lobby, Gallery and River), and so do the sources
+        // that the other scenes share with it (Forest 5, here with no links, shares the Lobby's marker icon).
+        [Theory]
+        [InlineData(4)]
+        [InlineData(5)]
+        public void SceneDroppedByTheServerLeavesTheOtherScenesWhole(int dropped)
+        {
+            string persistent;
+            int port;
+            Action<JObject> unlinkedForest = media => AppSession.Scene(media, 5).Remove("controls");
+            using (AppSession first = new AppSession(changeMedia: unlinkedForest))
+            {
+                first.Choose("Stream");
+                Assert.True(first.RunUntilScreen("sphere MediaMesh 64x32"));
+                persistent = first.persistentDataPath;
+                port = first.port;
+            }
+
+            using AppSession second = new AppSession(persistent, port: port, changeMedia: media =>
+            {
+                unlinkedForest(media);
+                AppSession.Scene(media, dropped).Remove();
+            });
+            second.Choose("Stream");
+            Assert.True(second.RunUntilScreen("sphere MediaMesh 64x32"));
+            SceneDataManagerBase scenes = DataContainer.instance.sceneDataManager;
+            Assert.Null(scenes.GetSceneData(dropped));
+            foreach (int id in new[] { 1, 2, 3, 4, 5 }.Where(id => id != dropped))
+            {
+                Assert.True(scenes.GetSceneData(id).requiredResources.All(source => scenes.GetMediaSourceMainUrl(source) != string.Empty), "scene " + id);
+            }
+        }
     }
 }
