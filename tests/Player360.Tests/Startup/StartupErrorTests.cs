@@ -102,6 +102,20 @@ namespace Player360Tests
             }
         }
 
+        // A scene download whose size was never had, while the server is down: error 202, and the download ends.
+        [Fact]
+        public void DownloadWithoutSizeFailsWhileServerIsDown()
+        {
+            using AppSession s = new AppSession();
+            Assert.True(s.RunUntilScreen("button [Download]"));
+            s.app.Dispose();
+            SceneDataManagerBase scenes = DataContainer.instance.sceneDataManager;
+            int failCode = 0;
+            scenes.DownloadScene(5, null, (code, userMsg, techMsg, stackTrace) => failCode = code);
+            Assert.True(s.RunUntil(() => failCode != 0 && !scenes.IsSceneDownloading(5)));
+            Assert.Equal(202, failCode);
+        }
+
         // answers HEAD with a size, but sends no body for a GET: that download stays unfinished
         private static TcpListener SlowHost()
         {

@@ -39,6 +39,10 @@ namespace PanoramaVideoDemo
                 }
                 sds.ResetCallbacks(null, null);
             }
+            foreach (int sceneId in sceneDownloadSessionDict.Keys)
+            {
+                AppManager.SetPreventSleep(false, typeof(SceneDataManager).Name + "_" + sceneId);
+            }
             sceneDownloadSessionDict.Clear();
         }
 
@@ -74,8 +78,8 @@ namespace PanoramaVideoDemo
 
                     if (sceneData == null)
                     {
-                        Debug.LogWarning("SceneDataManager.IsSceneDownloading(): scene id not found! id=" + sceneId);
-                        return false;
+                        Debug.LogWarning("SceneDataManager.IsSceneDownloading(): scene id not found! id=" + downloadingSceneId);
+                        continue;
                     }
 
                     if (sceneData.linkedScenes != null && sceneData.linkedScenes.Contains(sceneId))
@@ -266,9 +270,9 @@ namespace PanoramaVideoDemo
                 }
             }
 
-            while (usedModel.fullSize == 0)
+            if (usedModel.fullSize == 0)
             {
-                yield return null;
+                yield return RetrieveFullFileSize_Coroutine(sceneId, SceneExist(sceneId, true), null);
             }
 
             totalFileSize = usedModel.fullSize; //after full size is retrieved, update it.

@@ -188,11 +188,14 @@ public class PrepareStatusController : MonoBehaviour
 
         if (showArea)
         {
-            if (errorAreaObject.Length > 0)
+            if (rollingTextArea.Length > 0)
             {
                 foreach (var item in rollingTextArea)
                 {
-                    item.SetActive(false);
+                    if (item != null)
+                    {
+                        item.SetActive(false);
+                    }
                 }
             }
 
