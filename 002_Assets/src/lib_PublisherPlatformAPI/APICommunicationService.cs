@@ -114,7 +114,7 @@ namespace PanoramaVideoDemo.Service
             ApiErrorReportModel reportModel = new ApiErrorReportModel(
                                DataContainer.instance.appDeviceInfo,
                                regCode,
-                               DataContainer.instance.appSetting.apiUrl,
+                               DataContainer.instance.appSetting != null ? DataContainer.instance.appSetting.apiUrl : string.Empty,
                                errorCode,
                                userMsg,
                                techMsg,
@@ -141,6 +141,7 @@ namespace PanoramaVideoDemo.Service
             {
                 if (failCallback != null)
                     failCallback(103, LocalizeReader.GetString("Error_General"), @"APICommunicationService.RetrieveAPIV3Root() uri parser has error. please check url is correct: url=" + url, String.Empty);
+                return;
             }
 
             // 此行為正常運作

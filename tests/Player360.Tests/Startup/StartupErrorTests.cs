@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using PanoramaVideoDemo;
+using PanoramaVideoDemo.Service;
 using Xunit;
 
 namespace Player360Tests
@@ -100,6 +102,28 @@ namespace Player360Tests
             {
                 slowHost.Stop();
             }
+        }
+
+        // An app setting that can't be read: the report of its exception, sent before any app setting is set, doesn't throw.
+        [Fact]
+        public void UnreadableAppSettingDoesNotStopTheStart()
+        {
+            string file = Path.Combine(TestEngine.NewFolder("setting"), "AppSetting.json");
+            File.WriteAllText(file, "{ \"apiUrl\": ");
+            using AppSession s = new AppSession(appSettingFile: file);
+            Assert.True(s.RunUntilScreen("scene 10Prepare"));
+        }
+
+        // An API address that is no URL fails once, with error 103, and sends no request.
+        [Fact]
+        public void MalformedApiUrlFailsOnce()
+        {
+            using AppSession s = new AppSession();
+            Assert.True(s.RunUntilScreen("button [Download]"));
+            List<int> fails = new List<int>();
+            APICommunicationService.RetrieveAPIV3Root("no url", null, (code, userMsg, techMsg, stackTrace) => fails.Add(code));
+            s.app.Step(30);
+            Assert.Equal(new[] { 103 }, fails);
         }
 
         // A scene download whose size was never had, while the server is down: error 202, and the download ends.
