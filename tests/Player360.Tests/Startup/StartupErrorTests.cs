@@ -7,7 +7,10 @@ using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using PanoramaVideoDemo;
+using PanoramaVideoDemo.Model;
+using PanoramaVideoDemo.ScenePrepare;
 using PanoramaVideoDemo.Service;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Player360Tests
@@ -49,6 +52,43 @@ namespace Player360Tests
             Assert.True(second.RunUntilScreen("text \"No connection to the server: offline mode.\""));
             Assert.Contains("sphere MediaMesh 64x32", second.Screen());
             Assert.True(DataContainer.instance.offlineMode);
+        }
+
+        // The video test fails with every clip (error 401) while the start scene is downloaded: the app starts offline.
+        [Fact]
+        public void FailedVideoTestAfterDownloadStartsOffline()
+        {
+            string persistent;
+            int port;
+            using (AppSession first = new AppSession())
+            {
+                first.Choose("Download");
+                Assert.True(first.RunUntilScreen("sphere MediaMesh 64x32"));
+                persistent = first.persistentDataPath;
+                port = first.port;
+            }
+            using AppSession second = new AppSession(persistent, port: port);
+            Action<Scene, LoadSceneMode> failingVideoTest = (scene, mode) =>
+            {
+                CheckVideoCompatScript videoTest = UnityEngine.Object.FindObjectOfType<CheckVideoCompatScript>();
+                if (videoTest != null)
+                {
+                    TestEngine.Set(videoTest, "forceEditorQuality", false);
+                    TestEngine.Set(videoTest, "forceTestFail", true);
+                    DataContainer.instance.userSettingData.maxVideoType = MediaSourceQualityType.type_raw;
+                }
+            };
+            SceneManager.sceneLoaded += failingVideoTest;
+            try
+            {
+                Assert.True(second.RunUntilScreen("scene 20ImageScene"));
+                Assert.Equal(401, CheckVideoCompatScript.errorCode);
+                Assert.True(DataContainer.instance.offlineMode);
+            }
+            finally
+            {
+                SceneManager.sceneLoaded -= failingVideoTest;
+            }
         }
 
         // success:false is error 100; code 911 (licence expired) is error 120. Both are reported and end the app.

@@ -145,9 +145,12 @@ public class PrepareSceneScript : MonoBehaviour
 
         if (CheckVideoCompatScript.errorCode > 0)
         {
-            // report error -> stop
+            // report error -> stop, unless the error handler switched to offline mode
             ErrorCallback(CheckVideoCompatScript.errorCode, LocalizeReader.GetString("Error_General"), "Test video compability failed.\r\n " + CheckVideoCompatScript.errorMsg, string.Empty);
-            yield break;
+            if (errorMark)
+            {
+                yield break;
+            }
         }
 
         yield return new WaitForSeconds(0.5f);
