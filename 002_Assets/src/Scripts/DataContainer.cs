@@ -330,10 +330,10 @@ namespace PanoramaVideoDemo {
 			hubInfo.apiSetting.enableMultiHub = true;
 
 			string pattern = "[^0-9a-zA-Z_]+";// pattern that recognize any charactor that is not support folder path
-			string replacement = "_";//change into underscore
+			string replacement = "_";//change into underscore, followed by the character codes unless it is a single space (names stay apart)
 
 			//directly set folder name that will be used as entry folder name and cache folder name
-			string folderName = Regex.Replace(hubInfo.hubName,pattern,replacement);
+			string folderName = Regex.Replace(hubInfo.hubName,pattern,m => m.Value == " " ? replacement : replacement + string.Concat(m.Value.Select(c => ((int)c).ToString("x4"))));
 
 			sceneDataManager = SceneDataManager.CreateInstance(folderName);
 

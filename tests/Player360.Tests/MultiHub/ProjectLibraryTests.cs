@@ -57,6 +57,27 @@ namespace Player360Tests
             }
         }
 
+        // Two hubs named in non-Latin letters only (one folder name "_" before) keep apart their saved scene lists.
+        [Fact]
+        public void HubsWithNonLatinNamesKeepTheirOwnSceneLists()
+        {
+            using (AppSession session = new AppSession(changeData: data =>
+            {
+                string file = Path.Combine(data, "device.json");
+                File.WriteAllText(file, File.ReadAllText(file).Replace("Sample Tour", "東京").Replace("Second Hub", "大阪"));
+            }, appSettingFile: MultiHubSetting()))
+            {
+                Assert.True(session.RunUntilScreen("button [大阪]"), session.Screen());
+                session.Command("click 東京");
+                Assert.True(session.RunUntilScreen("button [Download]"), session.Screen());
+                Assert.Equal("clicked Back to hubs", session.Command("click Back to hubs"));
+                Assert.True(session.RunUntilScreen("button [大阪]"), session.Screen());
+                session.Command("click 大阪");
+                Assert.True(session.RunUntil(() => DataContainer.instance.sceneDataManager.GetStartSceneData(true)?.id == 21));
+                Assert.Equal(2, Directory.GetFiles(Path.Combine(session.persistentDataPath, "SceneData"), "SceneList_*.json").Length);
+            }
+        }
+
         [Fact]
         public void FailedRegistrationShowsTheSavedHubsWithTheError()
         {
