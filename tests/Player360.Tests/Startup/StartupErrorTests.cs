@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using PanoramaVideoDemo;
+using PanoramaVideoDemo.Model;
+using PanoramaVideoDemo.ScenePrepare;
+using PanoramaVideoDemo.Service;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Player360Tests
@@ -47,6 +52,43 @@ namespace Player360Tests
             Assert.True(second.RunUntilScreen("text \"No connection to the server: offline mode.\""));
             Assert.Contains("sphere MediaMesh 64x32", second.Screen());
             Assert.True(DataContainer.instance.offlineMode);
+        }
+
+        // The video test fails with every clip (error 401) while the start scene is downloaded: the app starts offline.
+        [Fact]
+        public void FailedVideoTestAfterDownloadStartsOffline()
+        {
+            string persistent;
+            int port;
+            using (AppSession first = new AppSession())
+            {
+                first.Choose("Download");
+                Assert.True(first.RunUntilScreen("sphere MediaMesh 64x32"));
+                persistent = first.persistentDataPath;
+                port = first.port;
+            }
+            using AppSession second = new AppSession(persistent, port: port);
+            Action<Scene, LoadSceneMode> failingVideoTest = (scene, mode) =>
+            {
+                CheckVideoCompatScript videoTest = UnityEngine.Object.FindObjectOfType<CheckVideoCompatScript>();
+                if (videoTest != null)
+                {
+                    TestEngine.Set(videoTest, "forceEditorQuality", false);
+                    TestEngine.Set(videoTest, "forceTestFail", true);
+                    DataContainer.instance.userSettingData.maxVideoType = MediaSourceQualityType.type_raw;
+                }
+            };
+            SceneManager.sceneLoaded += failingVideoTest;
+            try
+            {
+                Assert.True(second.RunUntilScreen("scene 20ImageScene"));
+                Assert.Equal(401, CheckVideoCompatScript.errorCode);
+                Assert.True(DataContainer.instance.offlineMode);
+            }
+            finally
+            {
+                SceneManager.sceneLoaded -= failingVideoTest;
+            }
         }
 
         // success:false is error 100; code 911 (licence expired) is error 120. Both are reported and end the app.
@@ -100,6 +142,42 @@ namespace Player360Tests
             {
                 slowHost.Stop();
             }
+        }
+
+        // An app setting that can't be read: the report of its exception, sent before any app setting is set, doesn't throw.
+        [Fact]
+        public void UnreadableAppSettingDoesNotStopTheStart()
+        {
+            string file = Path.Combine(TestEngine.NewFolder("setting"), "AppSetting.json");
+            File.WriteAllText(file, "{ \"apiUrl\": ");
+            using AppSession s = new AppSession(appSettingFile: file);
+            Assert.True(s.RunUntilScreen("scene 10Prepare"));
+        }
+
+        // An API address that is no URL fails once, with error 103, and sends no request.
+        [Fact]
+        public void MalformedApiUrlFailsOnce()
+        {
+            using AppSession s = new AppSession();
+            Assert.True(s.RunUntilScreen("button [Download]"));
+            List<int> fails = new List<int>();
+            APICommunicationService.RetrieveAPIV3Root("no url", null, (code, userMsg, techMsg, stackTrace) => fails.Add(code));
+            s.app.Step(30);
+            Assert.Equal(new[] { 103 }, fails);
+        }
+
+        // A scene download whose size was never had, while the server is down: error 202, and the download ends.
+        [Fact]
+        public void DownloadWithoutSizeFailsWhileServerIsDown()
+        {
+            using AppSession s = new AppSession();
+            Assert.True(s.RunUntilScreen("button [Download]"));
+            s.app.Dispose();
+            SceneDataManagerBase scenes = DataContainer.instance.sceneDataManager;
+            int failCode = 0;
+            scenes.DownloadScene(5, null, (code, userMsg, techMsg, stackTrace) => failCode = code);
+            Assert.True(s.RunUntil(() => failCode != 0 && !scenes.IsSceneDownloading(5)));
+            Assert.Equal(202, failCode);
         }
 
         // answers HEAD with a size, but sends no body for a GET: that download stays unfinished
