@@ -39,14 +39,7 @@ namespace Player360Tests
         [Fact]
         public void ServerDownAfterDownloadStartsOffline()
         {
-            string persistent;
-            using (AppSession first = new AppSession())
-            {
-                first.Choose("Download");
-                Assert.True(first.RunUntilScreen("sphere MediaMesh 64x32"));
-                persistent = first.persistentDataPath;
-            }
-            using AppSession second = new AppSession(persistent);
+            using AppSession second = new AppSession(AppSession.FirstStart("Download").persistentDataPath);
             second.app.Dispose();
             Assert.True(second.RunUntilScreen("scene 20ImageScene"));
             Assert.True(second.RunUntilScreen("text \"No connection to the server: offline mode.\""));
@@ -58,16 +51,8 @@ namespace Player360Tests
         [Fact]
         public void FailedVideoTestAfterDownloadStartsOffline()
         {
-            string persistent;
-            int port;
-            using (AppSession first = new AppSession())
-            {
-                first.Choose("Download");
-                Assert.True(first.RunUntilScreen("sphere MediaMesh 64x32"));
-                persistent = first.persistentDataPath;
-                port = first.port;
-            }
-            using AppSession second = new AppSession(persistent, port: port);
+            AppSession first = AppSession.FirstStart("Download");
+            using AppSession second = new AppSession(first.persistentDataPath, port: first.port);
             Action<Scene, LoadSceneMode> failingVideoTest = (scene, mode) =>
             {
                 CheckVideoCompatScript videoTest = UnityEngine.Object.FindObjectOfType<CheckVideoCompatScript>();

@@ -42,19 +42,11 @@ namespace Player360Tests
         [Fact]
         public void RestartFindsStartSceneDownloaded()
         {
-            string persistent;
-            int port;
-            using (AppSession first = new AppSession())
-            {
-                first.Choose("Download");
-                Assert.True(first.RunUntilScreen("sphere MediaMesh 64x32"));
-                persistent = first.persistentDataPath;
-                port = first.port;
-            }
-            string[] cached = Directory.GetFiles(Path.Combine(persistent, "ROCK_CACHE"));
+            AppSession first = AppSession.FirstStart("Download");
+            string[] cached = Directory.GetFiles(Path.Combine(first.persistentDataPath, "ROCK_CACHE"));
             DateTime[] written = cached.Select(File.GetLastWriteTimeUtc).ToArray();
 
-            using AppSession second = new AppSession(persistent, port: port);
+            using AppSession second = new AppSession(first.persistentDataPath, port: first.port);
             bool dialogShown = false;
             Assert.True(second.RunUntil(() =>
             {
@@ -74,18 +66,10 @@ namespace Player360Tests
         [InlineData(5)]
         public void SceneDroppedByTheServerLeavesTheOtherScenesWhole(int dropped)
         {
-            string persistent;
-            int port;
             Action<JObject> unlinkedForest = media => AppSession.Scene(media, 5).Remove("controls");
-            using (AppSession first = new AppSession(changeMedia: unlinkedForest))
-            {
-                first.Choose("Stream");
-                Assert.True(first.RunUntilScreen("sphere MediaMesh 64x32"));
-                persistent = first.persistentDataPath;
-                port = first.port;
-            }
+            AppSession first = AppSession.FirstStart("Stream", unlinkedForest);
 
-            using AppSession second = new AppSession(persistent, port: port, changeMedia: media =>
+            using AppSession second = new AppSession(first.persistentDataPath, port: first.port, changeMedia: media =>
             {
                 unlinkedForest(media);
                 AppSession.Scene(media, dropped).Remove();

@@ -44,6 +44,16 @@ namespace Player360Tests
             return (JObject)media["media"].First(m => (int)m["id"] == id);
         }
 
+        // A start that took the prepare dialog's choice and reached the start scene, then ended: its saved data and port serve a restart.
+        public static AppSession FirstStart(string choice, Action<JObject> changeMedia = null)
+        {
+            using (AppSession first = new AppSession(changeMedia: changeMedia).Choose(choice))
+            {
+                Assert.True(first.RunUntilScreen("sphere MediaMesh 64x32"));
+                return first;
+            }
+        }
+
         public string Screen()
         {
             return app.Screen().Replace("\r\n", "\n");
