@@ -8,9 +8,9 @@ namespace GalvaRio.CustomInput {
   public static class InputUtility {
 
     public static void GetRaycastResult(Ray ray, float rayLength, LayerMask includedLayers, ref HashSet<RayInputReaction> result, bool debugRay = false) {
-      RayInputReaction unused_firstGir = null;
+      RayInputReaction unused_firstReaction = null;
       Vector3 unused_intersection = Vector3.zero;
-      GetRaycastResult(ray, rayLength, includedLayers, ref result, out unused_firstGir, out unused_intersection, debugRay);
+      GetRaycastResult(ray, rayLength, includedLayers, ref result, out unused_firstReaction, out unused_intersection, debugRay);
     }
 
     /// <summary>
@@ -20,16 +20,16 @@ namespace GalvaRio.CustomInput {
     /// <param name="rayLength"></param>
     /// <param name="includedLayers"></param>
     /// <param name="result"></param>
-    /// <param name="firstGIR">第一个透明的甚至High Priority的Reaction</param>
+    /// <param name="firstReaction">第一个透明的甚至High Priority的Reaction</param>
     /// <param name="debugRay"></param>
-    public static void GetRaycastResult(Ray ray, float rayLength, LayerMask includedLayers, ref HashSet<RayInputReaction> result, out RayInputReaction firstGIR, out Vector3 firstGIRPoint, bool debugRay = false) {
+    public static void GetRaycastResult(Ray ray, float rayLength, LayerMask includedLayers, ref HashSet<RayInputReaction> result, out RayInputReaction firstReaction, out Vector3 firstReactionPoint, bool debugRay = false) {
       if (debugRay) Debug.DrawRay(ray.origin, ray.direction * 5f, Color.blue, 1f);
 
       result.Clear();
       RaycastHit[] rhs = Physics.RaycastAll(ray, rayLength, includedLayers);
       //Check first high priority
-      firstGIR = null;
-      firstGIRPoint = Vector3.zero;
+      firstReaction = null;
+      firstReactionPoint = Vector3.zero;
       if (rhs != null && rhs.Length > 0) {
         //Order by distance
         if (rhs.Length > 1) {
@@ -38,16 +38,16 @@ namespace GalvaRio.CustomInput {
         //Priority
         bool selectUnblocked = false;
         foreach (RaycastHit rh in rhs) {
-          RayInputReaction gir = rh.collider.GetComponent<RayInputReaction>();
-          if (gir != null) {
-            if (firstGIR == null || (gir.highPriority && !firstGIR.highPriority)) {
-              if (!gir.lowPriority) {
-                firstGIR = gir;
-                firstGIRPoint = rh.point;
+          RayInputReaction reaction = rh.collider.GetComponent<RayInputReaction>();
+          if (reaction != null) {
+            if (firstReaction == null || (reaction.highPriority && !firstReaction.highPriority)) {
+              if (!reaction.lowPriority) {
+                firstReaction = reaction;
+                firstReactionPoint = rh.point;
               }
             }
-            if (!selectUnblocked || gir.highPriority) result.Add(gir);
-            if (gir.blockRay) selectUnblocked = true;
+            if (!selectUnblocked || reaction.highPriority) result.Add(reaction);
+            if (reaction.blockRay) selectUnblocked = true;
           }
         }
       }

@@ -74,10 +74,10 @@ namespace GalvaRio.CustomInput {
     }
 
     protected override void ClearAllReaction() {
-      ReleaseAllGazeInputReaction(pointerCurrentReaction);
+      ReleaseAllRayInputReaction(pointerCurrentReaction);
       pointerCurrentReaction.Clear();
       foreach (HashSet<RayInputReaction> hs in touchDict.Values) {
-        ReleaseAllGazeInputReaction(hs);
+        ReleaseAllRayInputReaction(hs);
       }
       ClearBindedReaction<RayInputReaction>();
 
@@ -86,9 +86,9 @@ namespace GalvaRio.CustomInput {
       touchDistanceDict.Clear();
     }
 
-    private void ReleaseAllGazeInputReaction(IEnumerable<RayInputReaction> girSet) {
-      foreach (RayInputReaction gir in girSet) {
-        gir.RayOut();
+    private void ReleaseAllRayInputReaction(IEnumerable<RayInputReaction> reactions) {
+      foreach (RayInputReaction reaction in reactions) {
+        reaction.RayOut();
       }
     }
 
@@ -167,14 +167,14 @@ namespace GalvaRio.CustomInput {
       //Reaction In
       HashSet<RayInputReaction> tempCompare = new HashSet<RayInputReaction>(activeReaction);
       tempCompare.ExceptWith(pointerCurrentReaction);
-      foreach (RayInputReaction gir in tempCompare) {
-        gir.RayIn();
+      foreach (RayInputReaction reaction in tempCompare) {
+        reaction.RayIn();
       }
       //Reaction  Out
       HashSet<RayInputReaction> tempExcept = new HashSet<RayInputReaction>(pointerCurrentReaction);
       tempExcept.ExceptWith(activeReaction);
-      foreach (RayInputReaction gir in tempExcept) {
-        gir.RayOut();
+      foreach (RayInputReaction reaction in tempExcept) {
+        reaction.RayOut();
       }
       pointerCurrentReaction.Clear();
       pointerCurrentReaction.UnionWith(activeReaction);
@@ -182,16 +182,16 @@ namespace GalvaRio.CustomInput {
       //Input Down
       if (Input.GetMouseButtonDown(0)) {
         pointerDownDistance = 0f;
-        foreach (RayInputReaction gir in pointerCurrentReaction) {
-          gir.RayDown();
+        foreach (RayInputReaction reaction in pointerCurrentReaction) {
+          reaction.RayDown();
         }
       } else if (Input.GetMouseButton(0)) {
         pointerDownDistance += Vector2.Distance(Input.mousePosition, lastPointerPosition);
       } else if (Input.GetMouseButtonUp(0)) {
         bool isClick = pointerDownDistance < pixelDragThreshold;
-        foreach (RayInputReaction gir in pointerCurrentReaction) {
-          gir.RayUp();
-          if (isClick) gir.Confirm();
+        foreach (RayInputReaction reaction in pointerCurrentReaction) {
+          reaction.RayUp();
+          if (isClick) reaction.Confirm();
         }
         pointerDownDistance = 0f;
       }
@@ -213,9 +213,9 @@ namespace GalvaRio.CustomInput {
         else touchDict[touchId].Clear();
         touchDict[touchId].UnionWith(activeReaction);
         touchDistanceDict[touchId] = 0f;
-        foreach (RayInputReaction gir in touchDict[touchId]) {
-          gir.RayIn();
-          gir.RayDown();
+        foreach (RayInputReaction reaction in touchDict[touchId]) {
+          reaction.RayIn();
+          reaction.RayDown();
         }
       } else if (t.phase == TouchPhase.Moved || t.phase == TouchPhase.Stationary) {
         if (!touchDict.ContainsKey(touchId)) {
@@ -227,16 +227,16 @@ namespace GalvaRio.CustomInput {
         //Reaction In
         HashSet<RayInputReaction> tempCompare = new HashSet<RayInputReaction>(activeReaction);
         tempCompare.ExceptWith(touchDict[touchId]);
-        foreach (RayInputReaction gir in tempCompare) {
-          gir.RayIn();
-          gir.RayDown();
+        foreach (RayInputReaction reaction in tempCompare) {
+          reaction.RayIn();
+          reaction.RayDown();
         }
         //Reaction  Out
         HashSet<RayInputReaction> tempExcept = new HashSet<RayInputReaction>(touchDict[touchId]);
         tempExcept.ExceptWith(activeReaction);
-        foreach (RayInputReaction gir in tempExcept) {
-          gir.RayUp();
-          gir.RayOut();
+        foreach (RayInputReaction reaction in tempExcept) {
+          reaction.RayUp();
+          reaction.RayOut();
         }
         if (!touchDict.ContainsKey(touchId)) touchDict[touchId] = new HashSet<RayInputReaction>();
         else touchDict[touchId].Clear();
@@ -247,10 +247,10 @@ namespace GalvaRio.CustomInput {
           return;
         }
         bool isClick = touchDistanceDict[touchId] < pixelDragThreshold;
-        foreach (RayInputReaction gir in touchDict[touchId]) {
-          gir.RayUp();
-          if (isClick) gir.Confirm();
-          gir.RayOut();
+        foreach (RayInputReaction reaction in touchDict[touchId]) {
+          reaction.RayUp();
+          if (isClick) reaction.Confirm();
+          reaction.RayOut();
         }
         touchDict.Remove(touchId);
         touchDistanceDict.Remove(touchId);
@@ -269,8 +269,8 @@ namespace GalvaRio.CustomInput {
         rawInputOnUISelectable = IsPointOverInteractableUI(inputPosition) || rawInputReactionTest.Count > 0;
       } else if (status == InputStatus.up) {
         if (bindedRawScreenInputReaction.Count > 0 && rawInputMovedDistance <= EventSystem.current.pixelDragThreshold && IsPointAtScreenArea(inputPosition) && !rawInputOnUISelectable) {
-          foreach (RawScreenInputReaction gir in bindedRawScreenInputReaction) {
-            gir.RawClick(inputPosition);
+          foreach (RawScreenInputReaction reaction in bindedRawScreenInputReaction) {
+            reaction.RawClick(inputPosition);
           }
         }
         rawInputMovedDistance = 0f;
@@ -280,8 +280,8 @@ namespace GalvaRio.CustomInput {
         rawInputMovedDistance += inputDelta.magnitude;
         rawInputDownTime += Time.deltaTime;
         if (bindedRawScreenInputReaction.Count > 0 && rawInputMovedDistance > EventSystem.current.pixelDragThreshold) {
-          foreach (RawScreenInputReaction gir in bindedRawScreenInputReaction) {
-            gir.RawDrag(inputDelta);
+          foreach (RawScreenInputReaction reaction in bindedRawScreenInputReaction) {
+            reaction.RawDrag(inputDelta);
           }
         }
         rawInputLastPosition = inputPosition;

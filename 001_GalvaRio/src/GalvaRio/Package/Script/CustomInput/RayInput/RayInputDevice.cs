@@ -33,10 +33,10 @@ namespace GalvaRio.CustomInput {
 
         //Status
         private RayInputReaction activeTopReaction;
-        private Vector3 firstGIRPoint = Vector3.zero;
+        private Vector3 firstReactionPoint = Vector3.zero;
         private HashSet<RayInputReaction> activeInputReaction;
         private HashSet<RayInputReaction> lastInputReaction;
-        private RayInputReaction firstGIR;
+        private RayInputReaction firstReaction;
 
         bool isGazeInputDown = false;
         bool isGazeInputDown_TopSwitched = false;
@@ -68,7 +68,7 @@ namespace GalvaRio.CustomInput {
 
         protected override void ClearAllReaction() {
             //Clear Event
-            ReleaseGazeInputReaction(lastInputReaction);
+            ReleaseRayInputReaction(lastInputReaction);
             lastInputReaction.Clear();
             ClearTopReaction();
 
@@ -87,8 +87,8 @@ namespace GalvaRio.CustomInput {
             }
         }
 
-        private void ReleaseGazeInputReaction(IEnumerable<RayInputReaction> girSet) {
-            foreach (RayInputReaction reaction in girSet) {
+        private void ReleaseRayInputReaction(IEnumerable<RayInputReaction> reactions) {
+            foreach (RayInputReaction reaction in reactions) {
                 reaction.RayOut();
                 UnbindReaction(reaction);
             }
@@ -154,15 +154,15 @@ namespace GalvaRio.CustomInput {
         }
         private void Update_CastRay() {
             Ray ray = new Ray(transform.position, transform.forward);
-            firstGIR = null;
-            firstGIRPoint = Vector3.zero;
+            firstReaction = null;
+            firstReactionPoint = Vector3.zero;
 
             InputUtility.GetRaycastResult(ray, rayLength, includedLayers,
-                ref activeInputReaction, out firstGIR, out firstGIRPoint, showDebugRay);
+                ref activeInputReaction, out firstReaction, out firstReactionPoint, showDebugRay);
         }
 
         private void Update_TopReaction() {
-            if (firstGIR != activeTopReaction) {    //Top Change
+            if (firstReaction != activeTopReaction) {    //Top Change
                 if (activeTopReaction != null) {
                     if (cursor != null) {
                         if (enableGazeDelayClick) {
@@ -172,14 +172,14 @@ namespace GalvaRio.CustomInput {
                     }
                     activeTopReaction = null;
                 }
-                if (firstGIR != null) {
-                    activeTopReaction = firstGIR;
+                if (firstReaction != null) {
+                    activeTopReaction = firstReaction;
                     if (cursor != null) {
-                        cursor.CursorEnter(firstGIR.gameObject, firstGIRPoint, firstGIR.gazeDelayClickConfirm);
+                        cursor.CursorEnter(firstReaction.gameObject, firstReactionPoint, firstReaction.gazeDelayClickConfirm);
                         if (enableGazeDelayClick && gazeDelayClickable
-                                && firstGIR.gazeDelayClickConfirm) {
-                            if (firstGIR.gazeDelayClickConfirmUseCustomTime) {
-                                cursor.StartGazeClickDelay(firstGIR.gazeDelayClickConfirmCustomTimeMS);
+                                && firstReaction.gazeDelayClickConfirm) {
+                            if (firstReaction.gazeDelayClickConfirmUseCustomTime) {
+                                cursor.StartGazeClickDelay(firstReaction.gazeDelayClickConfirmCustomTimeMS);
                             } else {
                                 cursor.StartGazeClickDelay();
                             }
@@ -191,7 +191,7 @@ namespace GalvaRio.CustomInput {
                 }
             } else {               //Top Same
                 if (cursor != null && activeTopReaction != null) {
-                    cursor.CursorStay(activeTopReaction.gameObject, firstGIRPoint, activeTopReaction.gazeDelayClickConfirm);
+                    cursor.CursorStay(activeTopReaction.gameObject, firstReactionPoint, activeTopReaction.gazeDelayClickConfirm);
                 }
             }
         }
@@ -213,7 +213,7 @@ namespace GalvaRio.CustomInput {
                 }
             } else {
                 //Lost Gaze
-                ReleaseGazeInputReaction(lastInputReaction);
+                ReleaseRayInputReaction(lastInputReaction);
                 ClearTopReaction();
             }
 
