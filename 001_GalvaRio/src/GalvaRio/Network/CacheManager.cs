@@ -62,7 +62,7 @@ namespace GalvaRio.Network
             if (instance != null)
                 return;
             Debug.Log("CacheManager.LoadFileList() Create manager instance.");
-            fileFullPath = Path.Combine(Application.persistentDataPath, "CachedList.json");
+            fileFullPath = Path.Combine(Application.persistentDataPath, NetworkConstant.NAME_FILE_CACHELIST);
             if (FileManager.ExistFile(fileFullPath, true))
             {
                 string fileString = FileManager.LoadFileText(fileFullPath);

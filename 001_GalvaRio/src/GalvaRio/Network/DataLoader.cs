@@ -38,7 +38,7 @@ namespace GalvaRio.Network
             {
                 FilterMode filter = FilterMode.Bilinear;
                 int aniso = 1;
-                bool isMipmap = true;
+                bool isMipmap = NetworkConstant.SETTING_TEXTURE_DEFAULTMIPMAP;
                 if (param.Length >= 3)
                 {
                     try

@@ -37,10 +37,10 @@ namespace GalvaRio.Network
                 return true;
             //UNITY BUG: when get pvr format texture on apple/ipad, unitywebrequest will return only content 8x8 red texture.
 
-            Texture2D rt = GetTextureFromRequest();
-            if (rt.width == 8 && rt.height == 8 && rt.GetPixel(4, 4).EqualColor(Color.red))
+            Texture2D texture = GetTextureFromRequest();
+            if (texture.width == 8 && texture.height == 8 && texture.GetPixel(4, 4).EqualColor(Color.red))
             {
-                Debug.LogError("DataLoader_Texture<T>.GetLoadedData<U>() the file seems have unsupported format.");
+                Debug.LogError("DataLoader_Texture<T>.IsRequestError() the file seems have unsupported format.");
                 return true;
             }
 

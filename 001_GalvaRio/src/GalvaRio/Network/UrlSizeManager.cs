@@ -117,8 +117,8 @@ namespace GalvaRio.Network {
 				if (urlSizeRequestDict.ContainsKey(url) == false) {
 					continue;
 				}
-				UrlSizeRequestStatus uwr = urlSizeRequestDict[url];
-				while (uwr.isDone == false) {
+				UrlSizeRequestStatus requestStatus = urlSizeRequestDict[url];
+				while (requestStatus.isDone == false) {
 					yield return null;
 				}
 			}
@@ -133,11 +133,11 @@ namespace GalvaRio.Network {
 		private static void CreateSizeWebRequest (string url) {
 			// create new only when request not exist or previous result failed
 			if (urlSizeRequestDict.ContainsKey(url)) {
-				var uwr = urlSizeRequestDict[url];
-				if (uwr.isDone == false) {
+				var requestStatus = urlSizeRequestDict[url];
+				if (requestStatus.isDone == false) {
 					return;
 				}
-				if (uwr.isSuccess == true) {
+				if (requestStatus.isSuccess == true) {
 					return;
 				}
 			}

@@ -156,20 +156,20 @@ namespace GalvaRio.Network {
             importFolder = _importFolder;
             importDeleteSource = _deleteSource;
 
-            string imageFolderPath = GalvaRioUtility.PathCombiner(_importFolder, dictFileName);
-            if(FileManager.ExistFile(imageFolderPath, true)) {
+            string dictFilePath = GalvaRioUtility.PathCombiner(_importFolder, dictFileName);
+            if(FileManager.ExistFile(dictFilePath, true)) {
                 Debug.Log("FileDownloadManager: local import url mapping found, will be imported.");
-                urlLocalDict = JsonConvert.DeserializeObject<Dictionary<string, string>>(FileManager.LoadFileText(imageFolderPath));
-                if(_deleteSource) FileManager.DeleteFile(imageFolderPath);
+                urlLocalDict = JsonConvert.DeserializeObject<Dictionary<string, string>>(FileManager.LoadFileText(dictFilePath));
+                if(_deleteSource) FileManager.DeleteFile(dictFilePath);
 
                 Dictionary<string, float> urlSizeDicts = new Dictionary<string, float>();
-                foreach(var pair in urlLocalDict.Keys.ToList()) {
-                    if(!FileManager.ExistFile(GetLocalURLFilePath(pair))) { urlLocalDict.Remove(pair); continue; }
-                    urlSizeDicts.Add(pair, UrlSizeManager.FileSizeLongToFloatMB(new FileInfo(GetLocalURLFilePath(pair)).Length));
+                foreach(var url in urlLocalDict.Keys.ToList()) {
+                    if(!FileManager.ExistFile(GetLocalURLFilePath(url))) { urlLocalDict.Remove(url); continue; }
+                    urlSizeDicts.Add(url, UrlSizeManager.FileSizeLongToFloatMB(new FileInfo(GetLocalURLFilePath(url)).Length));
                 }
                 UrlSizeManager.LoadLocalUrlSize(urlSizeDicts);
             } else {
-                Debug.Log("FileDownloadManager: local import path not found. path=" + imageFolderPath);
+                Debug.Log("FileDownloadManager: local import path not found. path=" + dictFilePath);
             }
         }
         /// <summary>
@@ -301,10 +301,9 @@ namespace GalvaRio.Network {
     /// </summary>
     public class FileDownloaderFinishStub : FileDownloader {
         public FileDownloaderFinishStub(string _url, string _localPath, string _fileName, MonoBehaviour _context) : base(_url, _localPath, _fileName, _context) {
-            bool tf = true;
-            started = tf;
-            success = tf;
-            finished = tf;
+            started = true;
+            success = true;
+            finished = true;
             progress = 100;
         }
         public override void CancelLoad() {}

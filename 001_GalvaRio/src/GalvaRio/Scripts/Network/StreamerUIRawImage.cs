@@ -66,19 +66,19 @@ namespace GalvaRio.Network {
             
             if(targetImgAspect > initialAspectRatio) {
                 if(scaleType == ScaleType.FitParent) {
-                    var newWidth = initialRectSize.x / targetImgAspect;
-                    targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, newWidth);
+                    var newHeight = initialRectSize.x / targetImgAspect;
+                    targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, newHeight);
                 } else if(scaleType == ScaleType.CropFill) {
-                    var newHeight = initialRectSize.y * targetImgAspect;
-                    targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, newHeight);
+                    var newWidth = initialRectSize.y * targetImgAspect;
+                    targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, newWidth);
                 }
             } else {
                 if(scaleType == ScaleType.FitParent) {
-                    var newHeight = initialRectSize.y * targetImgAspect;
-                    targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, newHeight);
+                    var newWidth = initialRectSize.y * targetImgAspect;
+                    targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, newWidth);
                 } else if(scaleType == ScaleType.CropFill) {
-                    var newWidth = initialRectSize.x / targetImgAspect;
-                    targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, newWidth);
+                    var newHeight = initialRectSize.x / targetImgAspect;
+                    targetImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, newHeight);
                 }
             }
         }

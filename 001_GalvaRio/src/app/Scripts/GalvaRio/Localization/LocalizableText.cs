@@ -26,20 +26,20 @@ namespace GalvaRio.Localization
 
         protected virtual string GetTranslateText()
         {
-            string tlatedText;
+            string translatedText;
             if (string.IsNullOrEmpty(assetName))
             {
-                tlatedText = LocalizeReader.GetString(translateKey);
+                translatedText = LocalizeReader.GetString(translateKey);
             }
             else
             {
-                tlatedText = LocalizeReader.GetStringExtra(assetName, translateKey);
+                translatedText = LocalizeReader.GetStringExtra(assetName, translateKey);
             }
             if (!string.IsNullOrEmpty(format))
             {
-                tlatedText = string.Format(format, tlatedText);
+                translatedText = string.Format(format, translatedText);
             }
-            return tlatedText;
+            return translatedText;
         }
     }
 }

@@ -55,8 +55,7 @@ namespace GalvaRio.Network
             responseString = responseString.Trim();
             if (typeof(T) == typeof(string))
             {
-                object result = (object)responseString;
-                return (T)result;
+                return (T)(object)responseString;
             }
 
             T resultInstance = null;
@@ -80,14 +79,14 @@ namespace GalvaRio.Network
         // save a server that response json, but refuse to accept json
         public static WWWForm JsonToWWWForm(string jsonStr)
         {
-            WWWForm jfrmjson = new WWWForm();
+            WWWForm form = new WWWForm();
             if (string.IsNullOrEmpty(jsonStr))
             {
-                return jfrmjson;
+                return form;
             }
 
-            jfrmjson = JsonConvert.DeserializeObject<WWWForm>(jsonStr, new JsonToWWWFormConverter());
-            return jfrmjson;
+            form = JsonConvert.DeserializeObject<WWWForm>(jsonStr, new JsonToWWWFormConverter());
+            return form;
         }
     }
 }

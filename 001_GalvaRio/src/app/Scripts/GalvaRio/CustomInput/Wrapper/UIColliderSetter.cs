@@ -44,11 +44,11 @@ namespace GalvaRio.CustomInput.Wrapper
             }
 
             Vector2 size = rectTransform.rect.size;
-            Vector3 vector3 = new Vector3(size.x, size.y, 1);
+            Vector3 colliderSize = new Vector3(size.x, size.y, 1);
 
-            if (!boxCollider.size.Equals(vector3))
+            if (!boxCollider.size.Equals(colliderSize))
             {
-                boxCollider.size = vector3;
+                boxCollider.size = colliderSize;
             }
 
             boxCollider.center = new Vector3(
