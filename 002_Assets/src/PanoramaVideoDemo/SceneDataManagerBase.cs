@@ -109,14 +109,14 @@ namespace PanoramaVideoDemo
             List<SceneDataModel> result = new List<SceneDataModel>();
             for (int i = 0; i < sceneIdArray.Length; i++)
             {
-                SceneDataModel convertModel = GetSceneData(sceneIdArray[i], tryNewVersion);
-                if (tryNewVersion && convertModel == null)
+                SceneDataModel sceneData = GetSceneData(sceneIdArray[i], tryNewVersion);
+                if (tryNewVersion && sceneData == null)
                 {
-                    convertModel = GetSceneData(sceneIdArray[i]);
+                    sceneData = GetSceneData(sceneIdArray[i]);
                 }
-                if (convertModel != null)
+                if (sceneData != null)
                 {
-                    result.Add(convertModel);
+                    result.Add(sceneData);
                 }
             }
             return result.ToArray();
@@ -357,22 +357,22 @@ namespace PanoramaVideoDemo
                 {
                     continue;
                 }
-                bool oldData = false;
+                bool wasUserDownloaded = false;
                 SceneDataModel sceneData = newSceneDataDict[sceneId];
 
                 if (SceneExist(sceneId))
                 {
                     SceneDataModel oldSceneData = sceneDataDict[sceneId];
-                    var removeSceneIdSet = new HashSet<int>(oldSceneData.requiredResources);
-                    removeSceneIdSet.ExceptWith(sceneData.requiredResources);
-                    oldResourceSet.UnionWith(removeSceneIdSet);
+                    var removedResourceIdSet = new HashSet<int>(oldSceneData.requiredResources);
+                    removedResourceIdSet.ExceptWith(sceneData.requiredResources);
+                    oldResourceSet.UnionWith(removedResourceIdSet);
 
-                    oldData = oldSceneData.userDownloaded;
+                    wasUserDownloaded = oldSceneData.userDownloaded;
                 }
 
                 DeleteSceneData(sceneData);
                 sceneData.current = true;
-                if (oldData)
+                if (wasUserDownloaded)
                 {
                     sceneData.userDownloaded = true;
                 }
@@ -413,9 +413,9 @@ namespace PanoramaVideoDemo
             usedModel.userDownloaded = true;
             usedModel.notDownloadedSize = 0;
 
-            HashSet<int> excludeApplySet = new HashSet<int>(usedModel.linkedScenes);
-            excludeApplySet.Add(usedModel.id);
-            ApplyNewDictToCurrent(excludeApplySet.ToArray());
+            HashSet<int> applySceneIdSet = new HashSet<int>(usedModel.linkedScenes);
+            applySceneIdSet.Add(usedModel.id);
+            ApplyNewDictToCurrent(applySceneIdSet.ToArray());
 
             if (usedModel.id == sceneListSaveData.newStartScene)
             {
@@ -545,7 +545,7 @@ namespace PanoramaVideoDemo
             {
                 //4. Erase Media source data here if erase reference.
                 //- We do this here dues to there may be some sources that is not used yet exist in sourceDict, 
-                // so SaveDeleteResources() might not remove it, and this sources have to be cleaned.
+                // so SafeDeleteResources() might not remove it, and this sources have to be cleaned.
                 // Sources that a remaining scene still requires stay.
                 foreach (SceneDataModel model in sceneDataDict.Values.Concat(newSceneDataDict.Values))
                 {
@@ -618,13 +618,13 @@ namespace PanoramaVideoDemo
                 }
             }
 
-            HashSet<int> removeIdHs = new HashSet<int>(deleteResourceIds);
-            removeIdHs.ExceptWith(excludedResourceId);
-            if (removeIdHs.Count > 0)
+            HashSet<int> removeResourceIdSet = new HashSet<int>(deleteResourceIds);
+            removeResourceIdSet.ExceptWith(excludedResourceId);
+            if (removeResourceIdSet.Count > 0)
             {
-                Debug.Log("SceneDataManager.SaveDeleteResources() removeResourceIds= \r\n" + removeIdHs.EnumerableToString(true));
+                Debug.Log("SceneDataManager.SafeDeleteResources() removeResourceIds= \r\n" + removeResourceIdSet.EnumerableToString(true));
             }
-            DeleteResources(removeIdHs.ToArray());
+            DeleteResources(removeResourceIdSet.ToArray());
         }
 
         // Static functions
@@ -837,12 +837,11 @@ namespace PanoramaVideoDemo
 
         protected override MediaSourceDataCollection LoadMediaSourceData()
         {
-            return new MediaSourceDataCollection() { dataDict = new Dictionary<int, MediaSourceData>() }; ;
+            return new MediaSourceDataCollection() { dataDict = new Dictionary<int, MediaSourceData>() };
         }
         protected override SceneListData LoadSceneListData()
         {
-            SceneListData sceneListData = new SceneListData();
-            return sceneListData;
+            return new SceneListData();
         }
 
         public override string GetMediaSourceMainFilePath(int sourceId, bool requireRaw = false, bool withPrefix = false)

@@ -221,7 +221,7 @@ namespace PanoramaVideoDemo {
 		}
 		
 		public void SetAppSettingSelf(AppSettingModel model) {
-			Debug.Log("DataContainer.SetOriginalAppSetting() integrated AppSetting loaded. model=\r\n" + model);
+			Debug.Log("DataContainer.SetAppSettingSelf() integrated AppSetting loaded. model=\r\n" + model);
 			appSettingSelf = model;
 			//nothing else to do
 

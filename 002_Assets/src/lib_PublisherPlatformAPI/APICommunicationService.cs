@@ -19,24 +19,24 @@ namespace PanoramaVideoDemo.Service
 
             if (DataContainer.instance.appSetting == null)
             {
-                Debug.LogError(@"APICommunicationService.GetAPIV3RootUrl() AppSetting is not set yet.");
+                Debug.LogError(@"APICommunicationService.GetUrl_APIV3RootUrl() AppSetting is not set yet.");
                 return string.Empty;
             }
             else if (DataContainer.instance.appSetting.enableMultiHub)
-                return DataContainer.instance.appSetting.apiUrl + @"/api/v3/debug/media";
+                return DataContainer.instance.appSetting.apiUrl + AppConstant.URL_SUB_ROOTV3_DEBUG;
             else
-                return DataContainer.instance.appSetting.apiUrl + @"/api/v3/media";
+                return DataContainer.instance.appSetting.apiUrl + AppConstant.URL_SUB_ROOTV3_RELEASE;
         }
 
         private static string GetUrl_DeviceRegistry()
         {
             if (DataContainer.instance.appSettingSelf == null)
             {
-                Debug.LogError(@"APICommunicationService.GetUrl_DeviceRegistry() appSettingOriginal is not set yet.");
+                Debug.LogError(@"APICommunicationService.GetUrl_DeviceRegistry() appSettingSelf is not set yet.");
                 return string.Empty;
             }
             else
-                return DataContainer.instance.appSettingSelf.apiUrl + @"/api/device";
+                return DataContainer.instance.appSettingSelf.apiUrl + AppConstant.URL_SUB_DEVICE_REGISTRY;
         }
 
         private static string GetUrl_ErrorReport()
@@ -47,22 +47,18 @@ namespace PanoramaVideoDemo.Service
                 return string.Empty;
             }
             else
-                return DataContainer.instance.appSetting.apiUrl + @"/api/device/report";
+                return DataContainer.instance.appSetting.apiUrl + AppConstant.URL_SUB_BUGREPORT;
         }
 
         public static AppSettingModel GetAppSettingFromText(string text)
         {
             RegistryHubSetting rhs = JsonConvert.DeserializeObject<RegistryHubSetting>(text.Trim());
-            AppSettingModel asm = rhs.CreateAppSetting();
-
-            return asm;
+            return rhs.CreateAppSetting();
         }
         public static HubSettingModel GetHubSettingFromText(string text)
         {
             RegistryHubSetting rhs = JsonConvert.DeserializeObject<RegistryHubSetting>(text.Trim());
-            HubSettingModel hub = rhs.CreateHubSetting();
-
-            return hub;
+            return rhs.CreateHubSetting();
         }
 
         #region API
@@ -135,7 +131,7 @@ namespace PanoramaVideoDemo.Service
             // 此行為檢查 URL 是否合法
             try
             {
-                Uri uri = new Uri(url);
+                new Uri(url);
             }
             catch
             {
@@ -219,7 +215,7 @@ namespace PanoramaVideoDemo.Service
 
         public static ConvertedRootDataModel ConvertApiV3Root(ApiRootModel rootApiModel)
         {
-            Debug.Log(@"APIUpdater.ConvertApiRoot() called.");
+            Debug.Log(@"APICommunicationService.ConvertApiV3Root() called.");
 
             ConvertedRootDataModel convertedRoot = new ConvertedRootDataModel();
 

@@ -154,8 +154,8 @@ namespace PanoramaVideoDemo
             HashSet<int> sourceIdSet = GetMediaSourceIds(sceneDataInUse, true);
             Debug.Log("SceneDataManager.RetrieveFullFileSize_Coroutine(), ready to retrieve the full size of these sources. sceneId=" + sceneId + " newerVersion=" + newerVersion + "\r\n sourceIdSet=" + sourceIdSet.EnumerableToString(false));
             string[] urlsCopy = new List<string>(GetMediaSourceSetUrls(sourceIdSet)).ToArray();
-            IEnumerator method1Enumerator = UrlSizeManager.RequestUrlSizeCoroutine(urlsCopy);
-            while (method1Enumerator.MoveNext())
+            IEnumerator sizeRequest = UrlSizeManager.RequestUrlSizeCoroutine(urlsCopy);
+            while (sizeRequest.MoveNext())
             {
                 yield return null;
             }
@@ -492,7 +492,7 @@ namespace PanoramaVideoDemo
             {
                 if (sdm.userDownloaded && !IsScenePlayable(sdm) && sdm.id != startSceneId && !DataContainer.instance.enableStreaming)
                 {
-                    Debug.LogError("SceneDataManager.InitLoadSceneData() scene is downloaded but not all assets are download, they'll be deleted. scene id=" + sdm.id);
+                    Debug.LogError("SceneDataManager.LoadAllSceneData() scene is downloaded but not all assets are download, they'll be deleted. scene id=" + sdm.id);
                     sdm.userDownloaded = false;
                     cancelDownloadScenes.Add(sdm.id);
                 }
@@ -564,7 +564,7 @@ namespace PanoramaVideoDemo
 
                 if (Application.isEditor && firstNotExistCall)
                 {
-                    Debug.LogWarning("DataContainer.GetMediaSourceUrlGroup() sourceId doesn't exist! id=" + sourceId);
+                    Debug.LogWarning("SceneDataManager.GetMediaSourceUrlGroup() sourceId doesn't exist! id=" + sourceId);
                 }
 
                 return new string[] { };
@@ -581,7 +581,7 @@ namespace PanoramaVideoDemo
 
                 if (Application.isEditor && firstNotExistCall)
                 {
-                    Debug.LogWarning("DataContainer.GetMediaSourceUrlGroup() sourceId doesn't exist! id=" + sourceId);
+                    Debug.LogWarning("SceneDataManager.GetMediaSourceAllUrl() sourceId doesn't exist! id=" + sourceId);
                 }
 
                 return new string[] { };

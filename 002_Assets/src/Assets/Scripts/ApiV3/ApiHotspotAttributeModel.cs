@@ -128,14 +128,13 @@ namespace PanoramaVideoDemo.Model.ApiV3
 
         public SceneMenuDataModel CreateMenuDataModel()
         {
-            MenuElementItemDataModel[] elements = new MenuElementItemDataModel[this.elements.Length];
-            for (int i = 0; i < elements.Length; i++)
+            MenuElementItemDataModel[] menuElements = new MenuElementItemDataModel[this.elements.Length];
+            for (int i = 0; i < menuElements.Length; i++)
             {
-                elements[i] = this.elements[i].CreateMenuElement();
+                menuElements[i] = this.elements[i].CreateMenuElement();
             }
-            SceneMenuDataModel result = new SceneMenuDataModel(elements, template, randomOrder, maxItems, hideItemsAfterPlay
+            return new SceneMenuDataModel(menuElements, template, randomOrder, maxItems, hideItemsAfterPlay
                 ,ApiModelUtility.ApiSceneJumpActionIntToCmdModel(endActionOverride));
-            return result;
         }
 
         public SettingPanelDataModel CreateSettingPanelData()

@@ -10,7 +10,7 @@ namespace PanoramaVideoDemo.Model.ApiV3
 {
     public class ApiHotspotMarkerModel
     {
-        private List<string> instanceTriggerStr = new List<string>(new string[] { "blick", "blink", "auto", "instance", "instant" });
+        private List<string> instantTriggerStr = new List<string>(new string[] { "blick", "blink", "auto", "instance", "instant" });
         private List<string> gazeDelayTriggerStr = new List<string>(new string[] { "gaze", "gazeDelay" });
 
         public string label { get; set; }
@@ -49,7 +49,7 @@ namespace PanoramaVideoDemo.Model.ApiV3
 
             label = label?.Replace("\\r\\n", "\r\n");
 
-            if (instanceTriggerStr.Contains(trigger))
+            if (instantTriggerStr.Contains(trigger))
             {
                 triggerType = HotspotTriggerType.instant;
             }

@@ -92,9 +92,9 @@ namespace PanoramaVideoDemo.Model.ApiV3
                     SceneMenuDataModel menu = attributes.CreateMenuDataModel();
                     for (int i = 0; i < attributes.elements.Length; i++)
                     {
-                        MediaSourceData memu_coverUrlData = new MediaSourceData(MediaSourceType.image, attributes.elements[i].coverUrl);
-                        requiredResources.Add(memu_coverUrlData);
-                        menu.richMenuArray[i].coverImageMediaId = memu_coverUrlData.id;
+                        MediaSourceData menu_coverUrlData = new MediaSourceData(MediaSourceType.image, attributes.elements[i].coverUrl);
+                        requiredResources.Add(menu_coverUrlData);
+                        menu.richMenuArray[i].coverImageMediaId = menu_coverUrlData.id;
                     }
                     mi.miAdditionalData.Add("MenuModel", menu);
                 }
@@ -113,18 +113,18 @@ namespace PanoramaVideoDemo.Model.ApiV3
                     MediaSourceData quiz_questionBackgroundData = new MediaSourceData(MediaSourceType.image, attributes.questionBackgroundImage);
                     quizData.questionImageSourceId = quiz_questionBackgroundData.id;
                     requiredResources.Add(quiz_questionBackgroundData);
-                    MediaSourceData quiz_quiz_answerBackgroundDefaultData = new MediaSourceData(MediaSourceType.image, attributes.answerBackgroundDefaultImage);
-                    quizData.answerStyle.defaultImageSourceId = quiz_quiz_answerBackgroundDefaultData.id;
-                    requiredResources.Add(quiz_quiz_answerBackgroundDefaultData);
-                    MediaSourceData quiz_quiz_answerBackgroundActiveData = new MediaSourceData(MediaSourceType.image, attributes.answerBackgroundActiveImage);
-                    quizData.answerStyle.activeImageSourceId = quiz_quiz_answerBackgroundActiveData.id;
-                    requiredResources.Add(quiz_quiz_answerBackgroundActiveData);
-                    MediaSourceData quiz_quiz_answerBackgroundRightData = new MediaSourceData(MediaSourceType.image, attributes.answerBackgroundRightImage);
-                    quizData.answerStyle.rightImageSourceId = quiz_quiz_answerBackgroundRightData.id;
-                    requiredResources.Add(quiz_quiz_answerBackgroundRightData);
-                    MediaSourceData quiz_quiz_answerBackgroundWrongData = new MediaSourceData(MediaSourceType.image, attributes.answerBackgroundWrongImage);
-                    quizData.answerStyle.wrongImageSourceId = quiz_quiz_answerBackgroundWrongData.id;
-                    requiredResources.Add(quiz_quiz_answerBackgroundWrongData);
+                    MediaSourceData quiz_answerBackgroundDefaultData = new MediaSourceData(MediaSourceType.image, attributes.answerBackgroundDefaultImage);
+                    quizData.answerStyle.defaultImageSourceId = quiz_answerBackgroundDefaultData.id;
+                    requiredResources.Add(quiz_answerBackgroundDefaultData);
+                    MediaSourceData quiz_answerBackgroundActiveData = new MediaSourceData(MediaSourceType.image, attributes.answerBackgroundActiveImage);
+                    quizData.answerStyle.activeImageSourceId = quiz_answerBackgroundActiveData.id;
+                    requiredResources.Add(quiz_answerBackgroundActiveData);
+                    MediaSourceData quiz_answerBackgroundRightData = new MediaSourceData(MediaSourceType.image, attributes.answerBackgroundRightImage);
+                    quizData.answerStyle.rightImageSourceId = quiz_answerBackgroundRightData.id;
+                    requiredResources.Add(quiz_answerBackgroundRightData);
+                    MediaSourceData quiz_answerBackgroundWrongData = new MediaSourceData(MediaSourceType.image, attributes.answerBackgroundWrongImage);
+                    quizData.answerStyle.wrongImageSourceId = quiz_answerBackgroundWrongData.id;
+                    requiredResources.Add(quiz_answerBackgroundWrongData);
 
                     mi.miAdditionalData.Add("HotspotQuizModel", quizData);
                 }
@@ -132,8 +132,8 @@ namespace PanoramaVideoDemo.Model.ApiV3
                 //HotspotModel_Settings
                 if (typeString.Equals(HotspotType.settings.ToString()))
                 {
-                    SettingPanelDataModel settingss = attributes.CreateSettingPanelData();
-                    mi.miAdditionalData.Add("SettingModel", settingss);
+                    SettingPanelDataModel settings = attributes.CreateSettingPanelData();
+                    mi.miAdditionalData.Add("SettingModel", settings);
                 }
             }
 

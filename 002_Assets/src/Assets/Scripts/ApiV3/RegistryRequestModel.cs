@@ -13,14 +13,13 @@ namespace PanoramaVideoDemo.Model.ApiV3
         {
             if (_deviceCode == null) _deviceCode = string.Empty;
             AppDeviceInfoModel sourceModel = DataContainer.instance.appDeviceInfo;
-            RegistryRequestModel quest = new RegistryRequestModel()
+            return new RegistryRequestModel()
             {
                 deviceCode = _deviceCode,
                 platform = sourceModel.GetUserReadablePlatform(),
                 hardware = sourceModel.GetFullString(),
                 appVersion = sourceModel.appVersion
             };
-            return quest;
         }
     }
 }

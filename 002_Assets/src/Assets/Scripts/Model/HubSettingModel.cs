@@ -25,7 +25,7 @@ namespace PanoramaVideoDemo.Model
         {
             get
             {
-                return Path.Combine(UnityEngine.Application.persistentDataPath, "HubSetting.json");
+                return Path.Combine(UnityEngine.Application.persistentDataPath, AppConstant.FILE_NAME_HUBSETTING);
             }
         }
 

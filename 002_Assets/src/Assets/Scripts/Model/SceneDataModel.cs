@@ -134,8 +134,8 @@ namespace PanoramaVideoDemo.Model
         {
             get
             {
-                string filename = string.Format("Scene_{0}_{1}.json", id, current);
-                return GalvaRioUtility.PathCombiner(new string[] { UnityEngine.Application.persistentDataPath, "SceneData", filename });
+                string filename = string.Format(AppConstant.FILE_NAME_SCENEDATA_UNFORMAT, id, current);
+                return GalvaRioUtility.PathCombiner(new string[] { UnityEngine.Application.persistentDataPath, AppConstant.FOLDER_NAME_SCENEDATA, filename });
             }
         }
 

@@ -8,7 +8,7 @@ namespace PanoramaVideoDemo.Model.UserData
         #region path
 
         public override string filePath
-            => System.IO.Path.Combine(Application.persistentDataPath, "HubList.json");
+            => System.IO.Path.Combine(Application.persistentDataPath, AppConstant.FILE_NAME_HUBLIST);
 
         #endregion
 

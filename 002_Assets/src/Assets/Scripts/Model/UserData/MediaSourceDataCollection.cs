@@ -9,13 +9,13 @@ namespace PanoramaVideoDemo.Model.UserData
         #region path
 
         public override string filePath
-            => GalvaRioUtility.PathCombiner(Application.persistentDataPath, "MediaSourceList.json");
+            => GalvaRioUtility.PathCombiner(Application.persistentDataPath, AppConstant.FILE_NAME_MEDIASOURCE_LIST);
 
         #endregion
 
         public Dictionary<int, MediaSourceData> dataDict;
 
-        public MediaSourceDataCollection() : base()
+        public MediaSourceDataCollection()
         {
             dataDict = new Dictionary<int, MediaSourceData>();
         }

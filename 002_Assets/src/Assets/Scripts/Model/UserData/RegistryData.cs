@@ -10,7 +10,7 @@ namespace PanoramaVideoDemo.Model.UserData
     {
         #region save path
         public override string filePath
-            => Path.Combine(Application.persistentDataPath, "Registry.json");
+            => Path.Combine(Application.persistentDataPath, AppConstant.FILE_NAME_REGISTRY);
 
         #endregion
 

@@ -16,15 +16,15 @@ namespace PanoramaVideoDemo.Model.UserData
                 {
                     return GalvaRioUtility.PathCombiner(
                             Application.persistentDataPath,
-                            "SceneData",
-                            "SceneList.json");
+                            AppConstant.FOLDER_NAME_SCENEDATA,
+                            AppConstant.FILE_NAME_SCENELIST);
                 }
                 else
                 {
                     return GalvaRioUtility.PathCombiner(
                             Application.persistentDataPath,
-                            "SceneData",
-                            string.Format("SceneList_{0}.json", hubName));
+                            AppConstant.FOLDER_NAME_SCENEDATA,
+                            string.Format(AppConstant.FILE_NAME_SCENELIST_WITH_HUBNAME, hubName));
                 }
             }
         }
@@ -43,7 +43,7 @@ namespace PanoramaVideoDemo.Model.UserData
             hubName = newHubName;
         }
 
-        public SceneListData() : base()
+        public SceneListData()
         {
             sceneList = new List<int>();
             newSceneList = new List<int>();

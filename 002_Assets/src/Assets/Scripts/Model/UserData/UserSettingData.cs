@@ -9,7 +9,7 @@ namespace PanoramaVideoDemo.Model.UserData
         #region path
 
         public override string filePath
-            => Path.Combine(Application.persistentDataPath, "UserSetting.json");
+            => Path.Combine(Application.persistentDataPath, AppConstant.FILE_NAME_SETTING);
 
         #endregion
 
