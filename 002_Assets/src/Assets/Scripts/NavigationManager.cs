@@ -187,7 +187,7 @@ namespace PanoramaVideoDemo
             if (DataContainer.instance == null) // for testing global manager
             {
                 // unlock test scenario
-                Debug.LogError("NavigationManager.StartLoadMedia(): DataContainer.instance is null. Editor test?");
+                Debug.LogError("NavigationManager.StartLoadScene(): DataContainer.instance is null. Editor test?");
                 return;
             }
 
@@ -199,7 +199,7 @@ namespace PanoramaVideoDemo
             // find scene
             if (!DataContainer.instance.sceneDataManager.SceneExist(sceneId, false))
             {
-                Debug.LogError("NavigationManager.StartLoadMedia() sceneId doesn't exist! id=" + sceneId);
+                Debug.LogError("NavigationManager.StartLoadScene() sceneId doesn't exist! id=" + sceneId);
                 return;
             }
 
@@ -220,7 +220,7 @@ namespace PanoramaVideoDemo
             if (newScene.mediaType != MediaSourceType.image &&
                 newScene.mediaType != MediaSourceType.video)
             {
-                Debug.LogError("NavigationManager.StartLoadMedia(): no suitable scene. newScene.mediaType=" + newScene.mediaType);
+                Debug.LogError("NavigationManager.StartLoadScene(): no suitable scene. newScene.mediaType=" + newScene.mediaType);
                 return;
             }
 
@@ -279,49 +279,49 @@ namespace PanoramaVideoDemo
             else
             {
                 // find corresponding scene
-                string targetSceneId = string.Empty;
+                string targetSceneName = string.Empty;
 
                 switch (newScene.mediaType)
                 {
                     case MediaSourceType.image:
                         if (newScene.viewType == SceneViewType.v_Sphere)
                         {
-                            targetSceneId = "20ImageScene";
+                            targetSceneName = AppConstant.SCENE_NAME_IMAGE;
                         }
                         else if (newScene.viewType == SceneViewType.v_Sphere_Stereo)
                         {
-                            targetSceneId = "21ImageStereoScene";
+                            targetSceneName = AppConstant.SCENE_NAME_IMAGE_3D;
                         }
                         else
                         {
                             if (newScene.stereoType == SceneStereoType.none)
                             {
-                                targetSceneId = "20ImageScene";
+                                targetSceneName = AppConstant.SCENE_NAME_IMAGE;
                             }
                             else
                             {
-                                targetSceneId = "21ImageStereoScene";
+                                targetSceneName = AppConstant.SCENE_NAME_IMAGE_3D;
                             }
                         }
                         break;
                     case MediaSourceType.video:
                         if (newScene.viewType == SceneViewType.v_Sphere)
                         {
-                            targetSceneId = "30VideoScene";
+                            targetSceneName = AppConstant.SCENE_NAME_VIDEO;
                         }
                         else if (newScene.viewType == SceneViewType.v_Sphere_Stereo)
                         {
-                            targetSceneId = "31VideoStereoScene";
+                            targetSceneName = AppConstant.SCENE_NAME_VIDEO_3D;
                         }
                         else
                         {
                             if (newScene.stereoType == SceneStereoType.none)
                             {
-                                targetSceneId = "30VideoScene";
+                                targetSceneName = AppConstant.SCENE_NAME_VIDEO;
                             }
                             else
                             {
-                                targetSceneId = "31VideoStereoScene";
+                                targetSceneName = AppConstant.SCENE_NAME_VIDEO_3D;
                             }
                         }
                         break;
@@ -329,13 +329,13 @@ namespace PanoramaVideoDemo
                         break;
                 }
 
-                if (string.IsNullOrEmpty(targetSceneId))
+                if (string.IsNullOrEmpty(targetSceneName))
                 {
                     Debug.LogError("NavigationManager.StartLoadScene_Prepare(): no suitable scene?? newScene.mediaType=" + newScene.mediaType);
                     return;
                 }
 
-                Debug.Log("NavigationManager.StartLoadScene_Prepare(): suitable scene found, unity scene name=" + targetSceneId + " newScene.mediaType=" + newScene.mediaType);
+                Debug.Log("NavigationManager.StartLoadScene_Prepare(): suitable scene found, unity scene name=" + targetSceneName + " newScene.mediaType=" + newScene.mediaType);
 
                 // remove media cache
                 if (oldScene != null)
@@ -354,7 +354,7 @@ namespace PanoramaVideoDemo
                     CacheManager.ClearAllMemoryCache(true);
                 }
 
-                AppManager.instance.StartCoroutine(StartLoadScene_LoadCoroutine(newScene, targetSceneId));
+                AppManager.instance.StartCoroutine(StartLoadScene_LoadCoroutine(newScene, targetSceneName));
             }
 
             AppAnalytic.LogScene(newScene.name);
@@ -420,13 +420,13 @@ namespace PanoramaVideoDemo
             bool success = BackToLastScene();
             if (!success)
             {
-                if (SceneManager.GetActiveScene().name.Equals("03SplashSphere"))
+                if (SceneManager.GetActiveScene().name.Equals(AppConstant.SCENE_NAME_SPLASH))
                 {
                     // is app start, direct quit
                     BackClicked_ConfirmQuit(true);
                 }
                 else if (DataContainer.instance.enableMultiHub && 
-                    !SceneManager.GetActiveScene().name.Equals("05ProjectLibrary"))
+                    !SceneManager.GetActiveScene().name.Equals(AppConstant.SCENE_NAME_PROJECT_LIBRARY))
                 {
                     // is library, back to selector
                     BackToHubSelector();
@@ -480,19 +480,19 @@ namespace PanoramaVideoDemo
         void BackToHubSelector()
         {
             // only for multi-hub application, have backend to select different hubid
-            if (!Application.CanStreamedLevelBeLoaded(@"05ProjectLibrary"))
+            if (!Application.CanStreamedLevelBeLoaded(AppConstant.SCENE_NAME_PROJECT_LIBRARY))
             {
                 Debug.LogError("NavigationManager.BackToHubSelector() scene not found.");
                 return;
             }
             ClearData();
-            SceneManager.LoadScene(@"05ProjectLibrary");
+            SceneManager.LoadScene(AppConstant.SCENE_NAME_PROJECT_LIBRARY);
         }
 
         void RestartCurrentHub()
         {
             ClearData();
-            SceneManager.LoadSceneAsync(@"10Prepare");
+            SceneManager.LoadSceneAsync(AppConstant.SCENE_NAME_PREPARE);
         }
 
         void ClearData()

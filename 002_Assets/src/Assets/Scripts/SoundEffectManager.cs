@@ -42,15 +42,15 @@ public class SoundEffectManager : MonoBehaviour {
     /// <summary>
     /// Plaies the clip at pos.
     /// </summary>
-    /// <param name="ac">Ac.</param>
+    /// <param name="clip">Clip.</param>
     /// <param name="worldPos">World position.</param>
-	public static void PlayClipAtPos(AudioClip ac, Vector3 worldPos)
+	public static void PlayClipAtPos(AudioClip clip, Vector3 worldPos)
 	{
 		if (instance == null || instance.audioSource == null)
 		{
 			return ;
 		}
-		AudioSource.PlayClipAtPoint (ac, worldPos);
+		AudioSource.PlayClipAtPoint (clip, worldPos);
 	}
 	/// <summary>
 	/// Update is called every frame.

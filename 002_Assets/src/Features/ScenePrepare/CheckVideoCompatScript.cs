@@ -76,7 +76,7 @@ namespace PanoramaVideoDemo.ScenePrepare
 			{
 				 Debug.Log("UserSettingData.data.maxVideoType is not set. Try to decide media source type.");
 
-                MediaSourceQualityType result = (MediaSourceQualityType)(forceTestCompat ? 0:( (int)this.PreDecideCap() ));
+                MediaSourceQualityType result = forceTestCompat ? 0 : this.PreDecideCap();
                 if ((int) result == 0)
                 {
                     StartCoroutine(VideoTestIEnum());
@@ -118,7 +118,7 @@ namespace PanoramaVideoDemo.ScenePrepare
             if (PlatformSpec.IsMobilePlatform()
                 && Screen.width < 1300 && Screen.height < 1300)
             {
-                if ((int)decideResult < 3)
+                if (decideResult < MediaSourceQualityType.type_fullHD)
                 {
                     Debug.LogFormat("CheckVideoCompatScript.PostDecideCap() Screen Resolution is around 720p, max video cap will set to 1080p.");
                     return MediaSourceQualityType.type_fullHD;

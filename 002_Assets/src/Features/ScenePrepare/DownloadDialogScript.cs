@@ -34,22 +34,22 @@ namespace PanoramaVideoDemo.ScenePrepare
 
 		public DownloadDialogScript CreateDialog(bool _enableStream, float downloadFileSize, Action<bool> clickAction, Transform parent)
 		{
-			var go = (DownloadDialogScript) base.CreateDialog(parent);
-			go.enableStream = _enableStream;
-			go.onClickAction = clickAction;
+			var dialog = (DownloadDialogScript) base.CreateDialog(parent);
+			dialog.enableStream = _enableStream;
+			dialog.onClickAction = clickAction;
 
-			go.SetQuestionText();
-			go.SetFileSize(downloadFileSize);
+			dialog.SetQuestionText();
+			dialog.SetFileSize(downloadFileSize);
 
 			if (!_enableStream)
 			{
-				go.buttonStream.gameObject.SetActive(false);
+				dialog.buttonStream.gameObject.SetActive(false);
 			}
 
-			go.buttonDownloadText.text = _enableStream ? LocalizeReader.GetString("Menu_Download") : LocalizeReader.GetString("OK");
-			go.buttonStreamText.text = _enableStream ? LocalizeReader.GetString("Menu_Streaming") : null;
+			dialog.buttonDownloadText.text = _enableStream ? LocalizeReader.GetString("Menu_Download") : LocalizeReader.GetString("OK");
+			dialog.buttonStreamText.text = _enableStream ? LocalizeReader.GetString("Menu_Streaming") : null;
 
-			return go;
+			return dialog;
 		}
 
 		protected override void Awake()
@@ -71,8 +71,7 @@ namespace PanoramaVideoDemo.ScenePrepare
 
 		private void SetQuestionText()
 		{
-			string message = enableStream ? LocalizeReader.GetString("PrepareScene_DownloadFile_Notify_WithStreaming") : LocalizeReader.GetString("PrepareScene_DownloadFile_Notify");
-			mainQuestionText.text = message;
+			mainQuestionText.text = enableStream ? LocalizeReader.GetString("PrepareScene_DownloadFile_Notify_WithStreaming") : LocalizeReader.GetString("PrepareScene_DownloadFile_Notify");
 		}
 
 		public void SetFileSize(float downloadFileSize)

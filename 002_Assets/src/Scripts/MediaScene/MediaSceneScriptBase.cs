@@ -144,7 +144,7 @@ namespace PanoramaVideoDemo
             if (MenuExist())
             {
                 loadingCount++;
-                if (menuManager == null) { menuManager = AppFeatureAsset.CreateObjectInstance<MenuMediaListManager>("SceneMenuManager"); }
+                if (menuManager == null) { menuManager = AppFeatureAsset.CreateObjectInstance<MenuMediaListManager>(AppConstant.FEATURE_KEY_MENU); }
                 menuManager.StartLoadMenu(usedMedia.menuData, () => { loadingCount--; });
                 if (AppFeatureOption.FEATURE_SWITCH_KEEP_CACHE_MENUGRAPHIC) { CacheManager.SetKeepMemoryCache(mediaFileUrl); }
             }
@@ -157,7 +157,7 @@ namespace PanoramaVideoDemo
         #region dynamicUI
         protected void LoadDynamicUI()
         {
-            if (dynamicUIManager == null) { dynamicUIManager = AppFeatureAsset.CreateObjectInstance<DynamicSceneUIManager>("DynamicUIManager"); }
+            if (dynamicUIManager == null) { dynamicUIManager = AppFeatureAsset.CreateObjectInstance<DynamicSceneUIManager>(AppConstant.FEATURE_KEY_DYNAMICUI); }
             dynamicUIManager.SetUIElements(GetSceneUIElementCollection());
             dynamicUIManager.InitializeElements();
         }
@@ -197,7 +197,7 @@ namespace PanoramaVideoDemo
                 if (mediaInteractiveManager != null) { Destroy(mediaInteractiveManager.gameObject); }
                 return;
             }
-            if (mediaInteractiveManager == null) { mediaInteractiveManager = AppFeatureAsset.CreateObjectInstance<MIManager>("SceneMediaInteractive"); }
+            if (mediaInteractiveManager == null) { mediaInteractiveManager = AppFeatureAsset.CreateObjectInstance<MIManager>(AppConstant.FEATURE_KEY_MEDIAINTERACTIVE); }
             else { mediaInteractiveManager.ClearMIElements(); }
 
             LoadMediaInteraction_InitManager();

@@ -38,17 +38,17 @@ namespace PanoramaVideoDemo.SceneImage
             MediaSourceData imageData2 = new MediaSourceData(1, MediaSourceType.image, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Icons\info-icon-30.png");
             MediaSourceData imageData3 = new MediaSourceData(2, MediaSourceType.image, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Icons\158402.png");
             MediaSourceData imageData4 = new MediaSourceData(3, MediaSourceType.image, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Icons\Yoshi_Icon.png");
-            MediaSourceData audioData2 = new MediaSourceData(4, MediaSourceType.image, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Icons\Yoshi-Flower-icon.png");
+            MediaSourceData imageData5 = new MediaSourceData(4, MediaSourceType.image, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Icons\Yoshi-Flower-icon.png");
 
             MediaSourceData audioData1 = new MediaSourceData(5, MediaSourceType.audio, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Audios_Track\02. Venice Rooftops.mp3");
-            MediaSourceData imageData5 = new MediaSourceData(6, MediaSourceType.image, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Icons\silent1600.png");
-            MediaSourceData audioData3 = new MediaSourceData(7, MediaSourceType.audio, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Audios_Track\209. Bicycle.mp3");
-            MediaSourceData imageData6 = new MediaSourceData(8, MediaSourceType.image, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Icons\DDG-icon_256x256.png");
+            MediaSourceData imageData6 = new MediaSourceData(6, MediaSourceType.image, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Icons\silent1600.png");
+            MediaSourceData audioData2 = new MediaSourceData(7, MediaSourceType.audio, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Audios_Track\209. Bicycle.mp3");
+            MediaSourceData imageData7 = new MediaSourceData(8, MediaSourceType.image, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Icons\DDG-icon_256x256.png");
             MediaSourceData videoData1 = new MediaSourceData(9, MediaSourceType.video, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Videos_Plain\Sword.mp4");
-            MediaSourceData imageData7 = new MediaSourceData(10, MediaSourceType.image, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Icons\bomb_PNG26.png");
+            MediaSourceData imageData8 = new MediaSourceData(10, MediaSourceType.image, PlatformSpec.fileProtocol + @"D:\Work\PanoramaVideoUnityDemo\MediaSources\Icons\bomb_PNG26.png");
 
 
-            DataContainer.instance.sceneDataManager.AddMediaSourceData(imageData1, imageData2, imageData3, imageData4, audioData1, audioData2, imageData5, audioData3, imageData6, videoData1, imageData7);
+            DataContainer.instance.sceneDataManager.AddMediaSourceData(imageData1, imageData2, imageData3, imageData4, audioData1, imageData5, imageData6, audioData2, imageData7, videoData1, imageData8);
 
             usedMedia = Newtonsoft.Json.JsonConvert.DeserializeObject<SceneDataModel>(FileManager.LoadFileText(testFile));
 

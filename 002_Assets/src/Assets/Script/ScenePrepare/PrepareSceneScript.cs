@@ -209,13 +209,13 @@ public class PrepareSceneScript : MonoBehaviour
 
                 if (result)
                 {
-                    Debug.Log("CacheFirstScreen_ShowDialog() OK clicked");
+                    Debug.Log("PrepareSceneScript.ShowOptionDialog() OK clicked");
                     dialogAnswerStreaming = false;
                     StartDownloadDetection(startMedia.id);
                 }
                 else
                 {
-                    Debug.Log("CacheFirstScreen_ShowDialog() Cancel clicked");
+                    Debug.Log("PrepareSceneScript.ShowOptionDialog() Cancel clicked");
                     dialogAnswerStreaming = true;
                     cachingFirstScreen = false;
                 }
@@ -342,7 +342,7 @@ public class PrepareSceneScript : MonoBehaviour
 
     private void OnPrepareErrorAction(int errorId, string errorUserMsg, string errorTechMsg, string stackTrace)
     {
-        Debug.LogError("SplashScript.OnPrepareErrorAction(): error occured. errorTechMsg=" + errorTechMsg);
+        Debug.LogError("PrepareSceneScript.OnPrepareErrorAction(): error occured. errorTechMsg=" + errorTechMsg);
         errorMark = true;
 
         if(errorDialogShowed)
@@ -374,7 +374,7 @@ public class PrepareSceneScript : MonoBehaviour
         }
         else
         {
-            Debug.LogWarning("SplashScript.OnPrepareErrorAction() first scene not prepared, app can't be started!");
+            Debug.LogWarning("PrepareSceneScript.OnPrepareErrorAction() first scene not prepared, app can't be started!");
 
             PersistantCanvas.ShowSimpleDialog(errorUserMsg, false, (result) => {
                     Application.Quit();
@@ -460,7 +460,7 @@ public class PrepareSceneScript : MonoBehaviour
         else
         {
         	// begin caching startMedia
-            Debug.Log("PrepareSceneScript.DownloadScene_Start() start cache startMedia");
+            Debug.Log("PrepareSceneScript.CacheFirstScreen_Prepare() start cache startMedia");
             DataContainer.instance.sceneDataManager.DownloadScene(startMedia.id, DownloadScene_Success, DownloadScene_Failed);
         }
 
@@ -475,7 +475,7 @@ public class PrepareSceneScript : MonoBehaviour
         if (stepError)
         {
             // report error -> stop
-            string techMsg = "SplashScript.CacheFirstScreen_Prepare error=" + errorTechMessage;
+            string techMsg = "PrepareSceneScript.CacheFirstScreen_Prepare error=" + errorTechMessage;
             Debug.LogError(techMsg);
             ErrorCallback(errorCode, errorUserMessage, errorTechMessage, string.Empty);
         }
@@ -484,7 +484,7 @@ public class PrepareSceneScript : MonoBehaviour
             // update file size at Detection
             prepareController.SetTotalSize(totalFileSize);
 
-            Debug.Log("SplashScript.CacheFirstScreen_Prepare successfully totalFileSize=" + totalFileSize);
+            Debug.Log("PrepareSceneScript.CacheFirstScreen_Prepare successfully totalFileSize=" + totalFileSize);
         }
     }
 
@@ -492,7 +492,7 @@ public class PrepareSceneScript : MonoBehaviour
     {
         AppManager.SetPreventSleep(true, typeof(PrepareSceneScript).Name);
 
-        Debug.Log("PrepareSceneScript.DownloadScene_Start() start download detection, id=" + sceneId);
+        Debug.Log("PrepareSceneScript.StartDownloadDetection() start download detection, id=" + sceneId);
         prepareController.SetRollingText(DataContainer.instance.loadingRollingText.ToArray());
         StartCoroutine(DownloadScene_Detection(sceneId));
     }
@@ -506,7 +506,7 @@ public class PrepareSceneScript : MonoBehaviour
 
     private void DownloadScene_Failed(int errorCode, string userMsg, string techMsg, string stackTrace = null)
     {
-        Debug.LogError("SplashScript.CacheFirstScreen_Download cache error=" + techMsg);
+        Debug.LogError("PrepareSceneScript.DownloadScene_Failed cache error=" + techMsg);
 
         if (this == null)
         {
@@ -553,7 +553,7 @@ public class PrepareSceneScript : MonoBehaviour
     {
         if (stayInSplashToTest)
         {
-            Debug.LogWarning("SplashScript: Stay on loading screen to debug something.");
+            Debug.LogWarning("PrepareSceneScript.LoadingFinish(): Stay on loading screen to debug something.");
             return;
         }
 

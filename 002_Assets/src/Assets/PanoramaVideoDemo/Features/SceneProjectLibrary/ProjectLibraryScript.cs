@@ -73,7 +73,7 @@ namespace PanoramaVideoDemo.SceneProjectLibrary
         private void HubSelected(int index)
         {
             DataContainer.instance.SetHubEntry(index);
-            SceneManager.LoadScene("10Prepare");
+            SceneManager.LoadScene(AppConstant.SCENE_NAME_PREPARE);
         }
     }
 }

@@ -85,9 +85,9 @@ namespace PanoramaVideoDemo.SceneSplash
         private void StartTheApp()
         {
             if ( ! DataContainer.instance.enableMultiHub)
-                SceneManager.LoadSceneAsync("10Prepare");
+                SceneManager.LoadSceneAsync(AppConstant.SCENE_NAME_PREPARE);
             else
-                SceneManager.LoadScene("05ProjectLibrary");
+                SceneManager.LoadScene(AppConstant.SCENE_NAME_PROJECT_LIBRARY);
         }
 
 

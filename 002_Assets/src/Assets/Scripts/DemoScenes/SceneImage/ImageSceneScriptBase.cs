@@ -10,11 +10,6 @@ namespace PanoramaVideoDemo.SceneImage
     /// </summary>
     public abstract class ImageSceneScriptBase : MediaSceneScriptBase
     {
-        protected ImageSceneScriptBase()
-            : base()
-        {
-        }
-
         protected override void LoadSceneMedia()
         {
             base.StartCoroutine(LoadMediaImageCoroutine());

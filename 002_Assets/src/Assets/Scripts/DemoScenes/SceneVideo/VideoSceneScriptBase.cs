@@ -20,11 +20,6 @@ namespace PanoramaVideoDemo.SceneVideo
         protected bool autoPlay;
         protected FBSpatialAudioFollowController fbAudioFollower;
 
-        protected VideoSceneScriptBase()
-            : base()
-        {
-        }
-
         public static PlaybackControllerBase GetCurrentPlayer()
         {
             if (currentScene != null && currentScene is VideoSceneScriptBase)
@@ -144,7 +139,7 @@ namespace PanoramaVideoDemo.SceneVideo
             {
                 if (fbAudioFollower == null)
                 {
-                    fbAudioFollower = AppFeatureAsset.CreateObjectInstance<FBSpatialAudioFollowController>("SceneAudioFBPlayer", null, Vector3.zero, string.Empty);
+                    fbAudioFollower = AppFeatureAsset.CreateObjectInstance<FBSpatialAudioFollowController>(AppConstant.FEATURE_KEY_TBEAUDIO, null, Vector3.zero, string.Empty);
                 }
                 else
                 {
