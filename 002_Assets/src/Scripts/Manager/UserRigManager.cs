@@ -95,7 +95,7 @@ namespace PanoramaVideoDemo
 
         private void Awake_InitEventSystem()
         {
-            GameObject eventSystemInstance = Instantiate(defaultEventSystemPrefab, this.transform);
+            Instantiate(defaultEventSystemPrefab, this.transform);
         }
 
         /// <summary>

@@ -48,12 +48,7 @@ namespace PanoramaVideoDemo.Service.VRSystem
     {
         public VRSystemBase()
         {
-            var hashSet = new HashSet<UnityEngine.XR.XRNode>();
-            hashSet.Add(UnityEngine.XR.XRNode.CenterEye);
-            hashSet.Add(UnityEngine.XR.XRNode.Head);
-            hashSet.Add(UnityEngine.XR.XRNode.LeftHand);
-            hashSet.Add(UnityEngine.XR.XRNode.RightHand);
-            m_DetectNodeChange = hashSet;
+            m_DetectNodeChange = new HashSet<UnityEngine.XR.XRNode> { UnityEngine.XR.XRNode.CenterEye, UnityEngine.XR.XRNode.Head, UnityEngine.XR.XRNode.LeftHand, UnityEngine.XR.XRNode.RightHand };
             appInputFocus = true;
         }
 

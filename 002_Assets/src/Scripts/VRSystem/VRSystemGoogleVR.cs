@@ -6,7 +6,7 @@ using UnityEngine.XR;
 namespace PanoramaVideoDemo.Service.VRSystem
 {
     /// <summary>
-    /// VRVRSystem 的 GoogleVR 子類。
+    /// VRSystemBase 的 GoogleVR 子類。
     /// 
     /// 實際是利用 XR.XRSettings 控制 GoogleVR 系統。
     /// </summary>
@@ -25,12 +25,12 @@ namespace PanoramaVideoDemo.Service.VRSystem
         private string GetVRDeviceName()
         {
             if (Application.isEditor)
-                return "None";
+                return AppConstant.VR_DEVICE_NONE;
 
             if (vrRuntimeInfo.xrHeadDevice == XRHeadDeviceType.Cardboard)
-                return "cardboard";
+                return AppConstant.VR_DEVICE_CARDBOARD;
             else
-                return "daydream";
+                return AppConstant.VR_DEVICE_DAYDREAM;
         }
 
         public override void Initialize()
@@ -42,7 +42,7 @@ namespace PanoramaVideoDemo.Service.VRSystem
 
         public override void Initialize_RuntimeInfo()
         {
-            vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.GoogleVR, true, false, false, 2, false)
+            vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.GoogleVR, true, false, false, AppConstant.QUALITY_LEVEL_VR_MOBILE_LOW, false)
             {
                 xrHeadDevice = XRHeadDeviceType.Cardboard,
                 xrController = XRControllerDeviceType.None
@@ -57,7 +57,7 @@ namespace PanoramaVideoDemo.Service.VRSystem
         #endregion
         protected override string[] GetControllerNameKeyword(XRNode nodeType)
         {
-            return new string[] { "Daydream" };
+            return new string[] { AppConstant.VR_CONTROLLER_GOOGLEVR_DAYDREAMCONTROLLER };
         }
 
         public override void SwitchStereoView(bool enableStereo)

@@ -5,7 +5,7 @@ using UnityEngine.XR;
 namespace PanoramaVideoDemo.Service.VRSystem
 {
     /// <summary>
-    /// VRVRSystem 參考標準環境的子類
+    /// VRSystemBase 參考標準環境的子類
     /// </summary>
     public class VRSystemNone : VRSystemBase
     {
@@ -22,7 +22,7 @@ namespace PanoramaVideoDemo.Service.VRSystem
 
         public override void Initialize_RuntimeInfo()
         {
-            vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.NoneVR, false, false, false, 1, false)
+            vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.NoneVR, false, false, false, AppConstant.QUALITY_LEVEL_NOVR_HIGH, false)
             {
                 xrHeadDevice = XRHeadDeviceType.None,
                 xrController = XRControllerDeviceType.None

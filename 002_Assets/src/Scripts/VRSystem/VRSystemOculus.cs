@@ -9,7 +9,7 @@ using UnityEngine.XR;
 namespace PanoramaVideoDemo.Service.VRSystem
 {
     /// <summary>
-    /// VRVRSystem 的 Oculus 子類
+    /// VRSystemBase 的 Oculus 子類
     /// </summary>
     public class VRSystemOculus : VRSystemBase
     {
@@ -27,7 +27,7 @@ namespace PanoramaVideoDemo.Service.VRSystem
 
         public override void Initialize_RuntimeInfo()
         {
-            vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.Oculus, false, true, true, PlatformSpec.IsAndroid() ? 3 : 4, PlatformSpec.IsAndroid() ? false : true);
+            vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.Oculus, false, true, true, PlatformSpec.IsAndroid() ? AppConstant.QUALITY_LEVEL_VR_MOBILE_HIGH : AppConstant.QUALITY_LEVEL_VR_DESKTOP, PlatformSpec.IsAndroid() ? false : true);
             if (PlatformSpec.IsAndroid())
             {
                 if (XRDevice.model.Equals("Oculus Go"))

@@ -7,7 +7,7 @@ using GalvaRio;
 namespace PanoramaVideoDemo.Service.VRSystem
 {
     /// <summary>
-    /// VRVRSystem 參考標準環境的子類
+    /// VRSystemBase 參考標準環境的子類
     /// </summary>
     public class VRSystemOpenVR : VRSystemBase
     {
@@ -19,7 +19,7 @@ namespace PanoramaVideoDemo.Service.VRSystem
 
         public override void Initialize_RuntimeInfo()
         {
-            vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.OpenVR, false, true, true, 4, true);
+            vrRuntimeInfo = new AppVRRuntimeInfo(XRSystemType.OpenVR, false, true, true, AppConstant.QUALITY_LEVEL_VR_DESKTOP, true);
             if (XRDevice.model != null)
             {
                 // XRDevice.model: Returns the HMD device name if HMD SDK is initialized, or empty string if no HMD is connected.
@@ -47,12 +47,11 @@ namespace PanoramaVideoDemo.Service.VRSystem
 
         protected override string[] GetControllerNameKeyword(XRNode nodeType)
         {
-            var nameKeyword = new string[]
+            return new string[]
             {
                 VR_CONTROLLER_OPENVR_CONTROLLER,
                 nodeType==UnityEngine.XR.XRNode.LeftHand?"Left":"Right"
             };
-            return nameKeyword;
         }
     }
 }

@@ -22,7 +22,7 @@ namespace PanoramaVideoDemo.Playback
 
         #region getter
 
-        new private MediaPlayer player
+        private MediaPlayer player
         {
             get
             {
@@ -128,7 +128,7 @@ namespace PanoramaVideoDemo.Playback
             }
 
             // AVProVideo handles stereo texture in 2 ways, see its doc for detail
-            UpdateStereoMaterial stereoEffect = ((Component)player).GetComponent<UpdateStereoMaterial>();
+            UpdateStereoMaterial stereoEffect = player.GetComponent<UpdateStereoMaterial>();
             // method 2: alt using UpdateStereoMaterial
             if (stereoEffect != null)
             {

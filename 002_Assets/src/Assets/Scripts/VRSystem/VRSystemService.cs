@@ -190,11 +190,11 @@ namespace PanoramaVideoDemo.Service
             {
                 if (xrHeadDevice == XRHeadDeviceType.OculusRift)
                 {
-                    return "Rift Audio";
+                    return AppConstant.VR_AUDIO_RIFT;
                 }
                 else if (xrHeadDevice == XRHeadDeviceType.HTCVive)
                 {
-                    return "HTC VIVE USB Audio";
+                    return AppConstant.VR_AUDIO_HTCVIVE;
                 }
             }
             return string.Empty;

@@ -23,7 +23,7 @@ namespace PanoramaVideoDemo.VRCamera
 
         private void Awake()
         {
-            SetCursorDistance(5);
+            SetCursorDistance(AppFeatureOption.FEATURE_VALUE_CAMERA_POINTER_DISTANCE);
             animatorPropertySetterQueue = new Queue<Action>();
 
             cursorIcon.enabled = AppFeatureOption.FEATURE_SWITCH_CAMERA_GAZE_VISUALPOINT;
@@ -144,7 +144,7 @@ namespace PanoramaVideoDemo.VRCamera
         public override void CursorExit(GameObject targetObject)
         {
             StopGazeClickDelay();
-            SetCursorDistance(5);
+            SetCursorDistance(AppFeatureOption.FEATURE_VALUE_CAMERA_POINTER_DISTANCE);
             if (autoHideCursor)
             {
                 cursorIcon.color = cursorIcon.color.SetAlpha(fadeCursorAlpha);

@@ -31,7 +31,7 @@ namespace PanoramaVideoDemo.VRCamera
 
             gazeInput.gameObject.SetActive(false);
 
-            screenInput.SetScreenEdge(0.10f, 0.20f);
+            screenInput.SetScreenEdge(AppConstant.INPUT_SCREEN_LIMIT_HORIZONTAL, AppConstant.INPUT_SCREEN_LIMIT_VERTICAL);
 
             PanoramaVideoDemo.Service.VRSystemService.AddStereoModeChangeListener(this);
 
@@ -79,7 +79,7 @@ namespace PanoramaVideoDemo.VRCamera
             if (!enable)
             {
                 LookAtCenterForward();
-                SetCameraFOV(AppUtility.CalculateVerticalFOV(100, mainCam.aspect));
+                SetCameraFOV(AppUtility.CalculateVerticalFOV(AppFeatureOption.FEATURE_VALUE_CAMERA_FOV_HORIZONTAL_DEFAULT, mainCam.aspect));
             }
 
             #endregion

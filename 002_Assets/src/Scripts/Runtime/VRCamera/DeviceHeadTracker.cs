@@ -61,8 +61,7 @@ namespace PanoramaVideoDemo.VRCamera
 
         private void UpdateVRCamTrack()
         {
-            var rot = InputTracking.GetLocalRotation(XRNode.Head);
-            transform.localRotation = rot;
+            transform.localRotation = InputTracking.GetLocalRotation(XRNode.Head);
         }
 
         #endregion

@@ -22,7 +22,7 @@ namespace PanoramaVideoDemo.VRCamera
         {
             base.Awake();
 
-            screenInput.SetScreenEdge(0.10f, 0.20f);
+            screenInput.SetScreenEdge(AppConstant.INPUT_SCREEN_LIMIT_HORIZONTAL, AppConstant.INPUT_SCREEN_LIMIT_VERTICAL);
 
             currentScreenWidth = Screen.width;
             currentScreenHeight = Screen.height;
@@ -34,7 +34,7 @@ namespace PanoramaVideoDemo.VRCamera
         {
             base.Start(); // base class will disable external screen.
 
-            SetCameraFOV(AppUtility.CalculateVerticalFOV(100, mainCam.aspect));
+            SetCameraFOV(AppUtility.CalculateVerticalFOV(AppFeatureOption.FEATURE_VALUE_CAMERA_FOV_HORIZONTAL_DEFAULT, mainCam.aspect));
         }
 
         public override void SetEyePropertyToTargetCam(Camera targetCam, XRNode node)
@@ -60,7 +60,7 @@ namespace PanoramaVideoDemo.VRCamera
             if (currentScreenWidth != Screen.width || currentScreenHeight != Screen.height)
             {
                 Debug.Log("NoVRMainCameraBehaviour.Update(): screen window size changed, current size=" + Screen.width + "*" + Screen.height);
-                screenInput.SetScreenEdge(0.10f, 0.20f);
+                screenInput.SetScreenEdge(AppConstant.INPUT_SCREEN_LIMIT_HORIZONTAL, AppConstant.INPUT_SCREEN_LIMIT_VERTICAL);
 
                 currentScreenWidth = Screen.width;
                 currentScreenHeight = Screen.height;
