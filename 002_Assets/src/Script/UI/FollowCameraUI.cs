@@ -63,7 +63,7 @@ namespace PanoramaVideoDemo.UI
             if (followX)
             {
                 float angleDiff, cameraAngleMod;
-                GetCalValue(ownRot.x, cameraRot.x, out angleDiff, out cameraAngleMod);
+                GetAngleDelta(ownRot.x, cameraRot.x, out angleDiff, out cameraAngleMod);
                 float modAngle;
                 if (Mathf.Abs(angleDiff) > flowArea)
                 {
@@ -82,7 +82,7 @@ namespace PanoramaVideoDemo.UI
             if (followY)
             {
                 float angleDiff, cameraAngleMod;
-                GetCalValue(ownRot.y, cameraRot.y, out angleDiff, out cameraAngleMod);
+                GetAngleDelta(ownRot.y, cameraRot.y, out angleDiff, out cameraAngleMod);
                 float modAngle;
                 if (Mathf.Abs(angleDiff) > flowArea)
                 {
@@ -101,7 +101,7 @@ namespace PanoramaVideoDemo.UI
             if (followZ)
             {
                 float angleDiff, cameraAngleMod;
-                GetCalValue(ownRot.z, cameraRot.z, out angleDiff, out cameraAngleMod);
+                GetAngleDelta(ownRot.z, cameraRot.z, out angleDiff, out cameraAngleMod);
                 float modAngle;
                 if (Mathf.Abs(angleDiff) > flowArea)
                 {
@@ -120,7 +120,7 @@ namespace PanoramaVideoDemo.UI
             transform.eulerAngles = new Vector3(newX, newY, newZ);
         }
 
-        private void GetCalValue(float currentAxisAngle, float cameraAxisAngle,
+        private void GetAngleDelta(float currentAxisAngle, float cameraAxisAngle,
             out float deltaAxisAngle, out float cameraAxisAngleMod)
         {
             deltaAxisAngle = (currentAxisAngle - cameraAxisAngle);

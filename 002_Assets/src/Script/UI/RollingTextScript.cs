@@ -128,7 +128,7 @@ namespace PanoramaVideoDemo.UI
                     yield return null;
                 }
 
-                GetNextText();
+                MoveToNextText();
             }
         }
 
@@ -185,13 +185,13 @@ namespace PanoramaVideoDemo.UI
             textCanvasGroup.alpha = 0f;
         }
 
-        private void GetNextText()
+        private void MoveToNextText()
         {
             currentId = rollingTextDict[currentId].nextId;
 
             if (!rollingTextDict.ContainsKey(currentId) || rollingTextDict[currentId] == null)
             {
-                Debug.LogError("RollingTextScript.GetNextText(), id not exist! currentId=" + currentId);
+                Debug.LogError("RollingTextScript.MoveToNextText(), id not exist! currentId=" + currentId);
 
                 currentId = rollingTextDict.First().Key;
             }

@@ -309,12 +309,12 @@ namespace PanoramaVideoDemo.Menu
 
         void OutputError(int errorId, string userMsg, string techMsg = null, string stackTrace = null)
         {
-            string deviceCode = "MenuMediaItem media id=" + sceneObj.id +
+            string techMessage = "MenuMediaItem media id=" + sceneObj.id +
                                "\r\nMsg=" + techMsg;
 
-            Debug.LogError(deviceCode);
+            Debug.LogError(techMessage);
 
-            APICommunicationService.ReportError(errorId, userMsg, deviceCode, stackTrace, null, null);
+            APICommunicationService.ReportError(errorId, userMsg, techMessage, stackTrace, null, null);
             
             if (showErrorCol.Contains(errorId))
             {
@@ -364,7 +364,7 @@ namespace PanoramaVideoDemo.Menu
         {
             if (DataContainer.instance.sceneDataManager.IsSceneDownloading(sceneObj.id))
             {
-                Debug.Log("MenuMediaItem.RefreshStatus() DownloadingMark detected, continue download id=" + sceneObj.id);
+                Debug.Log("MenuMediaItem.RefreshDownloadStatus() DownloadingMark detected, continue download id=" + sceneObj.id);
                 DownloadScene_Start();
             }
             else if (HasSceneUpdate())
@@ -437,12 +437,12 @@ namespace PanoramaVideoDemo.Menu
 
         void DeleteMediaClicked()
         {
-            Debug.Log("MenuMediaItem.DeleteMedia(): Delete media, id=" + sceneObj.id);
+            Debug.Log("MenuMediaItem.DeleteMediaClicked(): Delete media, id=" + sceneObj.id);
             DataContainer.instance.sceneDataManager.DeleteScene(sceneObj.id, false);
 
             if (DataContainer.instance.offlineMode)
             {
-                ObjectPoolSystem.AddToPooling("MenuCard", this.gameObject);
+                ObjectPoolSystem.AddToPooling(AppConstant.OBJECT_KEY_MENU_ITEM, this.gameObject);
             }
             else
             {

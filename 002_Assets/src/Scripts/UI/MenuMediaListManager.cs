@@ -88,7 +88,7 @@ namespace PanoramaVideoDemo.Menu
                     vm.SaveData();
                 }
 
-                var tempGO = ObjectPoolSystem.RetrieveFromPooling("MenuCard", contentPanel, Vector3.zero, true);
+                var tempGO = ObjectPoolSystem.RetrieveFromPooling(AppConstant.OBJECT_KEY_MENU_ITEM, contentPanel, Vector3.zero, true);
                 MenuMediaItem uiItem = null;
                 if (tempGO == null)
                 {
@@ -137,7 +137,7 @@ namespace PanoramaVideoDemo.Menu
             {
                 foreach (var item in menuItemList)
                 {
-                    ObjectPoolSystem.AddToPooling("MenuCard", item.gameObject);
+                    ObjectPoolSystem.AddToPooling(AppConstant.OBJECT_KEY_MENU_ITEM, item.gameObject);
                 }
                 menuItemList.Clear();
             }

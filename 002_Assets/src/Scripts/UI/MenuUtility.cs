@@ -43,21 +43,7 @@ namespace PanoramaVideoDemo.Menu
                 return;
             }
 
-            //check if use rich menu
-            var useRichMenu = menuDataModel.richMenuArray.Length > 0;
-
-            //get max entry
-            var totalMenuCount = 0;
-            if (useRichMenu)
-            {
-                totalMenuCount = menuDataModel.richMenuArray.Length;
-            }
-            else
-            {
-                totalMenuCount = menuDataModel.menuArray.Length;
-            }
-
-            Debug.Log("MenuUtility.SortMenuItem(): start sorting menu list. menu entry at this point: " + menuItemDataList.EnumerableToString(false));
+            Debug.Log("MenuUtility.ProcessMenuList(): start sorting menu list. menu entry at this point: " + menuItemDataList.EnumerableToString(false));
 
             //hide watched scene
             if (menuDataModel.menuHideWatched)
@@ -83,13 +69,13 @@ namespace PanoramaVideoDemo.Menu
                     }
                 }
 
-                Debug.Log("MenuUtility.SortMenuItem(): hide watched scene enabled. menu entry remains:" + menuItemDataList.EnumerableToString(false));
+                Debug.Log("MenuUtility.ProcessMenuList(): hide watched scene enabled. menu entry remains:" + menuItemDataList.EnumerableToString(false));
             }
 
             //randomize menu
             if (menuDataModel.isMenuRandom && menuItemDataList.Count > 1)
             {
-                Debug.Log("MenuUtility.SortMenuItem(): randomize menu enabled.");
+                Debug.Log("MenuUtility.ProcessMenuList(): randomize menu enabled.");
                 GalvaRioUtility.RandomizeList(menuItemDataList);
             }
 
@@ -97,7 +83,7 @@ namespace PanoramaVideoDemo.Menu
             if (menuDataModel.menuMaxEntry > 0 && menuItemDataList.Count > menuDataModel.menuMaxEntry)
             {
                 menuItemDataList = menuItemDataList.GetRange(0, menuDataModel.menuMaxEntry);
-                Debug.Log("MenuUtility.SortMenuItem(): menu limit count enabled. menu entry remains:" + menuItemDataList.EnumerableToString(false));
+                Debug.Log("MenuUtility.ProcessMenuList(): menu limit count enabled. menu entry remains:" + menuItemDataList.EnumerableToString(false));
             }
 
         }

@@ -41,10 +41,10 @@ namespace PanoramaVideoDemo.UI {
             return canvasGroup.alpha;
         }
 
-        public void SetMovingCoroutine(Coroutine cu) {
+        public void SetMovingCoroutine(Coroutine newCoroutine) {
             if (movingCoroutine != null)
                 StopCoroutine(movingCoroutine);
-            movingCoroutine = cu;
+            movingCoroutine = newCoroutine;
         }
     }
 }

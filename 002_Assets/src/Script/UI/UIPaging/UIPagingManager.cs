@@ -23,7 +23,7 @@ namespace PanoramaVideoDemo.UI {
 
         UIPageItem currentPage;
 
-        HashSet<int> isDoingAnim = new HashSet<int>();
+        HashSet<int> animatingPageNumbers = new HashSet<int>();
 
         void Awake() {
             SetupSlider();
@@ -73,17 +73,17 @@ namespace PanoramaVideoDemo.UI {
         void ResetPage() {
             if (currentPage == null)
                 return;
-            if (isDoingAnim.Count <= 0)
+            if (animatingPageNumbers.Count <= 0)
                 return;
 
             MovePage_Immediate(currentPage, parent, true);
-            foreach (int n in isDoingAnim) {
+            foreach (int n in animatingPageNumbers) {
                 if (n != currentPage.pageNumber) {//avoid resetting if some pages are exiting this time.
                     MovePage_Immediate(pageItemList[n - 1], n < currentPage.pageNumber ? sourceLeft : sourceRight, false);
                 }
             }
 
-            isDoingAnim.Clear();
+            animatingPageNumbers.Clear();
         }
 
         public void ClearPages() {
@@ -92,7 +92,7 @@ namespace PanoramaVideoDemo.UI {
             }
             pageItemList.Clear();
             currentPage = null;
-            isDoingAnim.Clear();
+            animatingPageNumbers.Clear();
         }
 
         public void MoveToNextPage() {
@@ -135,21 +135,20 @@ namespace PanoramaVideoDemo.UI {
         }
 
         IEnumerator MovePage_Coroutine(UIPageItem movingPage, RectTransform targetTransform, bool isMovingIn) {
-            isDoingAnim.Add(movingPage.pageNumber);
+            animatingPageNumbers.Add(movingPage.pageNumber);
 
             Vector3 refVelocity = Vector3.zero;
             float targetAlpha = isMovingIn ? 1 : 0;
             float refAlphaVelocity = 0;
             while (Vector3.Distance(movingPage.GetPosition(), targetTransform.localPosition) > 5) {
                 movingPage.SetPosition(Vector3.SmoothDamp(movingPage.GetPosition(), targetTransform.localPosition, ref refVelocity, smoothTime));
-                float tempTargetAlpha = Mathf.SmoothDamp(movingPage.GetAlpha(), targetAlpha, ref refAlphaVelocity, smoothTime);
-                movingPage.SetAlpha(tempTargetAlpha);
+                movingPage.SetAlpha(Mathf.SmoothDamp(movingPage.GetAlpha(), targetAlpha, ref refAlphaVelocity, smoothTime));
                 yield return null;
             }
 
             MovePage_Immediate(movingPage, targetTransform, isMovingIn);
 
-            isDoingAnim.Remove(movingPage.pageNumber);
+            animatingPageNumbers.Remove(movingPage.pageNumber);
         }
 
         void MovePage_Immediate(UIPageItem movingPage, RectTransform targetTransform, bool isMovingIn) {

@@ -59,7 +59,7 @@ namespace PanoramaVideoDemo.MediaInteractive
             Model.MediaInteractionDataModel.PhysicData physicInfo = miData.miPhysicData;
             
             MIElementBase miElement =
-                ObjectPoolSystem.RetrieveFromPooling<MIElementBase>("MediaInteractive_" + miData.miType,
+                ObjectPoolSystem.RetrieveFromPooling<MIElementBase>(AppConstant.OBJECT_KEY_MEDIAINTERACTIVE_PREFIX + miData.miType,
                     parent, Vector3.zero, false);
 
             if (miElement == null)
@@ -387,12 +387,12 @@ namespace PanoramaVideoDemo.MediaInteractive
 
         public static int CalculateSize(int sizeValue)
         {
-            return sizeValue * 20;
+            return sizeValue * AppConstant.UI_SIZE_MULTIPLY;
         }
 
         public static Vector2 CalculateSize(Vector2 sizeValue)
         {
-            return sizeValue * 20f;
+            return sizeValue * AppConstant.UI_SIZE_MULTIPLY;
         }
 
         static List<MediaInteractionDataModel> watermarkModelList;

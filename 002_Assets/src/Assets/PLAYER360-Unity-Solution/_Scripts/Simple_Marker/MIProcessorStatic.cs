@@ -53,7 +53,7 @@ namespace PanoramaVideoDemo.MediaInteractive
                 foreach (var item in this.generatedElements)
                 {
                     item.Unload();
-                    GalvaRio.ObjectPoolSystem.AddToPooling("MediaInteractive_" + item.elementType, item.gameObject);
+                    GalvaRio.ObjectPoolSystem.AddToPooling(AppConstant.OBJECT_KEY_MEDIAINTERACTIVE_PREFIX + item.elementType, item.gameObject);
                 }
                 this.generatedElements.Clear();
             }
@@ -71,7 +71,7 @@ namespace PanoramaVideoDemo.MediaInteractive
 
             if (loadedPrefab == null)
             {
-                Debug.LogError("MIManager.LoadMIElements: type not defined! type=" + mid.miType);
+                Debug.LogError("MIManagerProcesserBase.CreateMIElement: type not defined! type=" + mid.miType);
                 return null;
             }
 

@@ -12,12 +12,12 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement {
 
 		private bool shouldAudioPlay;
 		private bool enableCheckStrength;
-		private int strengthCalcThreshold;
+		private int framesSinceStrengthCalc;
 		private float strength;
 
 		private void Awake() {
 			strength = 0;
-			strengthCalcThreshold = 0;
+			framesSinceStrengthCalc = 0;
 		}
 
 		private void Start() {
@@ -27,7 +27,7 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement {
 			if(spotAudioSource != null) {
 				spotAudioSource.clip = null;
 			}
-			strengthCalcThreshold = 0;
+			framesSinceStrengthCalc = 0;
 			SetCheckStrength(false);
 		}
 
@@ -118,8 +118,8 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement {
 		}
 
 		private void UpdateAudioEffect() {
-			if(strengthCalcThreshold < VALUE_UPDATE_INTERVAL) {
-				++strengthCalcThreshold;
+			if(framesSinceStrengthCalc < VALUE_UPDATE_INTERVAL) {
+				++framesSinceStrengthCalc;
 				return;
 			}
 			if(spotAudioSource.isPlaying) {
@@ -135,7 +135,7 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement {
 			} else {
 				strength = 0;
 			}
-			strengthCalcThreshold = 0;
+			framesSinceStrengthCalc = 0;
 		}
 	}
 }

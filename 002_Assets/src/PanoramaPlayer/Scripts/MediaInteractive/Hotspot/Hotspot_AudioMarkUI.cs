@@ -5,7 +5,6 @@ using PanoramaVideoDemo.MediaInteractive.BasicElement;
 using GalvaRio.Network;
 using UnityEngine;
 using UnityEngine.UI;
-using MarkerTrigger = PanoramaVideoDemo.MediaInteractive.Hotspot.HotspotTriggerType;
 
 namespace PanoramaVideoDemo.MediaInteractive.Hotspot
 {
@@ -75,7 +74,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
         {
             if (audioPoint.IsAudioPlaying())
             {
-                if (model.markerTrigger != MarkerTrigger.OnceOnly)
+                if (model.markerTrigger != HotspotTriggerType.OnceOnly)
                 {
                     OnFeatureClose();
                 }

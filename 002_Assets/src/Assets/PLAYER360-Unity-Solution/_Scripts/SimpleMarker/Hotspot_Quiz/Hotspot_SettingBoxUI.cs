@@ -38,12 +38,12 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
             this.settingPanelInstance = Instantiate(this.settingPanelPrefab, this.transform, false);
             this.settingPanelInstance.closeButton.onClick.AddListener(OnFeatureClose);
 
-            RectTransform inst = settingPanelInstance.GetComponent<RectTransform>();
-            inst.localPosition = Vector3.zero;
+            RectTransform panelRect = settingPanelInstance.GetComponent<RectTransform>();
+            panelRect.localPosition = Vector3.zero;
 
             if (this.contentSwitcher != null)
             {
-                this.contentSwitcher.SetContentBox(inst);
+                this.contentSwitcher.SetContentBox(panelRect);
                 this.contentSwitcher.Switch(false, true);
             }
             

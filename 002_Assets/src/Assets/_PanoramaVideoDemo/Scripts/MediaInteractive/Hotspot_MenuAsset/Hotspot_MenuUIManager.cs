@@ -129,10 +129,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot
 
         private void MenuVideoItem_PlayClicked(int sceneId, bool streaming = false) {
             //play saved scene
-            int sceneIdToPlay = sceneId;
-            bool streamingVideo = streaming;
-            SceneCommandModel commandToExit = this.menuDataModel.endSceneCommandOverride;
-            NavigationManager.StartLoadScene(sceneIdToPlay, streamingVideo, 0, true, true, commandToExit);
+            NavigationManager.StartLoadScene(sceneId, streaming, 0, true, true, this.menuDataModel.endSceneCommandOverride);
         }
 
         IEnumerator WaitForContentSwitchOff() {

@@ -39,7 +39,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.RichMenu
         private UIPagingSlider pagingSlider;
 
         public void LoadPaging() {
-            pagingSlider = (UIPagingSlider)Instantiate(contentPagingSliderPrefab, contentPagingManager.transform, false);
+            pagingSlider = Instantiate(contentPagingSliderPrefab, contentPagingManager.transform, false);
             pagingSlider.transform.localPosition = sliderRelativePosition;
 
             contentPagingManager.SetSlider(pagingSlider);
@@ -56,7 +56,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.RichMenu
         public void UnloadMenu() {
             if (menuItemList.Count > 0) {
                 foreach (var menuEntry in menuItemList) {
-                    ObjectPoolSystem.AddToPooling("MenuCard", menuEntry.gameObject);
+                    ObjectPoolSystem.AddToPooling(AppConstant.OBJECT_KEY_MENU_ITEM, menuEntry.gameObject);
                 }
                 menuItemList.Clear();
             }
@@ -96,7 +96,7 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.RichMenu
                 }
                 yield return null;
 
-                GameObject tempMenuItemObj = ObjectPoolSystem.RetrieveFromPooling("MenuCard", currentPage.transform, Vector3.zero, true);
+                GameObject tempMenuItemObj = ObjectPoolSystem.RetrieveFromPooling(AppConstant.OBJECT_KEY_MENU_ITEM, currentPage.transform, Vector3.zero, true);
                 MenuMediaItem tempUiView = null;
                 if (tempMenuItemObj == null) {
                     tempUiView = Instantiate(sceneItemPrefab, currentPage.transform, false);

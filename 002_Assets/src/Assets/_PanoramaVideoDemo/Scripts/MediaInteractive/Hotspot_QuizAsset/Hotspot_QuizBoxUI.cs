@@ -24,8 +24,8 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot {
 
         protected override void SetAdditionalData(Dictionary<string, object> additionalData) {
             base.SetAdditionalData(additionalData);
-            object intData = additionalData["HotspotQuizModel"];
-            quizModel = AppUtility.JObjectToObject<HotspotData_Quiz>(intData);
+            object quizData = additionalData["HotspotQuizModel"];
+            quizModel = AppUtility.JObjectToObject<HotspotData_Quiz>(quizData);
 
             usedContentModel = new AudioContentModel();
             usedContentModel.audioSpatialize = model.audioContent.audioSpatialize;

@@ -21,9 +21,9 @@ namespace PanoramaVideoDemo.MediaInteractive.Hotspot.Quiz
             answerButton.onClick.AddListener(AnswerClicked);
         }
 
-        public void InitAnswer(string answerStr,int _id, System.Action<int> clickedCallback) {
+        public void InitAnswer(string answerStr,int answerIndex, System.Action<int> clickedCallback) {
             answerText.text = answerStr;
-            index = _id;
+            index = answerIndex;
 
             clickedEvent = clickedCallback;
         }

@@ -211,7 +211,7 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement
                 buttonRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, newWidth);
             }
 
-            if (featureButtonCollider != null && featureButtonCollider != null)
+            if (featureButtonCollider != null)
             {
                 featureButtonCollider.size = newSize.ToVector3();
             }

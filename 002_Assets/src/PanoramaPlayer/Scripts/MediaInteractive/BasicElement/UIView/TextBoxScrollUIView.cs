@@ -93,18 +93,17 @@ namespace PanoramaVideoDemo.MediaInteractive.BasicElement
 
             string[] lines = newContentStr.Split('\n');
             bool usedInstance = false;
-            foreach (var l in lines)
+            foreach (var line in lines)
             {
-                var txt = l;
                 if (usedInstance == false)
                 {
-                    contentTextInitInstance.text = txt;
+                    contentTextInitInstance.text = line;
                     usedInstance = true;
                 }
                 else
                 {
                     Text newText = Instantiate(contentTextInitInstance, contentParent);
-                    newText.text = txt;
+                    newText.text = line;
 
                     contentTextList.Add(newText);
                 }
