@@ -43,10 +43,11 @@ namespace GalvaRio.IO
             }
             catch
             {
-                Debug.LogError("AssetBundleLoader: load failed, name=" + url + " bundlename=" + bundleName);
+                string error = "AssetBundleLoader: load failed, name=" + url + " bundlename=" + bundleName;
+                Debug.LogError(error);
                 if (!finished)
                 {
-                    SetError("AssetBundleLoader: load failed, name=" + url + " bundlename=" + bundleName);
+                    SetError(error);
                     if (callBack != null)
                     {
                         callBack(null);
