@@ -100,7 +100,8 @@ namespace UnityEngine.EventSystems
             }
             return handled;
         }
-    }}
+    }
+}
 
 namespace UnityEngine.UI
 {
